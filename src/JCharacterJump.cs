@@ -90,7 +90,7 @@ public class JCharacterJump : Photon.MonoBehaviour
         movement.jumpEndTime = 0.5f;    // 점프 후에는 기본적으로 0.5초간 점프 중 상태가 지속된다.
         movement.onGround = false;      // jumpEndTime가 0보다 큰 동안에는 점프로 판정된다.
 
-        if(weaponManager.weapon.type == Weapon.Type.MeleeHand)
+        if(weaponManager.weapon.type == (int)ItemInfo.Type.Fist)
         {
             // Four forward rays of 1 m at 0.3, 0.8, 1.5 and 2.2 m classify the obstacle height in
             // front of the character.

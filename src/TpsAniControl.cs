@@ -123,7 +123,7 @@ public class TpsAniControl : MonoBehaviour
                 return;
             }
 
-            if(weaponManager.weapon.type == Weapon.Type.MeleeFoot)
+            if(activeMeleePart == "footL" || activeMeleePart == "footR")
             {
                 SetWeights(1f, 0f, 0f, 0f);
                 return;

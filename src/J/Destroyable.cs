@@ -54,7 +54,7 @@ namespace J
 		Rigidbody rigid;
 		PhotonView pView;
 		MultiGameManager mm;
-		SingleGameManager sgm;
+		Cynotia.SingleGameManager sgm;
 		GameUiManager um;
 		SpaceshipCam cam;
 		Detectable detectable;
@@ -71,7 +71,7 @@ namespace J
 			shield = GetComponentInChildren<Shield>();
 			detectable = GetComponent<Detectable>();
 			mm = FindObjectOfType<MultiGameManager>();
-			sgm = FindObjectOfType<SingleGameManager>();
+			sgm = FindObjectOfType<Cynotia.SingleGameManager>();
 			um = FindObjectOfType<GameUiManager>();
 			sm = FindObjectOfType<ScoreManager>();
 			cam = FindObjectOfType<SpaceshipCam>();

@@ -1,0 +1,78 @@
+// Stand-in for UnityEngine Rect, Ray, LayerMask, Random: working replacement.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Rect
+	{
+		public float x { get; set; }
+		public float y { get; set; }
+		public float width { get; set; }
+		public float height { get; set; }
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
+		public float xMin { get => x; set { float m = xMax; x = value; width = m - x; } }
+		public float yMin { get => y; set { float m = yMax; y = value; height = m - y; } }
+		public float xMax { get => x + width; set => width = value - x; }
+		public float yMax { get => y + height; set => height = value - y; }
+		public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
+		public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
+		public Vector2 center { get => new Vector2(x + width / 2f, y + height / 2f); set { x = value.x - width / 2f; y = value.y - height / 2f; } }
+		public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
+		public bool Contains(Vector3 p) => Contains((Vector2)p);
+		public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
+		public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
+		public static bool operator !=(Rect a, Rect b) => !(a == b);
+		public override bool Equals(object o) => o is Rect r && this == r;
+		public override int GetHashCode() => HashCode.Combine(x, y, width, height);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+	}
+
+	public struct Ray
+	{
+		Vector3 o, d;
+		public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
+		public Vector3 origin { get => o; set => o = value; }
+		public Vector3 direction { get => d; set => d = value.normalized; }
+		public Vector3 GetPoint(float distance) => o + d * distance;
+		public override string ToString() => string.Format("Origin: {0}, Dir: {1}", o, d);
+	}
+
+	public struct LayerMask
+	{
+		int mask;
+		public int value { get => mask; set => mask = value; }
+		public static implicit operator int(LayerMask m) => m.mask;
+		public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
+	}
+
+	public sealed class Random
+	{
+		static System.Random rng = new System.Random();
+		public static int seed { set => rng = new System.Random(value); }
+		// [0, 1] inclusive as in Unity.
+		public static float value => rng.Next(0x1000001) / (float)0x1000000;
+		public static float Range(float min, float max) => min + (max - min) * value;
+		public static int Range(int min, int max) => min == max ? min : min < max ? rng.Next(min, max) : max + 1 + rng.Next(min - max);
+		public static Vector3 onUnitSphere
+		{
+			get
+			{
+				float z = Range(-1f, 1f), t = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z);
+				return new Vector3(r * Mathf.Cos(t), r * Mathf.Sin(t), z);
+			}
+		}
+		public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
+		public static Vector2 insideUnitCircle { get { float t = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(r * Mathf.Cos(t), r * Mathf.Sin(t)); } }
+		public static Quaternion rotation
+		{
+			get
+			{
+				Quaternion q; float n;
+				do { q = new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); n = Quaternion.Dot(q, q); } while (n > 1f || n < 1e-4f);
+				n = Mathf.Sqrt(n); return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
+			}
+		}
+	}
+}

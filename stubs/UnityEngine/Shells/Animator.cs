@@ -1,0 +1,51 @@
+// Stand-in for UnityEngine.Animator (+ state/transition infos, modes): plain stand-in, keeps parameters, layer weights and the current state per layer; no root motion, no transitions.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum AnimatorCullingMode { AlwaysAnimate, BasedOnRenderers }
+	public enum AnimatorUpdateMode { Normal, AnimatePhysics }
+
+	public struct AnimatorStateInfo
+	{
+		readonly string state;
+		internal AnimatorStateInfo(string state, float length) { this.state = state; this.length = length; }
+		public float length { get; }
+		// "Layer.State" and "State" name the same state.
+		public bool IsName(string name) => state != null && (name == state || Short(name) == Short(state));
+		static string Short(string n) => n.Substring(n.LastIndexOf('.') + 1);
+	}
+
+	public struct AnimatorTransitionInfo
+	{
+		public bool IsName(string name) => false;
+	}
+
+	public class Animator : Behaviour
+	{
+		public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		public readonly Dictionary<int, string> states = new Dictionary<int, string>();
+		public readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+		public float speed { get; set; } = 1;
+		public AnimatorCullingMode cullingMode { get; set; }
+		public AnimatorUpdateMode updateMode { get; set; }
+		public Vector3 deltaPosition => Vector3.zero;
+
+		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
+		public void SetFloat(string name, float value) => parameters[name] = value;
+		public void SetBool(string name, bool value) => parameters[name] = value;
+		public void SetInteger(string name, int value) => parameters[name] = value;
+
+		public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out var w) ? w : layerIndex == 0 ? 1 : 0;
+		public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
+
+		public void Play(string stateName) => Play(stateName, 0);
+		public void Play(string stateName, int layer) => states[Mathf.Max(0, layer)] = stateName;
+		public void CrossFade(string stateName, float transitionDuration) => Play(stateName, 0);
+		public void CrossFade(string stateName, float transitionDuration, int layer) => Play(stateName, layer);
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(states.TryGetValue(layerIndex, out var s) ? s : null, 1);
+		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => new AnimatorTransitionInfo();
+		public bool IsInTransition(int layerIndex) => false;
+	}
+}

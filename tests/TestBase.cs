@@ -1,0 +1,21 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test gets its own PlayerPrefs file and starts the example's host on a clean engine.</summary>
+public abstract class TestBase : IDisposable
+{
+	protected readonly string prefsPath = Path.Combine(Path.GetTempPath(), "prefs_" + Guid.NewGuid().ToString("N") + ".json");
+
+	protected TestBase() { Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsPath); }
+
+	public void Dispose() { if (File.Exists(prefsPath)) File.Delete(prefsPath); }
+
+	/// <summary>Runs example commands, one a line; returns what they printed.</summary>
+	protected string Run(params string[] lines) => string.Join("\n", lines.SelectMany(Host.Exec));
+
+	protected string Shown() => string.Join("\n", Host.Show());
+}
