@@ -251,6 +251,14 @@ public class JPopup : FullInspector.BaseBehavior<FullInspector.FullSerializerSer
     // ___________________________________________________
 
     public void ShowPopupOk (string title, string msg, System.Action _Action_yes) {
+        UIPanel popup = transform.FindChild("popup_ok").GetComponent<UIPanel>();
+        ShowMaskPanel(popup);
+        popup.transform.FindChild("lb_title").GetComponent<UILabel>().text = title;
+        popup.transform.FindChild("lb_msg").GetComponent<UILabel>().text = msg;
+        Action_yes = () => {
+            OnNonListPopupButtonDown(_Action_yes, activePopups.Last());
+        };
+        Action_no = Action_yes;
     }
 
     // ___________________________________________________
@@ -282,6 +290,20 @@ public class JPopup : FullInspector.BaseBehavior<FullInspector.FullSerializerSer
     // ___________________________________________________
 
     public void ShowTextField (int characterLimit, UIInput.Validation validation, string title, string defalutValue, System.Action _Action_yes, System.Action _Action_no) {
+        UIPanel popup = transform.FindChild("popup_textField").GetComponent<UIPanel>();
+        ShowMaskPanel(popup);
+        popup.transform.FindChild("lb_title").GetComponent<UILabel>().text = title;
+        input = popup.transform.FindChild("input").GetComponent<UIInput>();
+        input.characterLimit = characterLimit;
+        input.validation = validation;
+        input.value = defalutValue;
+        textInTextField = defalutValue;
+        Action_yes = () => {
+            OnNonListPopupButtonDown(_Action_yes, activePopups.Last());
+        };
+        Action_no = () => {
+            OnNonListPopupButtonDown(_Action_no, activePopups.Last());
+        };
     }
     public void OnChange_textField () {
         textInTextField = input.value;
