@@ -140,13 +140,18 @@ public static class Host
 
 	public static string PathOf(Transform t) => t.parent ? PathOf(t.parent) + "/" + t.name : t.name;
 
-	/// <summary>"a/b/c" from a root (or from a uniquely named object), or a unique name anywhere (active objects first). Null if none or ambiguous.</summary>
+	/// <summary>"a/b/c" from a root (or from a uniquely named object), or a unique name anywhere (active objects first). Null if none or ambiguous.
+	/// A part "b[N]" is the Nth child named b (from 0), for rows cloned from one prefab.</summary>
 	public static GameObject Find(string path)
 	{
-		var parts = path.Split('/', 2);
-		Transform start = Roots().FirstOrDefault(r => r.name == parts[0]) ?? ByName(parts[0]);
-		if (!start) return null;
-		var t = parts.Length > 1 ? start.FindChild(parts[1]) : start;
+		var parts = path.Split('/');
+		Transform t = Roots().FirstOrDefault(r => r.name == parts[0]) ?? ByName(parts[0]);
+		for (int i = 1; t && i < parts.Length; i++)
+		{
+			int b = parts[i].LastIndexOf('['), n = 0;
+			if (b > 0 && parts[i].EndsWith("]") && int.TryParse(parts[i].Substring(b + 1, parts[i].Length - b - 2), out n)) parts[i] = parts[i].Substring(0, b);
+			t = t.Cast<Transform>().Where(k => k.name == parts[i]).Skip(n).FirstOrDefault();
+		}
 		return t ? t.gameObject : null;
 	}
 

@@ -17,6 +17,7 @@ public static partial class Scenes
 		Names.Clear();
 		Add("cynotia_1_title", Cynotia1Title);
 		Add("cynotia_2_lobby", () => CynotiaBase("cynotia_2_lobby"));   // placeholder until the lobby's job
+		Add("cynotia_3_workShop", CynotiaWorkShop);
 		Add("1_title", Title1);
 		Add("2_lobby", () => TpsBase("2_lobby"));                       // placeholder until the lobby's job
 	}
@@ -52,20 +53,21 @@ public static partial class Scenes
 
 	static List<Cynotia.SpaceShip> ships;
 
-	/// <summary>The ship prefabs: [0] is owned at first, [1] is for sale.</summary>
+	/// <summary>The ship prefabs: [0] is owned at first, [1] is for sale for gold, [2] (with a missile launcher) for cash.</summary>
 	public static List<Cynotia.SpaceShip> Ships()
 	{
-		if (ships == null || !ships.TrueForAll(s => s)) ships = new List<Cynotia.SpaceShip> { Ship("Falcon", 0, 0, 1), Ship("Raven", 3000, 30, 1.3f) };
+		if (ships == null || !ships.TrueForAll(s => s)) ships = new List<Cynotia.SpaceShip> { Ship("Falcon", 0, 0, 1), Ship("Raven", 3000, 0, 1.3f), Ship("Phoenix", 0, 10, 1.6f, true) };
 		return ships;
 	}
 
-	static Cynotia.SpaceShip Ship(string name, int gold, int cash, float k)
+	static Cynotia.SpaceShip Ship(string name, int gold, int cash, float k, bool missiles = false)
 	{
 		var go = Go(name);
 		Add<Rigidbody>(go, r => r.useGravity = false);
 		Add<PhotonView>(go);
 		var ship = Add<Cynotia.SpaceShip>(go, s => { s.priceGold = gold; s.priceCash = cash; });
 		Add<J.Destroyable>(go);
+		Add<J.Detectable>(go, d => d.eventCasters = new List<J.EventCaster_onDestroyed>());
 		Add<Cynotia.SpaceShipNetworking>(go);
 		T Part<T>(string n, Action<T> set) where T : Equipment => Add<T>(n, go.transform, e =>
 		{
@@ -82,9 +84,17 @@ public static partial class Scenes
 		var vulcan = Part<Cynotia.Vulcan>("vulcan", e => { e.pow = 1 * k; e.shotInterval = 0.1f; e.shotCount = 30; e.audio_onFire = Clip("vulcan_fire"); });
 		Add<AudioSource>(vulcan.gameObject);
 		ship.weapons = new List<Cynotia.Weapon> { vulcan };
-		ship.detector = Add<J.Detector>("detector", go.transform);
+		ship.detector = Add<J.Detector>("detector", go.transform, d => d.detectedObjs = new List<GameObject>());
 		Add<SphereCollider>(ship.detector.gameObject, c => c.isTrigger = true);
-		ship.s = new Cynotia.SpaceShip.S { name = name, lv = 1, equips = new List<Equipment.S> { ship.radar.s, ship.body.s, ship.engine.s, ship.shield.s, vulcan.s } };
+		if (missiles)
+		{
+			var ml = Part<Cynotia.MissileLauncher>("missileLauncher", e => { e.pow = 5; e.shotInterval = 0.2f; e.shotCount = 12; e.detector = ship.detector; e.audio_onFire = Clip("missile_fire"); });
+			ml.fireRoot = Go("fireRoot", ml.transform).transform;
+			Add<AudioSource>(ml.gameObject);
+			ship.weapons.Add(ml);
+		}
+		ship.s = new Cynotia.SpaceShip.S { name = name, lv = 1, equips = ship.weapons.ConvertAll(w => w.s) };
+		ship.s.equips.InsertRange(0, new[] { ship.radar.s, ship.body.s, ship.engine.s, ship.shield.s });
 		Asset(go);
 		return ship;
 	}
