@@ -166,7 +166,7 @@ public class JSceneManager : BaseBehavior<FullSerializerSerializer>
             }
 
             yield return null;
-            if (!Cynotia.User.ins.s.isAdRemoved)
+            if (!(Cynotia.User.ins ? Cynotia.User.ins.s.isAdRemoved : TpsUser.ins && TpsUser.ins.isRemoveAds))
             {
                 if (Application.platform == RuntimePlatform.Android)
                 {

@@ -37,8 +37,8 @@ public class JUi : BaseBehavior<FullSerializerSerializer>
     public UITextList textList;
 
     bool isShowWarning;
-    UILabel lb_warningTitle;
-    UILabel lb_warningMsg;
+    public UILabel lb_warningTitle;
+    public UILabel lb_warningMsg;
 
     bool isShowingMsg;
 

@@ -46,10 +46,10 @@ public class UserInfoManager : MonoBehaviour {
 
 
     public void OnClick_changeNick() {
-        JPopup.instance.ShowTextField(16, UIInput.Validation.Username, "Change Nick", TpsUser.ins.nick,
+        JPopup.instance.ShowTextField(16, UIInput.Validation.Username, "Change Nick", Cynotia.User.ins.s.userName,
             delegate {
-                TpsUser.ins.nick = JPopup.instance.textInTextField;
-                TpsUser.ins.Save_basicStat();
+                Cynotia.User.ins.s.userName = JPopup.instance.textInTextField;
+                Cynotia.User.ins.Save();
             },
             delegate {});
     }

@@ -10,10 +10,6 @@ public static partial class Scenes
 		Label("lb_title", ui, "CYNOTIA");
 		Label("lb_version", ui, "ver 1.0");
 
-		var login = Add<LoginManager>("LoginManager", ui);
-		login.lb_userName = Label("lb_userName", login.transform, "");
-		login.uiTex_userIcon = Add<UITexture>("uiTex_userIcon", login.transform);
-
 		var info = Add<UserInfoManager>("UserInfo", ui);
 		info.lb_nick = Label("lb_nick", info.transform, "");
 		info.lb_level = Label("lb_level", info.transform, "");
@@ -21,6 +17,12 @@ public static partial class Scenes
 		info.tex_userIcon = Add<UITexture>("tex_userIcon", info.transform);
 		LangLabel("Label", Button("btn_changeNick", info.transform, info, "OnClick_changeNick").transform, "Change nick", "닉네임 변경");
 		LangLabel("Label", Button("btn_ranking", info.transform, info, "OnClick_ranking").transform, "Ranking", "랭킹");
+
+		// Made after UserInfo: on a device the sign-in ends later, so UserInfo starts signed out on the first title (saved name and icon)
+		// and shows the Google Play player when the title opens again.
+		var login = Add<LoginManager>("LoginManager", ui);
+		login.lb_userName = Label("lb_userName", login.transform, "");
+		login.uiTex_userIcon = Add<UITexture>("uiTex_userIcon", login.transform);
 
 		var option = Add<Cynotia.PopupOption>("popup_option", ui);
 		Add<UIPanel>(option.gameObject, p => p.depth = 25);

@@ -189,8 +189,8 @@ public static partial class Scenes
 		var lower = Label("lb_gameMsg_lower", go.transform, "");
 		var upper = Label("lb_gameMsg_upper", go.transform, "");
 		var toast = Add<UIWidget>("toast_warning", go.transform, w => { w.alpha = 0; w.enabled = false; });
-		Label("lb_warningTitle", toast.transform, "");
-		Label("lb_warningMsg", toast.transform, "");
+		var warnTitle = Label("lb_warningTitle", toast.transform, "");
+		var warnMsg = Label("lb_warningMsg", toast.transform, "");
 		var center = Add<UIWidget>("centerMsg", go.transform);
 		Label("lb_msg", center.transform, "");
 		Hidden(center.gameObject);
@@ -201,7 +201,7 @@ public static partial class Scenes
 		return Add<JUi>(go, j =>
 		{
 			j.lb_gameMsg_lower = lower; j.lb_gameMsg_upper = upper;
-			j.toast_warning = toast; j.centerMsg = center;
+			j.toast_warning = toast; j.centerMsg = center; j.lb_warningTitle = warnTitle; j.lb_warningMsg = warnMsg;
 			j.textListRoot = listRoot; j.textList = list;
 		});
 	}

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnionAssets.FLE;
 using UnityEngine;
 
@@ -106,7 +107,11 @@ public class AndroidAdMobController : SA_Singleton<AndroidAdMobController>
 	public void SetInterstisialsUnitID(string id) => interstitialUnitId = id;
 	public void SetGender(GoogleGender gender) => this.gender = gender;
 
-	public void StartInterstitialAd() => StartCoroutine(CloseInterstitial());
+	// What the player has seen: interstitials started, and "id anchor" of each banner on screen.
+	public int interstitialsStarted;
+	public string[] bannersOnScreen => banners.Values.Where(b => b.IsOnScreen).Select(b => b.id + " " + b.anchor).ToArray();
+
+	public void StartInterstitialAd() { interstitialsStarted++; StartCoroutine(CloseInterstitial()); }
 	IEnumerator CloseInterstitial()
 	{
 		yield return null;
