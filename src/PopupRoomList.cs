@@ -59,7 +59,8 @@ public class PopupRoomList : BaseBehavior {
 	}
 	
 	public void OnClick_createNewRoom(){
-		PopupCreateRoom popup = FindObjectOfType<PopupCreateRoom>();
+		// The popup is inactive while hidden, where FindObjectOfType cannot see it.
+		PopupCreateRoom popup = FindObjectOfType<Cynotia.MultiLobbyManager>().popup_createRoom;
 		popup.Show(stage);
 	}
 }

@@ -35,6 +35,16 @@ namespace Cynotia
 			ChooseTeam("red");
 		}
 
+		/// <summary>
+		/// Leaves the room (MultiGameManager clears the team on OnLeftRoom) and goes back to the lobby.
+		/// </summary>
+		public void OnClick_leave()
+		{
+			Hide();
+			PhotonNetwork.LeaveRoom();
+			App.ins.LoadLevel("cynotia_2_lobby");
+		}
+
 		void ChooseTeam(string teamName)
 		{
 			if (PhotonNetwork.player.customProperties["team"] != null) return;

@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using static Build;
+
+// The multiplay stage "cynotia_multi1": a team-deathmatch room (MultiGameManager), the player rig and the HUD with popup_tdmPause.
+public static partial class Scenes
+{
+	static void CynotiaMultiStage()
+	{
+		var ui = CynotiaBase("cynotia_2_lobby");
+		MultiShips();
+		Add<PoolManager>("PoolManager", null);
+		Add<ScoreManager>("ScoreManager", null);
+
+		var mgr = Go("MultiGameManager");
+		Add<PhotonView>(mgr);
+		var mm = Add<Cynotia.MultiGameManager>(mgr);
+		List<Transform> Points(string team, float x)
+		{
+			var l = new List<Transform>();
+			for (int i = 0; i < 2; i++)
+			{
+				var t = Go("spawn_" + team + (i + 1), mgr.transform).transform;
+				t.position = new Vector3(x, 0, i * 100);
+				t.rotation = Quaternion.Euler(0, x < 0 ? 90 : -90, 0);
+				l.Add(t);
+			}
+			return l;
+		}
+		mm.spawnPoints_blue = Points("blue", -400);
+		mm.spawnPoints_red = Points("red", 400);
+
+		// The player rig: movement, ship builder, controls, collision checks and the chase camera.
+		var player = Go("player");
+		player.tag = "Player";
+		Add<Rigidbody>(player, r => r.useGravity = false);
+		Add<AudioSource>(player);
+		Add<Cynotia.JSpaceshipMovement>(player, m => m.ptc_speedEffect = Add<ParticleSystem>("ptc_speedEffect", player.transform));
+		Add<Cynotia.SpaceShipCustomizer>(player);
+		Add<Cynotia.SpaceShipController>(player);
+		Add<Cynotia.JEventChecker>(player, e => e.actions_onRedbeanAcquired = new List<UnityEvent>());
+		var rig = Add<Cynotia.SpaceshipCam>("camRig", player.transform, c =>
+		{
+			c.offset = new Vector3(0, 4, -25);
+			c.curve_forSpawn = new AnimationCurve(new Keyframe(0, 179), new Keyframe(1, 60));
+			c.ptc_warp = Add<ParticleSystem>("ptc_warp", c.transform);
+		});
+		rig.transform.localPosition = rig.offset;
+		Add<Camera>("Camera", rig.transform);
+
+		// The HUD: joystick, control and attack groups, timer, hit effects and the team popup.
+		var hud = Go("HUD", ui);
+		var joy = Add<Joystic>("Joystic", hud.transform);
+		joy.scrollBar_zoom = Add<UIScrollBar>("scrollBar_zoom", joy.transform, s => s.value = 0.3f);
+		var control = Hidden(Go("root_controlUi", hud.transform));
+		var attack = Go("root_attackUi", hud.transform);
+		joy.btn_fire = Button("btn_fire", attack.transform, (EventDelegate.Callback)null, "Fire");
+		Hidden(attack);
+		var pause = Add<Cynotia.PopupTdmPause>("popup_tdmPause", ui);
+		Add<UIPanel>(pause.gameObject, p => p.depth = 15);
+		Label("lb_title", pause.transform, "Choose your team");
+		Button("btn_blue", pause.transform, pause, "OnClick_blue", "Blue team");
+		Button("btn_red", pause.transform, pause, "OnClick_red", "Red team");
+		Button("btn_leave", pause.transform, pause, "OnClick_leave", "Leave room");
+		Hidden(pause.gameObject);
+		UIWidget Effect(string n) => Hidden(Add<UIWidget>(n, hud.transform).gameObject).GetComponent<UIWidget>();
+		var um = Add<Cynotia.GameUiManager>("GameUiManager", hud.transform);
+		Add<AudioSource>(um.gameObject);
+		um.r = new Cynotia.GameUiManager.R
+		{
+			popup_tdmPause = pause, lb_leftTime = Label("lb_leftTime", hud.transform, ""),
+			root_controlUi = control, root_attackUi = attack,
+			effect_shieldDamage = Effect("effect_shieldDamage"), effect_bodyDamage = Effect("effect_bodyDamage"), effect_hitSuccess = Effect("effect_hitSuccess"),
+			audio_countDown = Clip("count_down"), audio_countDownEnd = Clip("count_down_end"), audio_lockOn = Clip("lock_on"),
+			audio_detection = Clip("detection"), audio_collectItem = Clip("collect_item"),
+		};
+		OtherPlayers(ui);
+	}
+
+	/// <summary>Registers the ship prefabs as Resources "spaceShips/NAME" and gives them what a flight needs:
+	/// hull collider, sounds, shield renderer, explosion, engine jets, the vulcan's muzzle and bullet, detector lists.</summary>
+	static void MultiShips()
+	{
+		foreach (var ship in Ships())
+		{
+			var go = ship.gameObject;
+			Prefab("spaceShips/" + ship.s.name, go);
+			if (go.GetComponent<AudioSource>()) continue;
+			Add<AudioSource>(go);
+			Add<SphereCollider>(go, c => c.radius = 5);
+			Add<J.Destroyable>(go, d =>
+			{
+				d.hp = ship.body.hp; d.shieldHp = ship.shield.hp;
+				d.sound_onShieldHitted = Clip("shield_hit"); d.sound_onBodyHitted = Clip("body_hit");
+				d.p_explosionMedium = Asset(Go("explosion", null, typeof(ParticleSystem)));
+			});
+			Add<Renderer>(ship.shield.gameObject);
+			foreach (var f in typeof(Engine.R).GetFields())
+				f.SetValue(ship.engine.r, Go(f.Name, ship.engine.transform, f.FieldType).GetComponent(f.FieldType));
+			var vulcan = (Cynotia.Vulcan)ship.weapons[0];
+			vulcan.root_fire = Go("root_fire", vulcan.transform).transform;
+			vulcan.detector = ship.detector;
+			var bullet = Add<Bullet>("bullet_vulcan", null, b => b.p_spark = Asset(Go("spark", null, typeof(ParticleSystem))));
+			vulcan.p_bulletValcan = Asset(bullet.gameObject);
+			ship.selectedWeapon = vulcan;
+			ship.detector.detectedObjs = new List<GameObject>();
+			ship.detector.actions_enemyDetected = new UnityEvent();
+			ship.detector.acitons_enemyNotDetected = new UnityEvent();
+		}
+	}
+
+	/// <summary>The host's stand-in for other players' clients on the Photon server ("OtherPlayers/btn_..."):
+	/// a rival joins, takes the red team with a ship, moves it, fires, hits the player, is shot down, leaves;
+	/// the server drops the connection.</summary>
+	static void OtherPlayers(Transform ui)
+	{
+		var root = Go("OtherPlayers", ui).transform;
+		root.localPosition = new Vector3(560, -300, 0);
+		PhotonPlayer rival = null;
+		GameObject ship = null;
+		PhotonView View() => ship ? ship.GetComponent<PhotonView>() : null;
+		Button("btn_rivalJoins", root, () => rival = PhotonNetwork.AddRemotePlayer("Rival"), "Rival joins");
+		Button("btn_rivalRed", root, () =>
+		{
+			var mine = PhotonNetwork.player.customProperties["shipData"];
+			rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "team", "red" }, { "lv", 3 }, { "kills", 0 }, { "deaths", 0 }, { "shipData", mine } });
+			ship = PhotonNetwork.InstantiateAs(rival, "spaceShips/Falcon", new Vector3(400, 0, 0), Quaternion.Euler(0, -90, 0));
+		}, "Rival spawns red");
+		Button("btn_rivalMoves", root, () => PhotonNetwork.ReceiveSerialize(View(), ship.transform.position + Vector3.left * 50,
+			Quaternion.Euler(0, -90, 0), new Vector2(10, 0), 200f), "Rival moves");
+		Button("btn_rivalFires", root, () => PhotonNetwork.ReceiveRpc(rival, View(), "StartFire", "vulcan"), "Rival fires");
+		Button("btn_rivalHits", root, () =>
+		{
+			var mine = GameObject.FindWithTag("Player").GetComponentInChildren<PhotonView>();
+			PhotonNetwork.ReceiveRpc(rival, mine, "Rpc_applyDmg", rival, 40f, Vector3.forward);
+		}, "Rival hits you");
+		Button("btn_rivalDown", root, () => PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_destroyThis", PhotonNetwork.player), "You shoot the rival down");
+		Button("btn_rivalLeaves", root, () => PhotonNetwork.RemoveRemotePlayer(rival), "Rival leaves");
+		Button("btn_serverLost", root, () => PhotonNetwork.Disconnect(), "Server drops");
+	}
+}
