@@ -16,7 +16,10 @@ public static partial class Scenes
 	{
 		Names.Clear();
 		Add("cynotia_1_title", Cynotia1Title);
-		Add("cynotia_2_lobby", () => CynotiaBase("cynotia_2_lobby"));   // placeholder until the lobby's job
+		Add("cynotia_2_lobby", CynotiaLobby);
+		Add("cynotia_stage1", () => CynotiaBase("cynotia_2_lobby"));    // placeholder until the stage's job
+		Add("cynotia_3_workShop", () => CynotiaBase("cynotia_2_lobby")); // placeholder until the workshop's job
+		Add("cynotia_multi1", CynotiaMultiStage);
 		Add("1_title", Title1);
 		Add("2_lobby", () => TpsBase("2_lobby"));                       // placeholder until the lobby's job
 	}
