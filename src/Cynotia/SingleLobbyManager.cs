@@ -182,10 +182,10 @@ namespace Cynotia {
 				SaveAllTiles();
 			};
 
-			if(selectedStage.openPrice_gold > 0) {
+			if(selectedTile_forBuy.stage.openPrice_gold > 0) {
 				User.ins.ChangeGold(-selectedTile_forBuy.stage.openPrice_gold, purchase);
 			}
-			if(selectedStage.openPrice_cash > 0) {
+			if(selectedTile_forBuy.stage.openPrice_cash > 0) {
 				User.ins.ChangeCash(-selectedTile_forBuy.stage.openPrice_cash, purchase);
 			}
 		}
