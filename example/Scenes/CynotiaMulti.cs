@@ -17,7 +17,7 @@ public static partial class Scenes
 		sm.transform.localPosition = new Vector3(-500, 300, 0);
 		sm.lb_serverInfo = Label("lb_serverInfo", sm.transform, "");
 		sm.btn_changeServer = Button("btn_changeServer", sm.transform, (EventDelegate.Callback)null, "Change server");
-		sm.regionCodes = new[] { CloudRegionCode.us, CloudRegionCode.eu, CloudRegionCode.asia, CloudRegionCode.jp };
+		sm.regionCodes = new[] { CloudRegionCode.eu, CloudRegionCode.us, CloudRegionCode.asia, CloudRegionCode.jp };
 
 		var row = Go("roomListItem");
 		Add<UIWidget>(row, w => { w.width = 600; w.height = 100; });

@@ -15,7 +15,7 @@ public static partial class Scenes
 
 		var mgr = Go("MultiGameManager");
 		Add<PhotonView>(mgr);
-		var mm = Add<Cynotia.MultiGameManager>(mgr);
+		var mm = Add<Cynotia.MultiGameManager>(mgr, m => m.isPause = false);
 		List<Transform> Points(string team, float x)
 		{
 			var l = new List<Transform>();
@@ -95,6 +95,7 @@ public static partial class Scenes
 				d.sound_onShieldHitted = Clip("shield_hit"); d.sound_onBodyHitted = Clip("body_hit");
 				d.p_explosionMedium = Asset(Go("explosion", null, typeof(ParticleSystem)));
 			});
+			go.GetComponent<J.Detectable>().eventCasters = new List<J.EventCaster_onDestroyed>();
 			Add<Renderer>(ship.shield.gameObject);
 			foreach (var f in typeof(Engine.R).GetFields())
 				f.SetValue(ship.engine.r, Go(f.Name, ship.engine.transform, f.FieldType).GetComponent(f.FieldType));
@@ -133,9 +134,14 @@ public static partial class Scenes
 		Button("btn_rivalHits", root, () =>
 		{
 			var mine = GameObject.FindWithTag("Player").GetComponentInChildren<PhotonView>();
-			PhotonNetwork.ReceiveRpc(rival, mine, "Rpc_applyDmg", rival, 40f, Vector3.forward);
+			if (mine) PhotonNetwork.ReceiveRpc(rival, mine, "Rpc_applyDmg", rival, 40f, Vector3.forward);
 		}, "Rival hits you");
-		Button("btn_rivalDown", root, () => PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_destroyThis", PhotonNetwork.player), "You shoot the rival down");
+		Button("btn_rivalDown", root, () =>
+		{
+			PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_destroyThis", PhotonNetwork.player);
+			var mm = Object.FindObjectOfType<Cynotia.MultiGameManager>();
+			PhotonNetwork.ReceiveRpc(rival, mm.GetComponent<PhotonView>(), "Rpc_sendTextListMsg", "[3399ff]<Lv.1>" + PhotonNetwork.player.name + "[-] destroyed [ff4444]<Lv.3>Rival[-].");
+		}, "You shoot the rival down");
 		Button("btn_rivalLeaves", root, () => PhotonNetwork.RemoveRemotePlayer(rival), "Rival leaves");
 		Button("btn_serverLost", root, () => PhotonNetwork.Disconnect(), "Server drops");
 	}

@@ -96,6 +96,7 @@ namespace Cynotia
             // The key is spelled "roundDuratoin"; any code that reads it must use this exact
             // spelling.
             hash_room.Add("roundDuratoin", User.ins.selectedStage.s1.roundDuration);
+            hash_room.Add("sceneName", User.ins.selectedStage.s1.sceneName);
 
             RoomOptions ro = new RoomOptions();
             ro.customRoomProperties = hash_room;
@@ -104,7 +105,7 @@ namespace Cynotia
             ro.isVisible = true;
             // Only these keys are visible to clients in the lobby room list; roundDuratoin is seen
             // only after joining.
-            ro.customRoomPropertiesForLobby = new string[]{"content","scoreRed","scoreBlue"};
+            ro.customRoomPropertiesForLobby = new string[]{"content","scoreRed","scoreBlue","sceneName"};
             TypedLobby tl = new TypedLobby();
             PhotonNetwork.JoinOrCreateRoom(roomName, ro, tl);
         }
@@ -248,11 +249,11 @@ namespace Cynotia
 
         /// <summary>
         /// The team and lv properties of both players must be set before this runs, or the names
-        /// show without them.
+        /// show without them. A death with no attacker (a collision) names "Unknown".
         /// </summary>
         IEnumerator IEnum_actionOnPlayerDestroyed(PhotonPlayer attacker)
         {
-            string attackerName = J.Methods.GetColorString((string)attacker.customProperties["team"], ("<Lv."+attacker.customProperties["lv"]+">"+attacker.name));
+            string attackerName = attacker != null ? J.Methods.GetColorString((string)attacker.customProperties["team"], ("<Lv."+attacker.customProperties["lv"]+">"+attacker.name)) : J.Methods.GetColorString("red", "Unknown");
             string myName = J.Methods.GetColorString((string)PhotonNetwork.player.customProperties["team"], ("<Lv."+PhotonNetwork.player.customProperties["lv"]+">"+PhotonNetwork.player.name));
             
             SendTextListMessage(attackerName + " destroyed " + myName + ".");

@@ -182,11 +182,12 @@ namespace Cynotia {
 				SaveAllTiles();
 			};
 
-			if(selectedTile_forBuy.stage.openPrice_gold > 0) {
-				User.ins.ChangeGold(-selectedTile_forBuy.stage.openPrice_gold, purchase);
+			var stage = selectedTile_forBuy.stage;
+			if(stage.openPrice_gold > 0) {
+				User.ins.ChangeGold(-stage.openPrice_gold, purchase);
 			}
-			if(selectedTile_forBuy.stage.openPrice_cash > 0) {
-				User.ins.ChangeCash(-selectedTile_forBuy.stage.openPrice_cash, purchase);
+			if(stage.openPrice_cash > 0) {
+				User.ins.ChangeCash(-stage.openPrice_cash, purchase);
 			}
 		}
 		/// <summary>
