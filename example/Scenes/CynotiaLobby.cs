@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -29,11 +28,11 @@ public static partial class Scenes
 		var lobby = Add<SingleLobbyManager>(go);
 		var info = Add<TileInfoPanel>(go);
 
-		var tiles = new Dictionary<string, Tile>();
 		var mats = new Tile.R();
 		foreach (var f in typeof(Tile.R).GetFields())
 			if (f.FieldType == typeof(Material)) f.SetValue(mats, new Material(f.Name.Substring(4)));
 		UnityAction<Stage> single = s => lobby.OnClick_enterSinglePlayGame(s);
+		// The multiplay tile opens the room list of MultiLobbyManager, which LobbyMulti (below) adds.
 		UnityAction<Stage> multi = s => UnityEngine.Object.FindObjectOfType<MultiLobbyManager>().OnClick_multiplayGameTileStart(s);
 		UnityAction<Stage> shop = s => App.ins.LoadLevel("cynotia_3_workShop");
 		Tile T(int x, int z, string eng, string kor, Tile.Category cat, bool bought, int gold = 0, int cash = 0, bool walk = true,
@@ -73,7 +72,6 @@ public static partial class Scenes
 				c.r.text_leftTime = Add<TextMesh>("text_leftTime", timer.transform);
 			});
 			t.name = "t_" + (2 * x + z % 2).ToString("000") + "_" + (3 * z).ToString("000");
-			tiles[t.name] = tile;
 			return tile;
 		}
 		var start = T(0, 0, "Outpost", "전초기지", Tile.Category.Default, true, act: single, scene: "cynotia_stage1");
