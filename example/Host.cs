@@ -21,6 +21,7 @@ public static class Host
 		PlayerLoop.Reset();
 		Application.SetPlatform(platform);
 		Application.SetSystemLanguage(language);
+		Application.SetDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "example_data", "Assets"));   // captures land beside it, not in the repo
 		Scenes.Register();
 		Load(scene);
 	}
@@ -68,6 +69,11 @@ public static class Host
 					var xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 					if (xy.Length != 2) throw new HostError("usage: mouse X Y");
 					Input.SetMousePosition(new Vector3(Num(xy[0]), Num(xy[1]), 0));
+					break;
+				case "screen":   // the device's screen size; scripts read it from their next Start (e.g. after "load")
+					var wh = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					if (wh.Length != 2) throw new HostError("usage: screen WIDTH HEIGHT");
+					Screen.SetResolution((int)Num(wh[0]), (int)Num(wh[1]), true);
 					break;
 				default: throw new HostError("unknown command '" + cmd + "' (click press release tap set submit key axis mouse wait show inspect load quit)");
 			}

@@ -20,6 +20,7 @@ public static partial class Scenes
 		Add("cynotia_3_workShop", CynotiaWorkShop);
 		Add("1_title", Title1);
 		Add("2_lobby", () => TpsBase("2_lobby"));                       // placeholder until the lobby's job
+		Add("misc_sandbox", MiscSandbox);
 	}
 
 	static void Add(string name, Action build)

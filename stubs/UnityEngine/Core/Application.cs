@@ -27,7 +27,14 @@ namespace UnityEngine
 		public static void LoadLevel(string name) => PlayerLoop.LoadScene(name);
 		public static AsyncOperation LoadLevelAsync(string name) { var op = new AsyncOperation(); PlayerLoop.LoadAsync(name, op); return op; }
 		public static void OpenURL(string url) => Console.Out.WriteLine("OpenURL: " + url);
-		public static void CaptureScreenshot(string filename, int superSize = 0) => Console.Out.WriteLine("CaptureScreenshot: " + filename);
+		// Writes the (blank) screen as a PNG, as Texture2D.ReadPixels reads it.
+		public static void CaptureScreenshot(string filename, int superSize = 0)
+		{
+			var t = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+			t.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+			File.WriteAllBytes(filename, t.EncodeToPNG());
+			Console.Out.WriteLine("CaptureScreenshot: " + filename);
+		}
 	}
 
 	public sealed class Time

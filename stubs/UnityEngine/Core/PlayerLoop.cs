@@ -50,6 +50,7 @@ namespace UnityEngine
 			TweenTick();
 			NetworkTick();
 			Phase("LateUpdate");
+			foreach (var c in Object.FindObjectsOfType<Camera>()) if (c.enabled) c.Render();
 			FlushDestroys();
 			Input.EndFrame();
 		}

@@ -15,7 +15,12 @@ namespace UnityEngine
 		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
-		public void Render() { }
+		// Draws nothing; image effects on the camera get OnRenderImage, as after a real render.
+		public void Render()
+		{
+			var src = new RenderTexture(Screen.width, Screen.height, 24); var args = new object[] { src, targetTexture };
+			foreach (var b in GetComponents<MonoBehaviour>()) if (b.enabled) PlayerLoop.Call(b, "OnRenderImage", args);
+		}
 
 		public static Camera main
 		{
