@@ -21,7 +21,7 @@ public static class Host
 		PlayerLoop.Reset();
 		Application.SetPlatform(platform);
 		Application.SetSystemLanguage(language);
-		Application.SetDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "example_data", "Assets"));   // captures land beside it, not in the repo
+		Application.SetDataPath(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "example_data", "Assets")).FullName);   // captures land beside it, not in the repo
 		Scenes.Register();
 		Load(scene);
 	}

@@ -49,17 +49,19 @@ namespace UnityEngine
 
 		public byte[] EncodeToPNG()
 		{
-			var raw = new MemoryStream();
-			using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-				for (int row = height - 1; row >= 0; row--)
+			var rows = new byte[height * (1 + 4 * width)];
+			int at = 0;
+			for (int row = height - 1; row >= 0; row--)
+			{
+				rows[at++] = 0;
+				for (int x = 0; x < width; x++)
 				{
-					z.WriteByte(0);
-					for (int x = 0; x < width; x++)
-					{
-						Color c = pixels[row * width + x];
-						foreach (float f in new[] { c.r, c.g, c.b, c.a }) z.WriteByte((byte)Math.Round(Mathf.Clamp01(f) * 255));
-					}
+					Color c = pixels[row * width + x];
+					foreach (float f in new[] { c.r, c.g, c.b, c.a }) rows[at++] = (byte)Math.Round(Mathf.Clamp01(f) * 255);
 				}
+			}
+			var raw = new MemoryStream();
+			using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true)) z.Write(rows);   // one write: byte-at-a-time deflate took seconds for a screen
 			var png = new MemoryStream();
 			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
 			var ihdr = new byte[13];
