@@ -22,6 +22,7 @@ public static partial class Scenes
 		Add("cynotia_multi1", CynotiaMultiStage);
 		Add("1_title", Title1);
 		Add("2_lobby", () => TpsBase("2_lobby"));                       // placeholder until the lobby's job
+		Add("misc_sandbox", MiscSandbox);
 	}
 
 	static void Add(string name, Action build)
