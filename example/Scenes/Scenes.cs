@@ -17,6 +17,7 @@ public static partial class Scenes
 		Names.Clear();
 		Add("cynotia_1_title", Cynotia1Title);
 		Add("cynotia_2_lobby", () => CynotiaBase("cynotia_2_lobby"));   // placeholder until the lobby's job
+		Add("cynotia_stage1", CynotiaStage);
 		Add("1_title", Title1);
 		Add("2_lobby", () => TpsBase("2_lobby"));                       // placeholder until the lobby's job
 	}

@@ -30,10 +30,12 @@ namespace Cynotia
 
 		/// <summary>
 		/// Started by name and waited on by the game managers: 3, 2, 1 a second each, then the
-		/// start word fades out while play begins.
+		/// start word fades out while play begins. The controls stay hidden until the managers show
+		/// them after it.
 		/// </summary>
 		IEnumerator IEnum_countDown()
 		{
+			HideControlAndAttackUi();
 			UIWidget popup = JPopup.instance ? JPopup.instance.popup_countDown : null;
 			if (!popup)
 			{
