@@ -41,8 +41,10 @@ public static partial class Scenes
 		}
 
 		// player rig
-		var player = Go("player", null, typeof(Rigidbody), typeof(AudioSource));
+		var player = Go("player", null, typeof(Rigidbody));
+		Add<AudioSource>(player, a => { a.clip = Clip("booster_recharge"); a.loop = true; });
 		player.tag = "Player";
+		player.layer = 8;
 		Add<Rigidbody>(player, r => { r.useGravity = false; r.drag = 2; });
 		Add<SphereCollider>(player, c => c.radius = 3);
 		var speedFx = Add<ParticleSystem>("ptc_speedEffect", player.transform);
@@ -80,6 +82,7 @@ public static partial class Scenes
 	/// <summary>GameUiManager (lb_leftTime, hit flashes, sounds, control and attack roots), Joystic (sticks, zoom bar, btn_fire).</summary>
 	static void StageHud(Transform ui)
 	{
+		Add<UIPanel>("Panel_indicators", ui);
 		var hud = Go("GameUi", ui, typeof(AudioSource));
 		var um = Add<Cynotia.GameUiManager>(hud);
 		var control = Go("root_controlUi", hud.transform);
@@ -112,8 +115,8 @@ public static partial class Scenes
 			jet_main = Jet("jet_main"), jet_blb = Jet("jet_blb"), jet_blt = Jet("jet_blt"), jet_brb = Jet("jet_brb"), jet_brt = Jet("jet_brt"),
 			jet_flb = Jet("jet_flb"), jet_flt = Jet("jet_flt"), jet_frb = Jet("jet_frb"), jet_frt = Jet("jet_frt"),
 			flare_jetMain = Add<LensFlare>("flare_jetMain", e.transform),
-			audio_wind = Add<AudioSource>("audio_wind", e.transform, a => a.clip = Clip("wind")),
-			audio_engine = Add<AudioSource>("audio_engine", e.transform, a => a.clip = Clip("engine")),
+			audio_wind = Add<AudioSource>("audio_wind", e.transform, a => { a.clip = Clip("wind"); a.loop = true; }),
+			audio_engine = Add<AudioSource>("audio_engine", e.transform, a => { a.clip = Clip("engine"); a.loop = true; }),
 		};
 		Add<TrailControl>("trails", ship.transform, t =>
 		{
