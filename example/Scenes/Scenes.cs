@@ -85,7 +85,8 @@ public static partial class Scenes
 		ship.weapons = new List<Cynotia.Weapon> { vulcan };
 		ship.detector = Add<J.Detector>("detector", go.transform);
 		Add<SphereCollider>(ship.detector.gameObject, c => c.isTrigger = true);
-		ship.s = new Cynotia.SpaceShip.S { name = name, lv = 1, equips = new List<Equipment.S> { ship.radar.s, ship.body.s, ship.engine.s, ship.shield.s, vulcan.s } };
+		var launcher = FightParts(ship, vulcan, name == "Raven");
+		ship.s = new Cynotia.SpaceShip.S { name = name, lv = 1, equips = new List<Equipment.S> { ship.radar.s, ship.body.s, ship.engine.s, ship.shield.s, vulcan.s, launcher.s } };
 		Asset(go);
 		return ship;
 	}
