@@ -36,8 +36,9 @@ public static partial class Scenes
 		for (int i = 0; i < 3; i++)
 		{
 			var bean = Add<SphereCollider>("redBean" + i, stage, c => c.radius = 4).gameObject;
+			Add<Rigidbody>(bean, r => { r.useGravity = false; r.mass = 0.05f; });
 			bean.tag = "RedBean";
-			bean.transform.position = new Vector3(0, 0, 40 + 20 * i);
+			bean.transform.position = new Vector3(0, 0, 80 + 40 * i);
 		}
 
 		// player rig

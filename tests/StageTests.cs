@@ -1,0 +1,142 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StageTests : TestBase
+{
+	static GameObject At(string path) => Host.Find(path);
+	static UILabel Lb(string path) => At(path).GetComponent<UILabel>();
+	static Cynotia.JSpaceshipMovement Move => Object.FindObjectOfType<Cynotia.JSpaceshipMovement>();
+	const string Result = "UI Root/JPopup/popup_gameReslut/";
+
+	[Fact]
+	public void StartGoesOfflineCountsDownBuildsTheShipAndRunsTheClock()
+	{
+		Host.Start("cynotia_stage1");
+		Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.inRoom);
+		Assert.Equal("Guest", PhotonNetwork.player.name);
+		Assert.Equal("blue", PhotonNetwork.player.customProperties["team"]);
+		Assert.Equal(1, PhotonNetwork.player.customProperties["lv"]);
+		Assert.Contains("Stage 1: the outer belt", Shown());
+		Assert.Equal("3", Lb("lb_count").text);
+		Assert.False(At("root_controlUi").activeInHierarchy || At("root_attackUi").activeInHierarchy);
+		var ship = At("player").GetComponentInChildren<Cynotia.SpaceShip>();
+		Assert.Equal("Falcon", ship.s.name);
+		Assert.Equal(8, ship.gameObject.layer);
+		Assert.False(Move.canControl);
+
+		Run("wait 3.5");
+		Assert.True(Move.canControl && At("root_controlUi").activeSelf && At("btn_fire").activeInHierarchy);
+		Assert.Equal("Mission 1", Lb("popup_inGameObjective/lb_title").text);
+		Assert.Equal("00 : 59", Lb("lb_leftTime").text);
+		Run("wait 10");
+		Assert.Equal("00 : 49", Lb("lb_leftTime").text);
+	}
+
+	[Fact]
+	public void FlyingFollowsSticksAndThrottleAndBoostRefillsAfterAPause()
+	{
+		Host.Start("cynotia_stage1");
+		Run("wait 11");
+		var cam = At("player/camRig/Camera").GetComponent<Camera>();
+		var engine = Move.ship.engine;
+		float yaw = At("player").transform.eulerAngles.y;
+		Assert.Equal(60, cam.fieldOfView, 1);
+
+		Run("set scrollBar_zoom 1", "axis Horizontal 1", "axis Mouse X 0.3", "wait 3");
+		Assert.True(Move.isOnBoost);
+		Assert.InRange(engine.boostEnergy, 0.1f, 29);
+		Assert.NotEqual(yaw, At("player").transform.eulerAngles.y, 1);
+		Assert.NotEqual(0, Move.shipBodyRoot.localEulerAngles.z, 1);
+		Assert.InRange(cam.fieldOfView, 80, 100);
+		Assert.NotEqual(Quaternion.identity, cam.transform.localRotation);
+		Assert.Equal(10, engine.r.jet_main.emissionRate);
+		Assert.True(engine.r.audio_engine.isPlaying);
+		Assert.InRange(engine.r.audio_engine.pitch, 0.4f, 0.5f);
+		var trail = At("trailL").GetComponent<TronTrail>();
+		Assert.Equal(Mathf.Clamp01(Move.speedForward * 0.003f), trail.alpha, 2);
+
+		float spent = engine.boostEnergy;
+		Run("set scrollBar_zoom 0.5", "axis Horizontal 0", "axis Mouse X 0", "wait 2");
+		Assert.False(Move.isOnBoost);
+		Assert.Equal(spent, engine.boostEnergy, 1);
+		Run("wait 3");
+		Assert.True(engine.boostEnergy > spent + 3);
+	}
+
+	[Fact]
+	public void BoostRunDryPullsTheThrottleBackTo08()
+	{
+		Host.Start("cynotia_stage1");
+		Run("wait 4", "set scrollBar_zoom 1", "wait 9");
+		Assert.Equal(0.8f, At("scrollBar_zoom").GetComponent<UIScrollBar>().value, 2);
+		Assert.False(Move.isOnBoost);
+	}
+
+	[Fact]
+	public void TimeOutShowsFailureWithTheRoundsGoldAndOkReturnsToTheLobby()
+	{
+		Host.Start("cynotia_stage1");
+		Run("wait 4");
+		Cynotia.User.ins.ChangeGold(5, null);   // gold picked up this round
+		Run("wait 59");
+		Assert.False(At(Result.TrimEnd('/')).activeSelf);
+		Run("wait 4");
+		Assert.Equal("Mission Failure", Lb(Result + "lb_title").text);
+		Run("wait 3");
+		Assert.Equal("in Mission : 5", Lb(Result + "lb_achievedGold").text);
+		Assert.Equal("Total : 5", Lb(Result + "lb_totalGold").text);
+		Run("click " + Result + "btn_ok", "wait 1");
+		Assert.Equal("cynotia_2_lobby", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void MissionWithEveryEventMetEndsInSuccessWithBonus()
+	{
+		Host.Start("cynotia_stage1");
+		var caster = At("caster_enemies").GetComponent<J.EventCaster_onDestroyed>();
+		Run("wait 4");
+		foreach (var d in caster.targets.ToList()) Object.Destroy(d.gameObject);   // the marked enemies shot down
+		int gold = Cynotia.User.ins.s.gold;
+		Run("wait 1", "set scrollBar_zoom 0.7", "wait 40");
+		var em = Object.FindObjectOfType<J.EventManager>();
+		Assert.True(em.isSucceeded);
+		Assert.Equal(gold + 50, Cynotia.User.ins.s.gold);
+		Run("wait 8");
+		Assert.Equal("Mission Success", Lb(Result + "lb_title").text);
+		Assert.Equal("Success Bonus : 50", Lb(Result + "lb_bonusGold").text);
+	}
+
+	[Fact]
+	public void EscapePausesNoResumesYesLeavesOfflineModeForTheLobby()
+	{
+		Host.Start("cynotia_stage1");
+		Run("wait 5", "key Escape");
+		Assert.Equal(0, Time.timeScale);
+		Assert.Equal("Are you sure to quit?", Lb("popup_yesOrNo/lb_msg").text);
+		string left = Lb("lb_leftTime").text;
+		Run("wait 2");
+		Assert.Equal(left, Lb("lb_leftTime").text);
+		Run("click popup_yesOrNo/btn_no");
+		Assert.Equal(1, Time.timeScale);
+		Assert.False(At("popup_yesOrNo").activeSelf);
+
+		Run("key Escape", "key Escape");
+		Assert.Equal(1, Time.timeScale);
+		Run("key Escape", "click popup_yesOrNo/btn_yes", "wait 1");
+		Assert.Equal("cynotia_2_lobby", Application.loadedLevelName);
+		Assert.False(PhotonNetwork.offlineMode);
+		Assert.Null(PhotonNetwork.player.customProperties["team"]);
+	}
+
+	[Fact]
+	public void StageFlownIsTheOneTheLobbySelected()
+	{
+		Host.Start("cynotia_2_lobby");
+		Cynotia.User.ins.selectedStage = new Cynotia.Stage { timeLimit = 5, s1 = new Cynotia.Stage.S1 { sceneName = "cynotia_stage1" } };
+		Run("load cynotia_stage1", "wait 3.5");
+		Assert.Equal("00 : 04", Lb("lb_leftTime").text);
+		Run("wait 8");
+		Assert.Equal("Mission Failure", Lb(Result + "lb_title").text);
+	}
+}
