@@ -155,6 +155,9 @@ public class JPopup : FullInspector.BaseBehavior<FullInspector.FullSerializerSer
     }
 
     public void OnClick_gameResultOk () {
+        // As on quitting a stage: the lobby connects only when offline mode is off, and picks a team anew.
+        PhotonNetwork.offlineMode = false;
+        PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "team", null } });
         JSceneManager.instance.ShowInterstisialAds();
         App.ins.LoadLevel(lobbySceneName);
     }

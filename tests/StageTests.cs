@@ -74,12 +74,14 @@ public class StageTests : TestBase
 	}
 
 	[Fact]
-	public void TimeOutShowsFailureWithTheRoundsGoldAndOkReturnsToTheLobby()
+	public void TimeOutOfTheLobbysStageShowsFailureWithTheRoundsGoldAndOkReturnsToTheLobby()
 	{
-		Host.Start("cynotia_stage1");
-		Run("wait 4");
+		Host.Start("cynotia_2_lobby");
+		Cynotia.User.ins.selectedStage = new Cynotia.Stage { timeLimit = 10, s1 = new Cynotia.Stage.S1 { sceneName = "cynotia_stage1" } };
+		Run("load cynotia_stage1", "wait 3.5");
+		Assert.Equal("00 : 09", Lb("lb_leftTime").text);
 		Cynotia.User.ins.ChangeGold(5, null);   // gold picked up this round
-		Run("wait 59");
+		Run("wait 9");
 		Assert.False(At(Result.TrimEnd('/')).activeSelf);
 		Run("wait 4");
 		Assert.Equal("Mission Failure", Lb(Result + "lb_title").text);
@@ -88,6 +90,28 @@ public class StageTests : TestBase
 		Assert.Equal("Total : 5", Lb(Result + "lb_totalGold").text);
 		Run("click " + Result + "btn_ok", "wait 1");
 		Assert.Equal("cynotia_2_lobby", Application.loadedLevelName);
+		Assert.False(PhotonNetwork.offlineMode);   // the lobby connects
+		Assert.Null(PhotonNetwork.player.customProperties["team"]);
+	}
+
+	[Fact]
+	public void ShipDestroyedEndsTheRoundInFailure()
+	{
+		Host.Start("cynotia_stage1");
+		Cynotia.User.ins.selectedStage.timeLimit = 20;
+		Run("wait 4");
+		Cynotia.User.ins.ChangeGold(3, null);   // gold picked up this round
+		Move.ship.GetComponent<J.Destroyable>().ApplyDmg(new J.DamageInfo(Vector3.forward, 1000));   // an enemy's hit
+		Run("wait 1");
+		Assert.Contains("destroyed", Lb("lb_textList").text);
+		Assert.False(Move.ship);
+		Assert.False(At("root_attackUi").activeSelf);
+		Run("wait 8");
+		Assert.Equal("Mission Failure", Lb(Result + "lb_title").text);
+		Assert.Equal("in Mission : 3", Lb(Result + "lb_achievedGold").text);
+		Assert.False(Move.enabled);
+		Run("wait 12");   // the time limit passes: the result is not shown a second time
+		Assert.Single(JPopup.instance.audio.played, "game_result");
 	}
 
 	[Fact]
@@ -127,16 +151,5 @@ public class StageTests : TestBase
 		Assert.Equal("cynotia_2_lobby", Application.loadedLevelName);
 		Assert.False(PhotonNetwork.offlineMode);
 		Assert.Null(PhotonNetwork.player.customProperties["team"]);
-	}
-
-	[Fact]
-	public void StageFlownIsTheOneTheLobbySelected()
-	{
-		Host.Start("cynotia_2_lobby");
-		Cynotia.User.ins.selectedStage = new Cynotia.Stage { timeLimit = 5, s1 = new Cynotia.Stage.S1 { sceneName = "cynotia_stage1" } };
-		Run("load cynotia_stage1", "wait 3.5");
-		Assert.Equal("00 : 04", Lb("lb_leftTime").text);
-		Run("wait 8");
-		Assert.Equal("Mission Failure", Lb(Result + "lb_title").text);
 	}
 }

@@ -165,6 +165,7 @@ namespace Cynotia
             string myName = J.Methods.GetColorString("blue", ("<Lv."+User.ins.s.lv+">"+User.ins.s.userName));
             JUi.instance.ShowTextList(J.Methods.GetColorString("red", attackerName) + " destroyed " + myName + ".");
 
+            StopCoroutine("IEnum_checkLeftTime");
             yield return new WaitForSeconds(2f);
             localPlayer.GetComponent<JSpaceshipMovement>().Reset(false);
             
