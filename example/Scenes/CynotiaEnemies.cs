@@ -7,8 +7,9 @@ using static Build;
 public static partial class Scenes
 {
 	// Enemies are layer 9 ("red"); the player's detector (layer 24) hunts 9, theirs (layer 25) hunt the player's layer 8.
-	// The player stops near the origin facing +z: the turret waits ahead in its attack range, the eight-legs drifts to the left, gold lies
-	// to the left and a rock to the right, the raider patrols a square beyond, and the hunter (target: the player) comes from far away.
+	// The player stops near (0, 0, 71) facing +z: the turret waits ahead in its attack range (aiming only within 400), the ring turret fires
+	// rings away to the right, the eight-legs drifts to the left, gold lies to the left and a rock to the right, the raider patrols a square
+	// beyond, and the hunter (target: the player) comes from far away (more than a round long).
 	static void StageEnemies(Transform root)
 	{
 		var turret = Enemy("turret", "Turret", new Vector3(0, 0, 500), 2, 10, 12, true);
@@ -22,6 +23,9 @@ public static partial class Scenes
 		jt.fireRoots[0].localPosition = new Vector3(-3, 0, 8);
 		jt.fireRoots[1].localPosition = new Vector3(3, 0, 8);
 		Aim(head, 400, null);
+		var ring = Enemy("turret_ring", "Ring turret", new Vector3(400, 0, 800), 1, 10, 12, true);
+		Add<JTurret>(ring, t => { t.type = JTurret.Type.Circle; t.p_shot = jt.p_shot; t.fireRoots = new[] { Go("fireRoot", ring.transform).transform }; });
+		ring.transform.rotation = Quaternion.LookRotation(Vector3.right);
 
 		var legs = Enemy("eightLegs", "Eight legs", new Vector3(-500, 50, 600), 1, 8, 15, false);
 		Add<Cynotia.AI_8legs>(legs, a => { a.core = Go("core", legs.transform).transform; a.shell = Go("shell", legs.transform).transform; });
@@ -34,12 +38,12 @@ public static partial class Scenes
 			path.wps.Add(wp);
 		}
 		var raider = AiShip("raider", "Raider", new Vector3(-500, 300, 1700), 3, path, null);
-		var hunter = AiShip("hunter", "Hunter", new Vector3(0, 600, 5000), 2, path, GameObject.Find("player")?.transform);
+		var hunter = AiShip("hunter", "Hunter", new Vector3(0, 600, 9000), 2, path, GameObject.Find("player")?.transform);
 
 		var gold = Add<Collectable>("gold", root, c => c.itemNames = Lang("Gold", "골드"));
-		gold.collectTrigger = Add<SphereCollider>(gold.gameObject, c => { c.isTrigger = true; c.radius = 5; });
-		gold.transform.position = new Vector3(-25, 0, 30);
-		Add<SphereCollider>("rock", root, c => c.radius = 5).transform.position = new Vector3(25, 0, 30);
+		gold.collectTrigger = Add<SphereCollider>(gold.gameObject, c => { c.isTrigger = true; c.radius = 6; });
+		gold.transform.position = new Vector3(-25, 0, 71);
+		Add<SphereCollider>("rock", root, c => c.radius = 30).transform.position = new Vector3(50, 0, 71);
 
 		var caster = root.GetComponentInChildren<J.EventCaster_onDestroyed>();
 		if (caster) caster.targets = new List<J.Detectable> { turret.GetComponent<J.Detectable>(), legs.GetComponent<J.Detectable>(), raider.GetComponent<J.Detectable>() };
