@@ -7,9 +7,9 @@ using static Build;
 public static partial class Scenes
 {
 	// Enemies are layer 9 ("red"); the player's detector (layer 24) hunts 9, theirs (layer 25) hunt the player's layer 8.
-	// The player stops near (0, 0, 71) facing +z: the turret waits ahead in its attack range (aiming only within 400), the ring turret fires
-	// rings away to the right, the eight-legs drifts to the left, gold lies to the left and a rock to the right, the raider patrols a square
-	// beyond, and the hunter (target: the player) comes from far away (more than a round long).
+	// The player stops near (0, 0, 71) facing +z: the turret waits ahead in its attack range (aiming only within 400), the ring
+	// turret fires rings away to the right, the eight-legs drifts far to the left (marked, out of reach), gold lies to the left and
+	// a rock to the right, the raider patrols a square beyond, and the hunter (target: the player) comes from more than a round away.
 	static void StageEnemies(Transform root)
 	{
 		var turret = Enemy("turret", "Turret", new Vector3(0, 0, 500), 2, 10, 12, true);
@@ -27,7 +27,7 @@ public static partial class Scenes
 		Add<JTurret>(ring, t => { t.type = JTurret.Type.Circle; t.p_shot = jt.p_shot; t.fireRoots = new[] { Go("fireRoot", ring.transform).transform }; });
 		ring.transform.rotation = Quaternion.LookRotation(Vector3.right);
 
-		var legs = Enemy("eightLegs", "Eight legs", new Vector3(-500, 50, 600), 1, 8, 15, false);
+		var legs = Enemy("eightLegs", "Eight legs", new Vector3(-1200, 50, 900), 1, 8, 15, false);
 		Add<Cynotia.AI_8legs>(legs, a => { a.core = Go("core", legs.transform).transform; a.shell = Go("shell", legs.transform).transform; });
 
 		var path = Add<J.JPath>("path_raider", root, p => { p.isLoop = true; p.color_gizmos = Color.red; p.wps = new List<J.JWaypoint>(); });
