@@ -175,4 +175,19 @@ public class FightTests : TestBase
 		Assert.NotEqual(new Vector3(-1200, 50, 900), At("eightLegs").transform.position);
 		Assert.NotEqual(0f, core.localEulerAngles.y);
 	}
+
+	[Fact]
+	public void DestroyingAnotherPlayersShipCountsAKillForItsKiller()
+	{
+		Host.Start("cynotia_stage1");
+		Run("wait 4");
+		var rival = PhotonNetwork.AddRemotePlayer("Rival");
+		rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "shipData", FullInspector.SerializationHelpers.SerializeToContent<Cynotia.SpaceShip.S, FullInspector.FullSerializerSerializer>(Scenes.Ships()[0].s) }, { "team", "red" } });
+		var ship = PhotonNetwork.InstantiateAs(rival, "spaceShips/Falcon", new Vector3(0, 0, 300), Quaternion.identity);
+		Run("wait 0.5");
+		PhotonNetwork.ReceiveRpc(rival, ship.GetComponent<PhotonView>(), "Rpc_destroyThis", PhotonNetwork.player);   // its owner reports our kill
+		Assert.Equal(1, Get<ScoreManager>("ScoreManager").kills);
+		Assert.Equal(1, PhotonNetwork.player.customProperties["kills"]);
+		Assert.Equal(1, Get<ScoreManager>("ScoreManager").goldEarning);
+	}
 }
