@@ -33,7 +33,7 @@ public class WorkShopTests : TestBase
 		Assert.True(Active("btn_buy") && !Active("btn_select") && !Active("btn_selected"));
 		Assert.Equal("3000", Text(Panel + "btn_buy/lb_price"));
 		Assert.Equal(App.ins.r.gold.icon, Host.Find(Panel + "btn_buy/uiTex_goldOrCashIcon").GetComponent<UITexture>().mainTexture);
-		Assert.Equal(5, Host.Find(Panel + "equipLiRoot").transform.childCount);
+		Assert.Equal(6, Host.Find(Panel + "equipLiRoot").transform.childCount);
 		Assert.Equal("Speed : 130\nAccel : 10\nBoost : 30", Row(2, "lb_description"));
 		Assert.False(Host.Find(Panel + "equipLiRoot/p_li_weapon(Clone)[0]/btn_upgrade").activeSelf);
 
@@ -42,7 +42,7 @@ public class WorkShopTests : TestBase
 		Assert.Equal("10", Text(Panel + "btn_buy/lb_price"));
 		Assert.Equal(App.ins.r.cash.icon, Host.Find(Panel + "btn_buy/uiTex_goldOrCashIcon").GetComponent<UITexture>().mainTexture);
 		Assert.Equal("missileLauncher", Row(5, "lb_name"));
-		Assert.Equal("Power : 5.0\nShot a Round : 12\nCapacity : 12", Row(5, "lb_description"));
+		Assert.Equal("Power : 5.0\nShot a Round : 12\nCapacity : 6", Row(5, "lb_description"));
 	}
 
 	[Fact]
@@ -112,7 +112,7 @@ public class WorkShopTests : TestBase
 		var vulcan = ship.weapons[0];
 		Assert.Equal((1.8f, 0.0995f), (vulcan.pow, vulcan.shotInterval), new Near());
 		var missiles = ship.weapons[1];
-		Assert.Equal((5.2f, 13f), (missiles.pow, (float)missiles.shotCount), new Near());
+		Assert.Equal((5.2f, 7f), (missiles.pow, (float)missiles.shotCount), new Near());
 		Assert.Contains("{\"name\":\"missileLauncher\",\"lv\":2}", Saved());
 
 		Host.Start("cynotia_3_workShop");

@@ -17,7 +17,7 @@ public static partial class Scenes
 		Names.Clear();
 		Add("cynotia_1_title", Cynotia1Title);
 		Add("cynotia_2_lobby", CynotiaLobby);
-		Add("cynotia_stage1", () => CynotiaBase("cynotia_2_lobby"));    // placeholder until the stage's job
+		Add("cynotia_stage1", CynotiaStage);
 		Add("cynotia_3_workShop", CynotiaWorkShop);
 		Add("cynotia_multi1", CynotiaMultiStage);
 		Add("1_title", Title1);
@@ -56,14 +56,14 @@ public static partial class Scenes
 
 	static List<Cynotia.SpaceShip> ships;
 
-	/// <summary>The ship prefabs: [0] is owned at first, [1] is for sale for gold, [2] (with a missile launcher) for cash.</summary>
+	/// <summary>The ship prefabs: [0] is owned at first, [1] is for sale for gold, [2] for cash.</summary>
 	public static List<Cynotia.SpaceShip> Ships()
 	{
-		if (ships == null || !ships.TrueForAll(s => s)) ships = new List<Cynotia.SpaceShip> { Ship("Falcon", 0, 0, 1), Ship("Raven", 3000, 0, 1.3f), Ship("Phoenix", 0, 10, 1.6f, true) };
+		if (ships == null || !ships.TrueForAll(s => s)) ships = new List<Cynotia.SpaceShip> { Ship("Falcon", 0, 0, 1), Ship("Raven", 3000, 0, 1.3f), Ship("Phoenix", 0, 10, 1.6f) };
 		return ships;
 	}
 
-	static Cynotia.SpaceShip Ship(string name, int gold, int cash, float k, bool missiles = false)
+	static Cynotia.SpaceShip Ship(string name, int gold, int cash, float k)
 	{
 		var go = Go(name);
 		Add<Rigidbody>(go, r => r.useGravity = false);
@@ -89,15 +89,8 @@ public static partial class Scenes
 		ship.weapons = new List<Cynotia.Weapon> { vulcan };
 		ship.detector = Add<J.Detector>("detector", go.transform, d => d.detectedObjs = new List<GameObject>());
 		Add<SphereCollider>(ship.detector.gameObject, c => c.isTrigger = true);
-		if (missiles)
-		{
-			var ml = Part<Cynotia.MissileLauncher>("missileLauncher", e => { e.pow = 5; e.shotInterval = 0.2f; e.shotCount = 12; e.detector = ship.detector; e.audio_onFire = Clip("missile_fire"); });
-			ml.fireRoot = Go("fireRoot", ml.transform).transform;
-			Add<AudioSource>(ml.gameObject);
-			ship.weapons.Add(ml);
-		}
-		ship.s = new Cynotia.SpaceShip.S { name = name, lv = 1, equips = ship.weapons.ConvertAll(w => w.s) };
-		ship.s.equips.InsertRange(0, new[] { ship.radar.s, ship.body.s, ship.engine.s, ship.shield.s });
+		var launcher = FightParts(ship, vulcan, name == "Raven");
+		ship.s = new Cynotia.SpaceShip.S { name = name, lv = 1, equips = new List<Equipment.S> { ship.radar.s, ship.body.s, ship.engine.s, ship.shield.s, vulcan.s, launcher.s } };
 		Asset(go);
 		return ship;
 	}
