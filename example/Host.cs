@@ -140,7 +140,7 @@ public static class Host
 
 	public static string PathOf(Transform t) => t.parent ? PathOf(t.parent) + "/" + t.name : t.name;
 
-	/// <summary>"a/b/c" from a root (or from a uniquely named object), or a unique name anywhere (active objects first). Null if none or ambiguous.</summary>
+	/// <summary>"a/b/c" from a root (or from a uniquely named object), or a unique name anywhere (active objects first; "name#N" the N-th active one). Null if none or ambiguous.</summary>
 	public static GameObject Find(string path)
 	{
 		var parts = path.Split('/', 2);
@@ -150,8 +150,12 @@ public static class Host
 		return t ? t.gameObject : null;
 	}
 
+	// "name#N": the N-th active object of that name (rows made from one prefab share a name).
 	static Transform ByName(string name)
 	{
+		int k = name.LastIndexOf('#');
+		if (k > 0 && int.TryParse(name.Substring(k + 1), out var n))
+			return All().Where(t => t.name == name.Substring(0, k) && t.gameObject.activeInHierarchy).ElementAtOrDefault(n - 1);
 		var hits = All().Where(t => t.name == name).ToList();
 		var active = hits.Where(t => t.gameObject.activeInHierarchy).ToList();
 		return active.Count == 1 ? active[0] : active.Count == 0 && hits.Count == 1 ? hits[0] : null;
@@ -161,7 +165,7 @@ public static class Host
 	{
 		var name = path.Split('/')[0];
 		var hits = All().Where(t => t.name == name).ToList();
-		return hits.Count > 1 ? "'" + name + "' is not unique (" + hits.Count + "): " + string.Join(", ", hits.Take(5).Select(PathOf)) + (hits.Count > 5 ? ", ..." : "") : null;
+		return hits.Count > 1 ? "'" + name + "' is not unique (" + hits.Count + "; NAME#N picks one): " + string.Join(", ", hits.Take(5).Select(PathOf)) + (hits.Count > 5 ? ", ..." : "") : null;
 	}
 
 	// ---- what the player sees ----

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class GameRoomManager : Photon.MonoBehaviour {
 	
@@ -33,12 +34,9 @@ public class GameRoomManager : Photon.MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Creating and joining both lead to the same level.
+	/// Creating and joining both lead to the same level; a created room is joined too, so this
+	/// alone loads it.
 	/// </summary>
-	void OnCreatedRoom() {
-		App.ins.LoadLevel("dust");
-	}
-	
 	void OnJoinedRoom() {
 		App.ins.LoadLevel("dust");
 	}
@@ -59,8 +57,25 @@ public class GameRoomManager : Photon.MonoBehaviour {
 		TpsUser.ins.stage = null;
 	}
 	
+	/// <summary>
+	/// Made as the space-ship game makes its rooms, from the chosen stage; "content" and
+	/// "sceneName" are listed in the lobby so the categories can count and show them.
+	/// </summary>
 	public void CreateRoom(){
-		
-		
+		Cynotia.Stage.S1 s1 = TpsUser.ins.stage.s1;
+		Hashtable hash_room = new Hashtable();
+		hash_room.Add("content", FullInspector.SerializationHelpers.SerializeToContent<Cynotia.Stage.S1, FullInspector.FullSerializerSerializer>(s1));
+		hash_room.Add("sceneName", s1.sceneName);
+		hash_room.Add("scoreRed", 0);
+		hash_room.Add("scoreBlue", 0);
+		hash_room.Add("roundDuratoin", s1.roundDuration);
+
+		RoomOptions ro = new RoomOptions();
+		ro.customRoomProperties = hash_room;
+		ro.maxPlayers = s1.maxPlayers;
+		ro.isOpen = true;
+		ro.isVisible = true;
+		ro.customRoomPropertiesForLobby = new string[]{"content","sceneName","scoreRed","scoreBlue"};
+		PhotonNetwork.CreateRoom(s1.roomTitle, ro, new TypedLobby());
 	}
 }

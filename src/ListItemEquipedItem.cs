@@ -20,8 +20,8 @@ public class ListItemEquipedItem : MonoBehaviour {
         popup_itemList = FindObjectOfType<PopupItemList>();
     }
 
-    public void UpdateUi(InvenItemInfo info, bool isSlotOpen) {
-        itemCategory =  info.itemInfo.category;
+    public void UpdateUi(ItemInfo.Type category, InvenItemInfo info, bool isSlotOpen) {
+        itemCategory =  category;
         invenItemInfo = info;
         this.isSlotOpen = isSlotOpen;       
 
@@ -109,7 +109,7 @@ public class ListItemEquipedItem : MonoBehaviour {
                 TpsUser.ins.Save_slotOpens();
                 // Redrawing with true turns the locked row into an open one without reopening the
                 // screen.
-                UpdateUi(invenItemInfo, true);
+                UpdateUi(itemCategory, invenItemInfo, true);
                 JUi.instance.PopMessage(JUi.MsgType.Notice, "Item slot open!", 1f);
             }
             else {

@@ -74,16 +74,16 @@ public class ListItemItem : MonoBehaviour {
             // nothing is bought, saved or switched.
             if (itemInfo.category == ItemInfo.Type.Etc) {
                 print("item category - etc...");
-                listItem_equiped.UpdateUi(selectedItemInfo, true);
+                listItem_equiped.UpdateUi(itemInfo.category, selectedItemInfo, true);
                 popup.Hide();
                 return;
             }
 
             InvenItemInfo previousEquipedItemInfo = TpsUser.ins.equipedItems[(int)itemInfo.category];
-            previousEquipedItemInfo.isEquiped = false;
+            if (previousEquipedItemInfo != null) previousEquipedItemInfo.isEquiped = false;
 
-            var newItemInfo = new InvenItemInfo(itemInfo.itemName, itemInfo, true, 1, itemInfo.maxBulletQuatity);
-            TpsUser.ins.itemsInInven.Add(newItemInfo);
+            invenItem.isEquiped = true;
+            var newItemInfo = invenItem;
             TpsUser.ins.Save_basicStat();
             TpsUser.ins.Save_itemsInInven();
             selectedItemInfo = newItemInfo;
@@ -95,7 +95,7 @@ public class ListItemItem : MonoBehaviour {
                 // The previous item is unequipped only once the purchase is affordable, so a
                 // failed purchase leaves it equipped.
                 InvenItemInfo previousEquipedItemInfo = TpsUser.ins.equipedItems[(int)itemInfo.category];
-                previousEquipedItemInfo.isEquiped = false;
+                if (previousEquipedItemInfo != null) previousEquipedItemInfo.isEquiped = false;
 
                 TpsUser.ins.gold -= itemInfo.price_gold;
                 TpsUser.ins.cash -= itemInfo.price_cash;
@@ -120,7 +120,7 @@ public class ListItemItem : MonoBehaviour {
         var weaponManager = FindObjectOfType<LockerManager>().ins_character.GetComponent<TpsWeaponManager>();
         weaponManager.SelectItem(itemInfo.prefabName);
         // The slot row is refreshed with the new entry before the popup closes.
-        listItem_equiped.UpdateUi(selectedItemInfo, true);
+        listItem_equiped.UpdateUi(itemInfo.category, selectedItemInfo, true);
 
         popup.Hide();
     }

@@ -18,9 +18,9 @@ public class LobbyManager : BaseBehavior {
 			}else{
 				PhotonNetwork.PhotonServerSettings.AppID = App.ins.mainServerAppId;
 			}
-			// The version string is the game version, so clients with different versions do not
-			// see each other's rooms.
-			PhotonNetwork.ConnectToBestCloudServer(App.ins.version.ToString());
+			// The server version, as on the reconnect after a region change, so clients with
+			// different versions do not see each other's rooms.
+			PhotonNetwork.ConnectToBestCloudServer(App.ins.serverVersion);
 			JUi.instance.Show_msg("Now connecting to game lobby...");
 		}
 	}

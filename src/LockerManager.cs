@@ -38,7 +38,7 @@ public class LockerManager : MonoBehaviour
 			go.transform.localPosition = new Vector3 (-332, 584 - 115 * i, 0);
 
 			// isSlotOpens is indexed alongside equipedItems, so it needs at least as many entries.
-			go.GetComponent<ListItemEquipedItem> ().UpdateUi (TpsUser.ins.equipedItems [i], TpsUser.ins.isSlotOpens[i]);
+			go.GetComponent<ListItemEquipedItem> ().UpdateUi ((ItemInfo.Type)i, TpsUser.ins.equipedItems [i], TpsUser.ins.isSlotOpens[i]);
 		}
 	}
 

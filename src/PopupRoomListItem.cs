@@ -25,6 +25,9 @@ public class PopupRoomListItem : MonoBehaviour {
 	}
 	
 	public void OnClick_join(){
+		// The shooter has no Cynotia.User: it joins the room here and GameRoomManager loads the
+		// level on OnJoinedRoom.
+		if(!Cynotia.User.ins){ PhotonNetwork.JoinOrCreateRoom(roomInfo.name, new RoomOptions(), new TypedLobby()); return; }
 		// The selected stage takes this room's settings before its scene loads.
 		Cynotia.User.ins.selectedStage.s1 = stageS1;
 		App.ins.LoadLevel(stageS1.sceneName);

@@ -90,6 +90,17 @@ public class TpsUser : MonoBehaviour
 		// Every ItemInfo asset under Resources/datas/items; the inventory code looks items up by
 		// itemName in this list.
 		allItems = Resources.LoadAll<ItemInfo>("datas/items").ToList();
+
+		// The first instance restores the saved profile; on the first run it saves the starting one.
+		if(ins != this) return;
+		if(PlayerPrefs.HasKey("exp"))
+		{
+			Load_basicStat(); Load_option(); Load_slotOpens(); Load_purchasedCharacters(); Load_purchasedStageNames(); Load_itemsInInven();
+		}
+		else
+		{
+			Save_basicStat(); Save_option(); Save_slotOpens(); Save_purchasedCharacters(); Save_purchasedStageNames(); Save_itemsInInven();
+		}
 	}
 	void Start()
 	{
@@ -153,17 +164,37 @@ public class TpsUser : MonoBehaviour
 	//basic
 	public void Save_basicStat()
 	{
+		PlayerPrefs.SetString("nick", nick);
+		PlayerPrefs.SetInt("kills", kills);
+		PlayerPrefs.SetInt("deaths", deaths);
+		PlayerPrefs.SetFloat("exp", exp);
+		PlayerPrefs.SetInt("gold", gold);
+		PlayerPrefs.SetInt("cash", cash);
+		if(tpsCharacterInfo) PlayerPrefs.SetString("selectedCharacterName", selectedCharacterName = tpsCharacterInfo.characterName);
 	}
 	public void Load_basicStat()
 	{
+		nick = PlayerPrefs.GetString("nick", nick);
+		kills = PlayerPrefs.GetInt("kills", kills);
+		deaths = PlayerPrefs.GetInt("deaths", deaths);
+		exp = PlayerPrefs.GetFloat("exp", exp);
+		lv = CalcLv(exp);
+		gold = PlayerPrefs.GetInt("gold", gold);
+		cash = PlayerPrefs.GetInt("cash", cash);
+		selectedCharacterName = PlayerPrefs.GetString("selectedCharacterName", selectedCharacterName);
+		tpsCharacterInfo = Resources.LoadAll<TpsCharacterInfo>("datas/tpsCharacterInfos").FirstOrDefault(x => x.characterName == selectedCharacterName) ?? tpsCharacterInfo;
 	}
 	//option
 	public void Save_option()
 	{
+		PlayerPrefs.SetFloat("lookSpeed", option.lookSpeed);
+		PlayerPrefs.SetFloat("lookSmooth", option.lookSmooth);
 	}
 
 	public void Load_option()
 	{
+		option.lookSpeed = PlayerPrefs.GetFloat("lookSpeed", option.lookSpeed);
+		option.lookSmooth = PlayerPrefs.GetFloat("lookSmooth", option.lookSmooth);
 	}
 	//inven items
 	public void Save_slotOpens()

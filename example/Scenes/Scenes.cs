@@ -18,7 +18,8 @@ public static partial class Scenes
 		Add("cynotia_1_title", Cynotia1Title);
 		Add("cynotia_2_lobby", () => CynotiaBase("cynotia_2_lobby"));   // placeholder until the lobby's job
 		Add("1_title", Title1);
-		Add("2_lobby", () => TpsBase("2_lobby"));                       // placeholder until the lobby's job
+		Add("2_lobby", Tps2Lobby);
+		Add("3_locker", Tps3Locker);
 	}
 
 	static void Add(string name, Action build)
@@ -106,12 +107,13 @@ public static partial class Scenes
 		{
 			u.icon = Tex("icon_user");
 			u.option = new Cynotia.Option();
-			u.stage = new Cynotia.Stage();
+			u.stage = TpsStage("dust", 1);
 			u.isSlotOpens = new List<bool>(new bool[slots]);
 			for (int i = 0; i < 3; i++) u.isSlotOpens[i] = true;
-			u.purchasedCharacterNames = new List<string>();
+			u.tpsCharacterInfo = Resources.Load<TpsCharacterInfo>("datas/tpsCharacterInfos/recruit");
+			u.purchasedCharacterNames = new List<string> { "Recruit" };
 			u.purchasedStageNames = new List<string>();
-			u.itemsInInven = new List<InvenItemInfo>();
+			u.itemsInInven = new List<InvenItemInfo> { new InvenItemInfo("Fist", null, true, 1, 0) };
 			u.equipedItems = new List<InvenItemInfo>(new InvenItemInfo[slots]);
 		});
 		return Ui(lobby);
