@@ -13,6 +13,7 @@ public class BulletShotGun : MonoBehaviour {
             // shell's own facing.
             Quaternion randRot = Quaternion.Euler(Random.insideUnitSphere * 5) * transform.rotation;
             GameObject go = Instantiate(p_bullet, transform.position, randRot) as GameObject;
+            go.GetComponent<Bullet>().Init(shooter.GetPhotonView(), bulletPower);
         }
         Destroy(gameObject);
     }

@@ -54,8 +54,7 @@ public class ChatAndMsgManager : Photon.MonoBehaviour
 		if (PhotonNetwork.connected)
 		{
 			string chatText = " " + lb_chatInput.text;
-			// The sender's player must have a "TeamName" custom property set.
-			photonView.RPC("SendChatMessage", target, chatText, (string)PhotonNetwork.player.customProperties["TeamName"]);
+			photonView.RPC("SendChatMessage", target, chatText, (string)PhotonNetwork.player.customProperties["team"]);
 			lb_chatInput.text = string.Empty;
 		}
 	}

@@ -17,9 +17,9 @@ public class ExplosionDamage : MonoBehaviour {
             if(cols[i].GetComponentInParent<JCharacterHealth>())
             {
                 GameObject root = cols[i].GetComponentInParent<JCharacterHealth>().gameObject;
-                // Only players on opposite layers 10 and 11 are hurt, so neither the shooter nor
-                // teammates take damage.
-                if(shooter.layer == 10 && root.layer == 11 || shooter.layer == 11 && root.layer == 10)
+                // Only players on opposite layers (10 and 11, or the team layers 8 and 9) are hurt,
+                // so neither the shooter nor teammates take damage.
+                if(shooter.layer == 10 && root.layer == 11 || shooter.layer == 11 && root.layer == 10 || shooter.layer == 8 && root.layer == 9)
                 {
                     Vector3 colPos = cols[i].transform.position;
                     float distance = Vector3.Distance(myPos, colPos);

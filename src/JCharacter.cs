@@ -61,7 +61,6 @@ public class JCharacter : Photon.MonoBehaviour
         if ((int)TpsUser.ins.stage.s1.mode != 0)
         {
             //AI제거
-            Destroy(GetComponent<CharacterNetControl>());
             Destroy(GetComponent<CharacterIndicator>());
 
             if (PhotonNetwork.inRoom)

@@ -336,9 +336,7 @@ public class JCharacterJump : Photon.MonoBehaviour
                             {
                                 rigidbody.isKinematic = false;
                                 rigidbody.useGravity = true;
-                                // Started without an argument, so the coroutine's bool parameter
-                                // takes its default value.
-                                StartCoroutine("IEnum_jump");
+                                StartCoroutine("IEnum_jump", false);
                                 
                                 break;                
                             }

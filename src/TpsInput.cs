@@ -169,7 +169,7 @@ public class TpsInput : Photon.MonoBehaviour
 		if (isPressed) {
 			// Types 1, 2, 4 and 5 fire on press without waiting for aim. Other unlisted types fire
 			// only when aim IK weight is above 0.95.
-			if (weaponManager.weapon.type == 0) {//knife
+			if (weaponManager.weapon.type == 0 || weaponManager.weapon.type == 7) {//fist, knife
 				weaponManager.weapon.MeleeAttack(true);
 			}else if (weaponManager.weapon.type == 3) {//revolver
 			}else if (weaponManager.weapon.type == 1 ||weaponManager.weapon.type == 2||weaponManager.weapon.type == 4||weaponManager.weapon.type == 5) {

@@ -121,7 +121,7 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 		// Reads the slot before any null test, so an empty slot here throws rather than returning.
 		if(TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
 			return;
-		StopCoroutine("IEnum_setIsWeaponChanging");
+		StopCoroutine("IEnum_afterOnWeaponEquiped");
 		// Choosing the grenade slot never equips a grenade here; with launcher ammo left it sends
 		// Rpc_changeGrenadeToOther to all clients, otherwise nothing happens.
 		if(index == (int)ItemInfo.Type.Grenade)
@@ -423,7 +423,7 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 	public void OnWeaponUnEquiped()
 	{
 		StopCoroutine("IEnum_afterOnWeaponUnEquied");
-		StartCoroutine("IEnum_afterOnWeaponUnEquied", weapon.type);
+		StartCoroutine("IEnum_afterOnWeaponUnEquied", lastWeaponType);
 		Destroy(lastWeapon);
 	}
 	IEnumerator IEnum_afterOnWeaponUnEquied(int itemCategory)

@@ -291,6 +291,7 @@ public class Weapon : MonoBehaviour
         {
             Instantiate(p_fireSpark, pos, rot);
             GameObject go = Instantiate(p_bullet, pos, rot) as GameObject;
+            go.GetComponent<Bullet>().Init(pview, power);
             audio.PlayOneShot(audio_shot);
             anim.Play("Pistol_ShootOnce", 1);
             fireRecoil = new Vector3(Random.Range(-0.0005f, 0.0005f), Random.Range(0.0009f, 0.0018f), Random.Range(0.006f, 0.012f));
@@ -304,11 +305,12 @@ public class Weapon : MonoBehaviour
         {
             Instantiate(p_fireSpark, pos, rot);
             GameObject go = Instantiate(p_bullet, pos, rot) as GameObject;
-            // Only types 4 and 5 pass their owner and power to the projectile.
             if (type == 4)
                 go.GetComponent<BulletShotGun>().Init(weaponManager.gameObject, power);
             else if (type == 5)
                 go.GetComponent<BulletGrenadeLauncher>().Init(weaponManager.gameObject, power);
+            else
+                go.GetComponent<Bullet>().Init(pview, power);
 
             audio.PlayOneShot(audio_shot);
             anim.Play("Rifle_shootOnce", 1);

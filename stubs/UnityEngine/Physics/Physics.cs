@@ -75,7 +75,16 @@ namespace UnityEngine
 		struct Pair { public Collider a, b; public bool trigger; }
 		static Dictionary<(int, int), Pair> touching = new Dictionary<(int, int), Pair>();
 
-		internal static void Reset() { touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
+		internal static void Reset() { touching.Clear(); ignored.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
+
+		// The layer collision matrix (project settings): pairs of layers that never touch.
+		static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			var k = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+			if (ignore) ignored.Add(k); else ignored.Remove(k);
+		}
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
 
 		internal static void Step(float dt)
 		{
@@ -92,6 +101,7 @@ namespace UnityEngine
 					Rigidbody ra = bodies[i], rb = bodies[j];
 					if (j == i || ReferenceEquals(ra, rb) || rb is not null && j < i) continue;
 					Collider ca = cols[i], cb = cols[j];
+					if (GetIgnoreLayerCollision(ca.gameObject.layer, cb.gameObject.layer)) continue;
 					bool trig = ca.isTrigger || cb.isTrigger;
 					if (!trig && !ra.Dynamic && !(rb is not null && rb.Dynamic)) continue;
 					if (!ca.Shape().Overlap(cb.Shape(), out Vector3 n, out float depth, out Vector3 pt)) continue;

@@ -26,6 +26,8 @@ namespace UnityEngine
 		public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		public readonly Dictionary<int, string> states = new Dictionary<int, string>();
 		public readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+		/// <summary>How many times a state was played per layer (host API: placeholder clips fire their events on each play).</summary>
+		public readonly Dictionary<int, int> plays = new Dictionary<int, int>();
 		public float speed { get; set; } = 1;
 		public AnimatorCullingMode cullingMode { get; set; }
 		public AnimatorUpdateMode updateMode { get; set; }
@@ -40,7 +42,7 @@ namespace UnityEngine
 		public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
 
 		public void Play(string stateName) => Play(stateName, 0);
-		public void Play(string stateName, int layer) => states[Mathf.Max(0, layer)] = stateName;
+		public void Play(string stateName, int layer) { layer = Mathf.Max(0, layer); states[layer] = stateName; plays[layer] = plays.GetValueOrDefault(layer) + 1; }
 		public void CrossFade(string stateName, float transitionDuration) => Play(stateName, 0);
 		public void CrossFade(string stateName, float transitionDuration, int layer) => Play(stateName, layer);
 
