@@ -20,6 +20,7 @@ public static partial class Scenes
 		Add("1_title", Title1);
 		Add("2_lobby", Tps2Lobby);
 		Add("3_locker", Tps3Locker);
+		Add("dust", Dust);
 	}
 
 	static void Add(string name, Action build)
