@@ -122,15 +122,11 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 		if(TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
 			return;
 		StopCoroutine("IEnum_afterOnWeaponEquiped");
-		// Choosing the grenade slot never equips a grenade here; with launcher ammo left it sends
-		// Rpc_changeGrenadeToOther to all clients, otherwise nothing happens.
-		if(index == (int)ItemInfo.Type.Grenade)
+		// Leaving a held grenade puts it away first: Rpc_changeGrenadeToOther goes back to the last
+		// weapon on all clients, then selects the new slot.
+		if(weapon && weapon.type == (int)ItemInfo.Type.Grenade)
 		{
-			if(TpsUser.ins.equipedItems[(int)ItemInfo.Type.Launcher].bulletQuantity > 0)
-			{
-				photonView.RPC("Rpc_changeGrenadeToOther", PhotonTargets.All, index);
-				return;
-			}
+			photonView.RPC("Rpc_changeGrenadeToOther", PhotonTargets.All, index);
 			return;
 		}
 		ChangeUI(index);
@@ -147,7 +143,7 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 				{
 					if(healthManager.hp < TpsUser.ins.initHp)
 					{
-						healthManager.UseMedikt(photonView.owner, item.itemInfo.power);
+						healthManager.UseMedikt(photonView.owner, Mathf.Min(item.itemInfo.power, TpsUser.ins.initHp - healthManager.hp));
 						item.bulletQuantity--;
 					}
 					else

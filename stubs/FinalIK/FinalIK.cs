@@ -1,4 +1,4 @@
-// Stand-in for RootMotion FinalIK (AimIK, CCDIK, FullBodyBipedIK and their solvers): plain stand-in, keeps solver values; solves nothing.
+// Stand-in for RootMotion FinalIK (AimIK, CCDIK, FullBodyBipedIK and their solvers): plain stand-in, keeps solver values; solves nothing but turning the AimIK aim transform.
 using System;
 using UnityEngine;
 
@@ -29,6 +29,15 @@ namespace RootMotion.FinalIK
 		public override void Update() { if (target) IKPosition = target.position; }
 	}
 
-	[Serializable] public class IKSolverAim : IKSolverHeuristic { public Transform transform; }
+	// The one solve kept: the aim transform turns toward IKPosition by the weight, as the aimed bones would carry it.
+	[Serializable] public class IKSolverAim : IKSolverHeuristic
+	{
+		public Transform transform;
+		public override void Update()
+		{
+			base.Update();
+			if (transform && IKPosition != transform.position) transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(IKPosition - transform.position), IKPositionWeight);
+		}
+	}
 	[Serializable] public class IKSolverCCD : IKSolverHeuristic { }
 }

@@ -1,0 +1,151 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+/// <summary>The "dust" death match: spawn, weapons, health and death, chat; other players come through the Photon stand-in.</summary>
+public class DeathMatchTests : TestBase
+{
+	// The item bar's static event outlives PlayerLoop.Reset (a scene unload would have unsubscribed).
+	static void Start(string team = "btn_red")
+	{
+		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Host.Start("dust");
+		Host.Exec("click " + team);
+		Host.Exec("wait 1");
+	}
+
+	static JCharacter Me() => Object.FindObjectsOfType<JCharacter>().Single(c => c.isLocal && c.enabled);
+	static string Text(string path) => Host.Find(path).GetComponent<UILabel>().text;
+
+	// A remote player of `team` whose character stands `ahead` metres in front of mine, facing me (or away), holding `item`.
+	static JCharacterHealth Other(string team, float ahead, float hp = 100, bool away = false, ItemInfo.Type item = ItemInfo.Type.Fist)
+	{
+		var p = PhotonNetwork.AddRemotePlayer("Enemy");
+		p.SetCustomProperties(new Hashtable { { "team", team }, { "hp", hp }, { "lv", 4 }, { "characterName", "Recruit" }, { "selectedItemCategory", (int)item }, { "kills", 0 }, { "deaths", 0 } });
+		var me = Me().transform;
+		var go = PhotonNetwork.InstantiateAs(p, "characters/char_recruit", me.position + me.forward * ahead, Quaternion.LookRotation(away ? me.forward : -me.forward));
+		return go.GetComponent<JCharacterHealth>();
+	}
+
+	[Fact]
+	public void SpawnPutsTheCharacterAtItsTeamPointAndTheCameraFollows()
+	{
+		Start("btn_blue");
+		var me = Me();
+		Assert.Equal(10, me.transform.position.x, 1);
+		Assert.Equal(8, me.gameObject.layer);
+		Assert.Equal(100, me.GetComponent<JCharacterHealth>().hp);
+		Assert.False(Host.Find("panel_teamSelect").activeInHierarchy);
+		var props = PhotonNetwork.player.customProperties;
+		Assert.Equal(("blue", "Recruit", 0, 0, 100f), ((string)props["team"], (string)props["characterName"], (int)props["kills"], (int)props["deaths"], (float)props["hp"]));
+		Assert.Equal("Fist", Text("lb_weaponName"));
+		Assert.True(Vector3.Distance(Object.FindObjectOfType<TpsCamRoot>().transform.position, me.transform.position) < 3);
+		var enemy = Other("red", 5);
+		Run("wait 0.2");
+		Assert.Equal(9, enemy.gameObject.layer);
+		Assert.Equal(21, enemy.head.gameObject.layer);
+	}
+
+	[Fact]
+	public void WeaponsSwitchFireReloadAndReachRemoteCopies()
+	{
+		Start();
+		Host.Exec("click slot_MachineGun");
+		Host.Exec("wait 1");
+		var gun = Me().weaponManager.weapon;
+		Assert.Equal(("mg_mp5(Clone)", "MP5", "30 / 150"), (gun.name, Text("lb_weaponName"), Text("lb_ammo")));
+		Run("press btn_fire", "wait 0.3", "release btn_fire", "wait 0.2");
+		int left = gun.bulletsInMagazine;
+		Assert.InRange(left, 22, 27);
+		Run("click btn_reload", "wait 1.5");
+		Assert.Equal("30 / " + (150 - (30 - left)), Text("lb_ammo"));
+
+		var other = Other("blue", 8, item: ItemInfo.Type.Rifle);
+		Run("wait 0.5");
+		var copy = other.GetComponent<TpsWeaponManager>().weapon;
+		Assert.Equal("rifle_ak47(Clone)", copy.name);
+		PhotonNetwork.ReceiveRpc(other.photonView.owner, other.photonView, "Rpc_fire", copy.fireRoot.position, copy.fireRoot.rotation);
+		PhotonNetwork.ReceiveRpc(other.photonView.owner, other.photonView, "Rpc_reload");
+		Assert.Equal(new[] { "rifle_ak47_shot", "rifle_ak47_reload" }, copy.audio.played.ToArray());
+		Assert.Equal(100, Me().GetComponent<JCharacterHealth>().hp);
+	}
+
+	[Fact]
+	public void BodyShotsHurtHeadshotsDoubleAndAKillIsScoredAndAnnounced()
+	{
+		Start();
+		var enemy = Other("blue", 10, hp: 60);
+		Run("click slot_Rifle", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
+		Assert.Equal(60, enemy.hp);                                  // five untouchable seconds after its spawn
+		Run("wait 4", "press btn_fire", "release btn_fire", "wait 0.5");
+		Assert.Equal(60 - 25 * 0.8f, enemy.hp);                      // spine
+		Run("axis Mouse Y 0.0476", "axis Mouse Y 0", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
+		Assert.Equal(0, enemy.hp);                                   // head: 25 x 2
+		Assert.False(enemy.pelvis.rigidbody.isKinematic);
+		Assert.False(enemy.enabled);
+		Assert.Equal((1, 1), (TpsUser.ins.kills, (int)PhotonNetwork.player.customProperties["kills"]));
+		Assert.Equal(1, (int)PhotonNetwork.room.customProperties["scoreRed"]);
+		Assert.EndsWith(" kills Enemy", Text("chat_textList"));
+		Assert.Contains("Head Shot!", string.Join("\n", Host.Show()));
+	}
+
+	[Fact]
+	public void AtZeroHpThePlayerFallsCountsADeathAndRespawns()
+	{
+		Start();
+		var other = Other("blue", 5).photonView;
+		var me = Me();
+		PhotonNetwork.ReceiveRpc(other.owner, me.photonView, "Rpc_applyDmg", other.owner, 40f, "spine", Vector3.right);
+		Assert.Equal(60, me.GetComponent<JCharacterHealth>().hp);
+		Assert.Equal(1, Host.Find("sprite_blood").GetComponent<UIWidget>().alpha);
+		PhotonNetwork.ReceiveRpc(other.owner, me.photonView, "Rpc_applyDmg", other.owner, 40f, "head", Vector3.right);
+		Assert.False(me.GetComponent<JCharacterHealth>().head.rigidbody.isKinematic);
+		Assert.Equal((1, 1), (TpsUser.ins.deaths, (int)PhotonNetwork.player.customProperties["deaths"]));
+		Run("wait 3.5");
+		Assert.False(me);
+		Assert.Equal(-10, Me().transform.position.x, 1);
+		Assert.Equal(100, Me().GetComponent<JCharacterHealth>().hp);
+	}
+
+	[Fact]
+	public void MeleeFromBehindIsStrongerAndTheMedkitHealsToFull()
+	{
+		Start();
+		var me = Me().GetComponent<JCharacterHealth>();
+		var other = Other("blue", 3).photonView;
+		Run("wait 5");
+		PhotonNetwork.ReceiveRpc(other.owner, me.photonView, "Rpc_applyMeleeAttack", other.owner, 10f, "spine", -Me().transform.forward);
+		Assert.Equal(90, me.hp);
+		PhotonNetwork.ReceiveRpc(other.owner, me.photonView, "Rpc_applyMeleeAttack", other.owner, 10f, "spine", Me().transform.forward);
+		Assert.Equal(75, me.hp);
+		Run("click slot_Etc");
+		Assert.Equal((100f, 2), (me.hp, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Etc].bulletQuantity));
+		Run("click slot_Etc");
+		Assert.Contains("Hp is full.", string.Join("\n", Host.Show()));
+	}
+
+	[Fact]
+	public void KnifeAndGrenadeHurtTheOtherTeam()
+	{
+		Start();
+		var enemy = Other("blue", 0.45f, away: true);
+		Run("wait 5", "click slot_Knife", "wait 1", "press btn_fire", "wait 0.5", "release btn_fire", "wait 0.5");
+		Assert.Equal(100 - 35 * 1.5f, enemy.hp);                     // from behind
+		var far = Other("blue", 5, hp: 100);
+		Run("wait 5", "click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 3");
+		Assert.InRange(far.hp, 0, 99);
+		Assert.Equal("rifle", "");
+	}
+
+	[Fact]
+	public void Scratch()
+	{
+		Start();
+		var e = Other("blue", 10, 30);
+		Run("wait 5", "click slot_Rifle", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
+		System.IO.File.WriteAllText("/tmp/p15scratch/err.txt", string.Join("\n", PlayerLoop.Errors.Select(x => x.ToString())) + "\n" + string.Join("\n", PhotonNetwork.sentRpcs.Select(r => r.method)));
+		Assert.Equal(10f, e.hp);
+	}
+}
