@@ -130,22 +130,29 @@ public class DeathMatchTests : TestBase
 	public void KnifeAndGrenadeHurtTheOtherTeam()
 	{
 		Start();
-		var enemy = Other("blue", 0.45f, away: true);
+		var enemy = Other("blue", 0.3f, away: true);
 		Run("wait 5", "click slot_Knife", "wait 1", "press btn_fire", "wait 0.5", "release btn_fire", "wait 0.5");
 		Assert.Equal(100 - 35 * 1.5f, enemy.hp);                     // from behind
-		var far = Other("blue", 5, hp: 100);
+		var far = Other("blue", 5);
+		var mate = Other("red", 4);
 		Run("wait 5", "click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 3");
 		Assert.InRange(far.hp, 0, 99);
-		Assert.Equal("rifle", "");
+		Assert.Equal(100, mate.hp);
+		Assert.Equal(1, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // one in hand, one thrown
 	}
 
 	[Fact]
-	public void Scratch()
+	public void ChatReachesTheRoomWithTheSenderAndFades()
 	{
 		Start();
-		var e = Other("blue", 10, 30);
-		Run("wait 5", "click slot_Rifle", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
-		System.IO.File.WriteAllText("/tmp/p15scratch/err.txt", string.Join("\n", PlayerLoop.Errors.Select(x => x.ToString())) + "\n" + string.Join("\n", PhotonNetwork.sentRpcs.Select(r => r.method)));
-		Assert.Equal(10f, e.hp);
+		var other = PhotonNetwork.AddRemotePlayer("Enemy");
+		Run("set input_chat hello", "submit input_chat");
+		var sent = PhotonNetwork.sentRpcs.Last(r => r.method == "SendChatMessage");
+		Assert.Equal(new object[] { " hello", "red" }, sent.args);
+		PhotonNetwork.ReceiveRpc(other, Host.Find("Chat").GetComponent<PhotonView>(), "SendChatMessage", " hi", "blue");
+		Assert.Equal(new[] { "[99ff00]  " + PhotonNetwork.player.name + ": [-]: hello", "[99ff00]  Enemy: [-]: hi" }, Host.Find("chat_textList").GetComponent<UITextList>().paragraphs.ToArray());
+		Assert.Equal(1, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);
+		Run("wait 6.5");
+		Assert.Equal(0, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);
 	}
 }

@@ -48,7 +48,7 @@ public static partial class Scenes
 		}
 		if (item.category == ItemInfo.Type.Knife)
 		{
-			Add<CapsuleCollider>(go, c => { c.isTrigger = true; c.radius = 0.1f; c.height = 0.5f; c.direction = 2; });
+			Add<CapsuleCollider>(go, c => { c.isTrigger = true; c.radius = 0.25f; c.height = 0.8f; c.direction = 2; c.enabled = false; });
 			Add<MeleeWeapon>(go, m => { m.partName = "handR"; m.power = item.power; });
 		}
 		if (item.category == ItemInfo.Type.Grenade)
