@@ -38,6 +38,13 @@ public class Joystic : MonoBehaviour
 	void Awake()
 	{
 		if (Application.platform == RuntimePlatform.Android) isTouchMode = true;
+		// The crouch button steps the crouch bar stand (1) -> crouch (0.5) -> prone (0) -> stand before the
+		// character's own handler reads crouchVal.
+		if (btn_crouchBg) UIEventListener.Get(btn_crouchBg.gameObject).onClick += go =>
+		{
+			crouchVal = crouchVal > 0.7f ? 0.5f : crouchVal > 0.3f ? 0 : 1;
+			if (scrollBar_crouch) scrollBar_crouch.value = lastCrouchBar = crouchVal;
+		};
 	}
 
 	void Update()

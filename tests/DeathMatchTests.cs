@@ -155,4 +155,40 @@ public class DeathMatchTests : TestBase
 		Run("wait 6.5");
 		Assert.Equal(0, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);
 	}
+
+	[Fact]
+	public void TheStickWalksAndTurnsSprintSpendsStaminaTheCrouchButtonCyclesAndJumpLifts()
+	{
+		Start();
+		var me = Me().transform;
+		var health = me.GetComponent<JCharacterHealth>();
+		var body = me.GetComponent<CapsuleCollider>();
+		Run("axis Vertical 1", "wait 1", "axis Vertical 0", "wait 0.5");
+		Assert.InRange(me.position.x, -8, -5);
+		Run("axis Horizontal 1", "wait 1", "axis Horizontal 0");
+		Assert.Equal(180, me.eulerAngles.y, 5f);                     // turned to the camera's right
+		Run("press btn_sprint", "axis Vertical 1", "wait 1.5", "release btn_sprint", "axis Vertical 0");
+		Assert.InRange(health.stamina, 50, 70);
+		var heights = new[] { 1, 2, 3 }.Select(_ => { Run("click btn_crouchBg"); return body.height; });
+		Assert.Equal(new[] { 1.2f, 0.5f, 1.8f }, heights.ToArray());
+		Run("wait 1", "press btn_jump", "release btn_jump", "wait 0.3");
+		Assert.True(me.position.y > 0.5f);
+		Run("wait 2");
+		Assert.Equal(0, me.position.y, 1);
+	}
+
+	[Fact]
+	public void APowerJumpCostsStaminaAndAFarFallHurts()
+	{
+		Start();
+		var health = Me().GetComponent<JCharacterHealth>();
+		var jump = Host.Find("btn_jump");                               // a double tap, quicker than the host's 0.1 s per command
+		foreach (var down in new[] { true, false, true, false }) { UICamera.Press(jump, down); PlayerLoop.Run(0.05f); }
+		Run("wait 0.5");
+		Assert.InRange(health.stamina, 60, 62);                      // 80 - 20, refilling 1 per 0.3 s
+		Run("wait 2");
+		Me().transform.position += Vector3.up * 12;                   // as if off a roof
+		Run("wait 3");
+		Assert.InRange(health.hp, 1, 80);
+	}
 }

@@ -46,6 +46,7 @@ namespace UnityEngine
 			}
 			StartPhase();
 			Phase("Update");
+			foreach (Animator a in Live(typeof(Animator))) if (a.enabled) a.RootMotion();
 			Resume(false);
 			TweenTick();
 			NetworkTick();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator (+ state/transition infos, modes): plain stand-in, keeps parameters, layer weights and the current state per layer; no root motion, no transitions.
+// Stand-in for UnityEngine.Animator (+ state/transition infos, modes): plain stand-in, keeps parameters, layer weights and the current state per layer; placeholder root motion (walks by "Right"/"Forward"; unarmed, "WeaponType" 0, forward by "SpeedXZ", as there "Forward" reports the body's speed), no transitions.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,7 +31,14 @@ namespace UnityEngine
 		public float speed { get; set; } = 1;
 		public AnimatorCullingMode cullingMode { get; set; }
 		public AnimatorUpdateMode updateMode { get; set; }
-		public Vector3 deltaPosition => Vector3.zero;
+		/// <summary>Placeholder root motion: metres per second at "Forward"/"Right" (or "SpeedXZ") = 1.</summary>
+		public float rootMotionSpeed = 3;
+		public Vector3 deltaPosition { get; private set; }
+		internal void RootMotion()
+		{
+			deltaPosition = transform.rotation * (parameters.TryGetValue("WeaponType", out var w) && w is int i && i == 0 ? new Vector3(0, 0, GetFloat("SpeedXZ")) : new Vector3(GetFloat("Right"), 0, GetFloat("Forward"))) * rootMotionSpeed * Time.deltaTime;
+			SendMessage("OnAnimatorMove", SendMessageOptions.DontRequireReceiver);
+		}
 
 		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
 		public void SetFloat(string name, float value) => parameters[name] = value;
