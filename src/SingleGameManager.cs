@@ -27,7 +27,7 @@ public class SingleGameManager : MonoBehaviour
             if (allowedItems.Exists(x => { return (int)x.type == i; }))
             {
                 TpsUser.ins.equipedItems[i].isDisabled = false;
-                TpsUser.ins.equipedItems[i].bulletQuantity = 3;
+                TpsUser.ins.equipedItems[i].bulletQuantity = allowedItems.Find(x => (int)x.type == i).initBulletQuantity;
             }
             else
                 TpsUser.ins.equipedItems[i].isDisabled = true;

@@ -54,7 +54,7 @@ public class TpsAniControl : MonoBehaviour
             animator.updateMode = AnimatorUpdateMode.AnimatePhysics;
         }
 
-        if(pView.owner.isLocal)
+        if(character.isLocal)
             animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;
         else
             animator.cullingMode = AnimatorCullingMode.BasedOnRenderers;

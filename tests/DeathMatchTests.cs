@@ -138,7 +138,7 @@ public class DeathMatchTests : TestBase
 		Run("wait 5", "click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 3");
 		Assert.InRange(far.hp, 0, 99);
 		Assert.Equal(100, mate.hp);
-		Assert.Equal(1, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // one in hand, one thrown
+		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown (the data gave the grenade a magazine of 1, so a throw cost two)
 	}
 
 	[Fact]
@@ -190,5 +190,41 @@ public class DeathMatchTests : TestBase
 		Me().transform.position += Vector3.up * 12;                   // as if off a roof
 		Run("wait 3");
 		Assert.InRange(health.hp, 1, 80);
+	}
+
+	static void Single()
+	{
+		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Host.Start("dust_single");
+	}
+
+	[Fact]
+	public void TheAiSoldierWandersChasesAPlayerItSeesAndStrikes()
+	{
+		Single();
+		var ai = Object.FindObjectOfType<JAi>();
+		var me = Me();
+		Run("wait 4");
+		Assert.NotEqual(new Vector3(0, 0, -20), ai.transform.position);   // wandered
+		Assert.Null(ai.target);
+		me.transform.position = ai.transform.position + ai.transform.forward * 6;   // I come into its view
+		Run("wait 2.5");
+		Assert.Equal(me.transform, ai.target);
+		Assert.InRange(Vector3.Distance(ai.transform.position, me.transform.position), 1, 2.5f);
+		Assert.Contains("attack_voice", ai.audio.played);                      // the knife swing (its clip's event)
+	}
+
+	[Fact]
+	public void TheSingleStageAllowsOnlyItsItemsWithTheirStartingAmmo()
+	{
+		Single();
+		Run("wait 1");
+		Assert.Equal("Combat Knife", Text("lb_weaponName"));
+		Assert.Null(Host.Find("slot_Rifle"));
+		Assert.True(TpsUser.ins.equipedItems[(int)ItemInfo.Type.Rifle].isDisabled);
+		Run("click slot_Pistol", "wait 1");
+		Assert.Equal("7 / 17", Text("lb_ammo"));                    // 24 to start, one magazine in the gun
+		Run("click slot_Grenade", "wait 1");
+		Assert.Equal("2", Text("lb_ammo"));
 	}
 }

@@ -8,16 +8,7 @@ public static partial class Scenes
 	// HUD, item bar, chat, team choice; the characters come from TpsPrefabs.
 	static void Dust()
 	{
-		var ui = TpsBase("2_lobby");
-		TpsPrefabs();
-		Add<DustHost>("DustHost", null);
-		Add<PoolManager>("PoolManager", null);
-
-		void Box(string n, Vector3 pos, Vector3 size) => Add<BoxCollider>(n, null, b => b.size = size).transform.position = pos;
-		Box("ground", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
-		Box("wall_high", new Vector3(0, 3, 6), new Vector3(10, 6, 1));       // wall-jump
-		Box("ledge", new Vector3(0, 1, -6), new Vector3(10, 2.1f, 1));       // hang and climb (top at 2.05)
-		Box("crate", new Vector3(6, 0.5f, -6), new Vector3(2, 1, 2));        // climb over
+		var ui = DustMap(false);
 		Transform Points(string team, float x)
 		{
 			var root = Go("spawnPoints_" + team).transform;
@@ -31,6 +22,40 @@ public static partial class Scenes
 		}
 		var red = Points("red", -10); var blue = Points("blue", 10);
 
+		var chat = Go("Chat", ui);
+		Add<PhotonView>(chat);
+		var mgr = Add<ChatAndMsgManager>(chat);
+		var area = Label("chat_textArea", chat.transform, "");
+		var list = Label("chat_textList", area.transform, "");
+		Add<UITextList>(list.gameObject, t => { t.textLabel = list; t.paragraphHistory = 8; });
+		var input = Add<UIInput>("input_chat", chat.transform, i => i.label = Label("lb_chat", chat.transform, ""));
+		input.onSubmit.Add(new EventDelegate(mgr, "OnSubmit"));
+
+		var dm = Add<DeathMatchManager>("DeathMatchManager", null, d =>
+		{
+			d.spawnPoints_red = new System.Collections.Generic.List<Transform> { red.GetChild(0), red.GetChild(1) };
+			d.spawnPoints_blue = new System.Collections.Generic.List<Transform> { blue.GetChild(0), blue.GetChild(1) };
+		});
+		var teams = Add<UIPanel>("panel_teamSelect", ui, p => p.depth = 5).transform;
+		Label("lb_title", teams, "Choose your team");
+		Button("btn_red", teams, dm, "OnClick_red", "Red");
+		Button("btn_blue", teams, dm, "OnClick_blue", "Blue");
+		dm.panel_teamSelect = teams.gameObject;
+	}
+
+	/// <summary>What the match and the single-play stage share: user, prefabs, ground and walls, camera rig, sticks, HUD, item bar.</summary>
+	static Transform DustMap(bool single)
+	{
+		var ui = TpsBase("2_lobby");
+		TpsPrefabs();
+		Add<DustHost>("DustHost", null, h => h.single = single);
+		Add<PoolManager>("PoolManager", null);
+
+		void Box(string n, Vector3 pos, Vector3 size) => Add<BoxCollider>(n, null, b => b.size = size).transform.position = pos;
+		Box("ground", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
+		Box("wall_high", new Vector3(0, 3, 6), new Vector3(10, 6, 1));       // wall-jump
+		Box("ledge", new Vector3(0, 1, -6), new Vector3(10, 2.1f, 1));       // hang and climb (top at 2.05)
+		Box("crate", new Vector3(6, 0.5f, -6), new Vector3(2, 1, 2));        // climb over
 		var camRoot = Add<TpsCamRoot>("TpsCamRoot", null, r => { r.layerMask_forCam = 1; r.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); });
 		var tpsCam = Add<TpsCam>("TpsCam", camRoot.transform, c => { c.aimingRoot = camRoot.transform; c.layerMask = 1 | 1 << 21; c.positionDampSpeed = 10; });
 		var cam = GameObject.FindWithTag("MainCamera").transform;
@@ -65,32 +90,16 @@ public static partial class Scenes
 		Add<ItemSelector>(bar, s => { s.p_slot = Asset(slot); s.root_slots = Go("root_slots", bar.transform).transform; });
 		Add<UIPanel>("Panel_indicators", ui);
 
-		var chat = Go("Chat", ui);
-		Add<PhotonView>(chat);
-		var mgr = Add<ChatAndMsgManager>(chat);
-		var area = Label("chat_textArea", chat.transform, "");
-		var list = Label("chat_textList", area.transform, "");
-		Add<UITextList>(list.gameObject, t => { t.textLabel = list; t.paragraphHistory = 8; });
-		var input = Add<UIInput>("input_chat", chat.transform, i => i.label = Label("lb_chat", chat.transform, ""));
-		input.onSubmit.Add(new EventDelegate(mgr, "OnSubmit"));
-
-		var dm = Add<DeathMatchManager>("DeathMatchManager", null, d =>
-		{
-			d.spawnPoints_red = new System.Collections.Generic.List<Transform> { red.GetChild(0), red.GetChild(1) };
-			d.spawnPoints_blue = new System.Collections.Generic.List<Transform> { blue.GetChild(0), blue.GetChild(1) };
-		});
-		var teams = Add<UIPanel>("panel_teamSelect", ui, p => p.depth = 5).transform;
-		Label("lb_title", teams, "Choose your team");
-		Button("btn_red", teams, dm, "OnClick_red", "Red");
-		Button("btn_blue", teams, dm, "OnClick_blue", "Blue");
-		dm.panel_teamSelect = teams.gameObject;
+		return ui;
 	}
 }
 
 /// <summary>The lobby's part when "dust" is started directly (not from a room): the first item of each kind is
-/// equipped where the slot is empty, and a death-match room is made as GameRoomManager.CreateRoom makes one.</summary>
+/// equipped where the slot is empty, and (unless single play) a death-match room is made as GameRoomManager.CreateRoom makes one.</summary>
 public class DustHost : MonoBehaviour
 {
+	public bool single;
+
 	void Start()
 	{
 		if (PhotonNetwork.inRoom) return;
@@ -100,6 +109,7 @@ public class DustHost : MonoBehaviour
 			int i = (int)item.category;
 			if (u.equipedItems[i] == null) u.itemsInInven.Add(u.equipedItems[i] = new InvenItemInfo(item.itemName, item, true, 1, item.maxBulletQuatity));
 		}
+		if (single) return;
 		if (PhotonNetwork.insideLobby) OnJoinedLobby();
 		else if (!PhotonNetwork.connected) PhotonNetwork.ConnectToBestCloudServer(App.ins.serverVersion);
 	}

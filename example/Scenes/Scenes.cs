@@ -24,6 +24,7 @@ public static partial class Scenes
 		Add("2_lobby", Tps2Lobby);
 		Add("3_locker", Tps3Locker);
 		Add("dust", Dust);
+		Add("dust_single", DustSingle);
 		Add("misc_sandbox", MiscSandbox);
 	}
 
