@@ -138,7 +138,7 @@ public class DeathMatchTests : TestBase
 		Run("wait 5", "click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 3");
 		Assert.InRange(far.hp, 0, 99);
 		Assert.Equal(100, mate.hp);
-		Assert.Equal(1, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // one in hand, one thrown
+		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown (the data gave the grenade a magazine of 1, so a throw cost two)
 	}
 
 	[Fact]
@@ -154,5 +154,77 @@ public class DeathMatchTests : TestBase
 		Assert.Equal(1, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);
 		Run("wait 6.5");
 		Assert.Equal(0, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);
+	}
+
+	[Fact]
+	public void TheStickWalksAndTurnsSprintSpendsStaminaTheCrouchButtonCyclesAndJumpLifts()
+	{
+		Start();
+		var me = Me().transform;
+		var health = me.GetComponent<JCharacterHealth>();
+		var body = me.GetComponent<CapsuleCollider>();
+		Run("axis Vertical 1", "wait 1", "axis Vertical 0", "wait 0.5");
+		Assert.InRange(me.position.x, -8, -5);
+		Run("axis Horizontal 1", "wait 1", "axis Horizontal 0");
+		Assert.Equal(180, me.eulerAngles.y, 5f);                     // turned to the camera's right
+		Run("press btn_sprint", "axis Vertical 1", "wait 1.5", "release btn_sprint", "axis Vertical 0");
+		Assert.InRange(health.stamina, 50, 70);
+		var heights = new[] { 1, 2, 3 }.Select(_ => { Run("click btn_crouchBg"); return body.height; });
+		Assert.Equal(new[] { 1.2f, 0.5f, 1.8f }, heights.ToArray());
+		Run("wait 1", "press btn_jump", "release btn_jump", "wait 0.3");
+		Assert.True(me.position.y > 0.5f);
+		Run("wait 2");
+		Assert.Equal(0, me.position.y, 1);
+	}
+
+	[Fact]
+	public void APowerJumpCostsStaminaAndAFarFallHurts()
+	{
+		Start();
+		var health = Me().GetComponent<JCharacterHealth>();
+		var jump = Host.Find("btn_jump");                               // a double tap, quicker than the host's 0.1 s per command
+		foreach (var down in new[] { true, false, true, false }) { UICamera.Press(jump, down); PlayerLoop.Run(0.05f); }
+		Run("wait 0.5");
+		Assert.InRange(health.stamina, 60, 62);                      // 80 - 20, refilling 1 per 0.3 s
+		Run("wait 2");
+		Me().transform.position += Vector3.up * 12;                   // as if off a roof
+		Run("wait 3");
+		Assert.InRange(health.hp, 1, 80);
+	}
+
+	static void Single()
+	{
+		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Host.Start("dust_single");
+	}
+
+	[Fact]
+	public void TheAiSoldierWandersChasesAPlayerItSeesAndStrikes()
+	{
+		Single();
+		var ai = Object.FindObjectOfType<JAi>();
+		var me = Me();
+		Run("wait 4");
+		Assert.NotEqual(new Vector3(0, 0, -20), ai.transform.position);   // wandered
+		Assert.Null(ai.target);
+		me.transform.position = ai.transform.position + ai.transform.forward * 6;   // I come into its view
+		Run("wait 2.5");
+		Assert.Equal(me.transform, ai.target);
+		Assert.InRange(Vector3.Distance(ai.transform.position, me.transform.position), 1, 2.5f);
+		Assert.Contains("attack_voice", ai.audio.played);                      // the knife swing (its clip's event)
+	}
+
+	[Fact]
+	public void TheSingleStageAllowsOnlyItsItemsWithTheirStartingAmmo()
+	{
+		Single();
+		Run("wait 1");
+		Assert.Equal("Combat Knife", Text("lb_weaponName"));
+		Assert.Null(Host.Find("slot_Rifle"));
+		Assert.True(TpsUser.ins.equipedItems[(int)ItemInfo.Type.Rifle].isDisabled);
+		Run("click slot_Pistol", "wait 1");
+		Assert.Equal("7 / 17", Text("lb_ammo"));                    // 24 to start, one magazine in the gun
+		Run("click slot_Grenade", "wait 1");
+		Assert.Equal("2", Text("lb_ammo"));
 	}
 }
