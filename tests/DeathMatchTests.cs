@@ -192,6 +192,37 @@ public class DeathMatchTests : TestBase
 		Assert.InRange(health.hp, 1, 80);
 	}
 
+	[Fact]
+	public void TheDodgeButtonLungesOnADoubleTapAndSlidesWhenHeldOnTheRun()
+	{
+		Start();
+		var me = Me().transform;
+		float x = me.position.x;
+		Run("press btn_dodge", "release btn_dodge", "press btn_dodge", "release btn_dodge", "wait 1");
+		Assert.InRange(me.position.x - x, 2, 4);
+		Run("axis Vertical 1", "wait 1", "press btn_dodge", "wait 0.4");
+		Assert.InRange(me.rigidbody.velocity.magnitude, 7, 12);      // the walk's 3.6 plus the slide's boost
+		Assert.Contains("slide", me.audio.played);
+		Run("release btn_dodge");
+		Assert.Equal(0, me.GetComponent<JCharacterMovement>().additionalSpeedForward);
+	}
+
+	[Fact]
+	public void AWallJumpCatchesTheLedgeAndPushingUpClimbsOntoIt()
+	{
+		Start();
+		var me = Me();
+		var jump = me.GetComponent<JCharacterJump>();
+		Run("axis Mouse X 4.2857", "axis Mouse X 0", "axis Vertical 1", "wait 3");        // the camera turned right; run into the ledge's wall
+		Run("press btn_jump", "release btn_jump", "wait 0.2", "axis Vertical 0", "wait 0.5");
+		Assert.True(jump.isOnLedge && me.rigidbody.isKinematic);
+		Assert.InRange(me.transform.position.y, 1.3f, 1.7f);                              // hands at the 3.4 m edge
+		Run("axis Vertical 1", "wait 1.5", "axis Vertical 0");
+		Assert.False(jump.isOnLedge);
+		Assert.Equal(3.4f, me.transform.position.y, 0.1f);
+		Assert.True(me.GetComponent<JCharacterMovement>().onGround);
+	}
+
 	static void Single()
 	{
 		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

@@ -128,7 +128,7 @@ public static partial class Scenes
 }
 
 /// <summary>Stands in for the character's animation clips: on each play of a state, the events its clip carries
-/// (weapon draw, reload, melee swing) reach the model's scripts at the clip's times.</summary>
+/// (weapon draw, reload, melee swing) reach the model's scripts at the clip's times, and a climb or dodge moves the body for the clip's length.</summary>
 public class PlaceholderClips : MonoBehaviour
 {
 	static readonly (float t, string fn, object arg)[] draw = { (0.15f, "OnWeaponUnEquiped", null), (0.3f, "OnWeaponEquiped", null) };
@@ -143,7 +143,13 @@ public class PlaceholderClips : MonoBehaviour
 		["Melee_skyKick"] = Swing("footR"), ["Right Hook [Head]"] = Swing("handR"),
 	};
 
+	static readonly Dictionary<string, (Vector3 v, float t)> motion = new Dictionary<string, (Vector3, float)>
+	{
+		["LedgeUp"] = (new Vector3(0, 2.5f, 1), 0.6f), ["Melee_Unarmed_dodge_forwards"] = (new Vector3(0, 0, 6), 0.4f),
+	};
+
 	Animator anim;
+	(Vector3 v, float end) move;
 	Dictionary<int, int> seen;
 	List<(float at, int layer, string fn, object arg)> due;
 
@@ -157,9 +163,11 @@ public class PlaceholderClips : MonoBehaviour
 			if (seen.GetValueOrDefault(kv.Key) == kv.Value) continue;
 			seen[kv.Key] = kv.Value;
 			due.RemoveAll(d => d.layer == kv.Key);
+			if (kv.Key == 0) move = motion.TryGetValue(anim.states[0], out var m) ? (m.v, Time.time + m.t) : default;
 			if (clips.TryGetValue(anim.states[kv.Key], out var evs))
 				foreach (var e in evs) due.Add((Time.time + e.t, kv.Key, e.fn, e.arg));
 		}
+		anim.clipVelocity = Time.time < move.end ? move.v : Vector3.Lerp(anim.clipVelocity, Vector3.zero, Time.deltaTime * 10);   // eases out, as a blend would
 		foreach (var d in due.Where(d => d.at <= Time.time).ToList())
 		{
 			due.Remove(d);

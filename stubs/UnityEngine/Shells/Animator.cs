@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator (+ state/transition infos, modes): plain stand-in, keeps parameters, layer weights and the current state per layer; placeholder root motion (walks by "Right"/"Forward"; unarmed, "WeaponType" 0, forward by "SpeedXZ", as there "Forward" reports the body's speed), no transitions.
+// Stand-in for UnityEngine.Animator (+ state/transition infos, modes): plain stand-in, keeps parameters, layer weights and the current state per layer; placeholder root motion (walks by "Right"/"Forward"; unarmed, "WeaponType" 0, forward by "SpeedXZ", as there "Forward" reports the body's speed; plus a clip velocity the host sets), no transitions.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -33,10 +33,12 @@ namespace UnityEngine
 		public AnimatorUpdateMode updateMode { get; set; }
 		/// <summary>Placeholder root motion: metres per second at "Forward"/"Right" (or "SpeedXZ") = 1.</summary>
 		public float rootMotionSpeed = 3;
+		/// <summary>Host API: the playing clip's own root motion, local metres per second (a climb lifts, a dodge lunges), added to the walk.</summary>
+		public Vector3 clipVelocity;
 		public Vector3 deltaPosition { get; private set; }
 		internal void RootMotion()
 		{
-			deltaPosition = transform.rotation * (parameters.TryGetValue("WeaponType", out var w) && w is int i && i == 0 ? new Vector3(0, 0, GetFloat("SpeedXZ")) : new Vector3(GetFloat("Right"), 0, GetFloat("Forward"))) * rootMotionSpeed * Time.deltaTime;
+			deltaPosition = transform.rotation * ((parameters.TryGetValue("WeaponType", out var w) && w is int i && i == 0 ? new Vector3(0, 0, GetFloat("SpeedXZ")) : new Vector3(GetFloat("Right"), 0, GetFloat("Forward"))) * rootMotionSpeed + clipVelocity) * Time.deltaTime;
 			SendMessage("OnAnimatorMove", SendMessageOptions.DontRequireReceiver);
 		}
 
