@@ -7,7 +7,7 @@ using UnityEngine;
 public class CullingChecker : MonoBehaviour
 {
 	public bool isVisible;
-	public float centerHeight = 1f;
+	const float centerHeight = 1f;
 
 	void Update()
 	{

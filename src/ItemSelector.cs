@@ -12,7 +12,7 @@ public class ItemSelector : MonoBehaviour
 
 	public GameObject p_slot;
 	public Transform root_slots;
-	public float slotSpacing = 120;
+	const float slotSpacing = 120;
 
 	[HideInInspector]
 	public int selectedIndex;

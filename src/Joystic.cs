@@ -15,8 +15,8 @@ public class Joystic : MonoBehaviour
 	public float zoomVal;
 	public float crouchVal = 1;
 	public float deltaPosScale = 1;
-	public float maxRadius = 150;
-	public float touchLookScale = 0.02f;
+	const float maxRadius = 150;
+	const float touchLookScale = 0.02f;
 	public bool isTouchMode;
 	public int fingerIdL = -1;
 

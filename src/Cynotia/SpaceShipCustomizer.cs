@@ -11,7 +11,7 @@ namespace Cynotia
 	/// </summary>
 	public class SpaceShipCustomizer : MonoBehaviour
 	{
-		public string prefabFolder = "spaceShips/";
+		const string prefabFolder = "spaceShips/";
 
 		public void Init(string teamName)
 		{

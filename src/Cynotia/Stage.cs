@@ -54,9 +54,9 @@ namespace Cynotia
 		public float trialInterval = 600;
 		public int upCost_missionTimeLimt = 100;
 		public int upCost_trialInterval = 100;
-		public float investStep_missionTimeLimit = 10;
-		public float investStep_trialInterval = 30;
-		public float minTrialInterval = 30;
+		const float investStep_missionTimeLimit = 10;
+		const float investStep_trialInterval = 30;
+		const float minTrialInterval = 30;
 
 		public List<ItemInfo.Type> allowedItemsTypes = new List<ItemInfo.Type>();
 		public ItemInfo.Type firstSelectedItemType;

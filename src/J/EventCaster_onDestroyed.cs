@@ -1,19 +1,15 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace J
 {
 	/// <summary>
 	/// Watches a set of Detectables (a mission target group). Each registers this caster in its
-	/// eventCasters, and when the last one is destroyed the caster is done and invokes its event.
+	/// eventCasters and leaves targets when destroyed.
 	/// </summary>
 	public class EventCaster_onDestroyed : MonoBehaviour
 	{
 		public List<Detectable> targets = new List<Detectable>();
-		public UnityEvent action_onAllDestroyed;
-		[HideInInspector]
-		public bool isDone;
 
 		void Awake()
 		{
@@ -39,9 +35,6 @@ namespace J
 		public void OnDestroyDetectabe(Detectable d)
 		{
 			targets.Remove(d);
-			if (isDone || targets.Count > 0) return;
-			isDone = true;
-			if (action_onAllDestroyed != null) action_onAllDestroyed.Invoke();
 		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace J
 {
@@ -23,7 +22,6 @@ namespace J
 			public EventCaster_onDestroyed caster;
 			// Done when AddCount was called this many times while the objective was active.
 			public int requiredCount;
-			public UnityEvent action_onAchieved;
 			[NonSerialized]
 			public int count;
 
@@ -74,7 +72,6 @@ namespace J
 						JPopup.instance.Update_objectiveHud(title, Msg(o, left));
 					}
 				}
-				if (o.action_onAchieved != null) o.action_onAchieved.Invoke();
 			}
 			isSucceeded = true;
 			var sgm = FindObjectOfType<Cynotia.SingleGameManager>();

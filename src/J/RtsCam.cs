@@ -12,11 +12,11 @@ namespace J
 	public class RtsCam : MonoBehaviour
 	{
 		public Vector2 minPos;
-		public Vector2 maxPos = new Vector2(0, 10);
-		public Vector2 gridSize = new Vector2(10, 10);
-		public float dragSpeed = 0.05f;
-		public float axisSpeed = 20f;
-		public float snapSpeed = 5f;
+		Vector2 maxPos = new Vector2(0, 10);
+		Vector2 gridSize = new Vector2(10, 10);
+		const float dragSpeed = 0.05f;
+		const float axisSpeed = 20f;
+		const float snapSpeed = 5f;
 		public Action<float, Vector2> onItemSelected;
 
 		bool isDragging;

@@ -42,11 +42,7 @@ public class UIProgressBar : UIWidgetContainer
 
 public class UISlider : UIProgressBar { }
 
-public class UIScrollBar : UISlider
-{
-	[SerializeField] float mSize = 1f;
-	public float barSize { get { return mSize; } set { mSize = Mathf.Clamp01(value); } }
-}
+public class UIScrollBar : UISlider { }
 
 public class UIInput : MonoBehaviour
 {

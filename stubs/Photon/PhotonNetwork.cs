@@ -21,8 +21,6 @@ public static class PhotonNetwork
 	static float lastSerialize;
 	static bool connecting, isOffline;
 
-	/// <summary>What OnPhotonSerializeView last wrote, per view ID (host/test API).</summary>
-	public static readonly Dictionary<int, object[]> lastPackets = new Dictionary<int, object[]>();
 	/// <summary>Every RPC this client sent, in order (host/test API).</summary>
 	public static readonly List<SentRpc> sentRpcs = new List<SentRpc>();
 
@@ -242,12 +240,12 @@ public static class PhotonNetwork
 		if (!inRoom || isOffline || Time.realtimeSinceStartup - lastSerialize < 1f / sendRateOnSerialize) return;
 		lastSerialize = Time.realtimeSinceStartup;
 		foreach (var v in PhotonView.views.Values.ToList())
-			if (v && v.gameObject.activeInHierarchy && v.isMine) lastPackets[v.viewID] = v.Serialize(true, null, player);
+			if (v && v.gameObject.activeInHierarchy && v.isMine) v.Serialize(true, null, player);
 	}
 
 	internal static void ResetAll()
 	{
-		serverRooms.Clear(); pending.Clear(); lastPackets.Clear(); sentRpcs.Clear();
+		serverRooms.Clear(); pending.Clear(); sentRpcs.Clear();
 		PhotonView.views.Clear(); PhotonView.lastSceneId = 0;
 		lastViewId = 0; nextRemoteId = 0; lastSerialize = -1f;
 		connected = connecting = insideLobby = isOffline = false;

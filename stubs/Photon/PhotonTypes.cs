@@ -126,13 +126,8 @@ public class PhotonStream
 	int next;
 	public PhotonStream(bool write, object[] incoming) { isWriting = write; data = incoming == null ? new List<object>() : incoming.ToList(); }
 	public bool isWriting { get; private set; }
-	public bool isReading { get { return !isWriting; } }
-	public void SendNext(object obj) { if (isWriting) data.Add(obj); }
-	public object ReceiveNext() { return isReading && next < data.Count ? data[next++] : null; }
 	public void Serialize<T>(ref T value)
 	{
-		if (isWriting) data.Add(value);
-		else if (next < data.Count) value = (T)data[next++];
+		if (!isWriting && next < data.Count) value = (T)data[next++];
 	}
-	public object[] ToArray() { return data.ToArray(); }
 }

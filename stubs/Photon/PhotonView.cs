@@ -30,7 +30,6 @@ public class PhotonView : Photon.MonoBehaviour
 		set { Unregister(); id = value; Register(); }
 	}
 	public PhotonPlayer owner { get { return PhotonNetwork.FindPlayer(ownerActor); } }
-	public int ownerId { get { return ownerActor; } }
 	public bool isMine { get { return ownerActor == 0 ? PhotonNetwork.isMasterClient : owner == PhotonNetwork.player; } }
 
 	public static PhotonView Find(int viewID)
@@ -99,10 +98,10 @@ public class PhotonView : Photon.MonoBehaviour
 		return methods[(t, name)] = m;
 	}
 
-	// Calls OnPhotonSerializeView on every script of the object; returns what was written.
-	internal object[] Serialize(bool write, object[] incoming, PhotonPlayer sender)
+	// Calls OnPhotonSerializeView on every script of the object.
+	internal void Serialize(bool write, object[] incoming, PhotonPlayer sender)
 	{
-		if (!this) return null;
+		if (!this) return;
 		var stream = new PhotonStream(write, incoming);
 		var info = new PhotonMessageInfo(sender, PhotonNetwork.time, this);
 		foreach (var c in GetComponents<UnityEngine.MonoBehaviour>())
@@ -113,7 +112,6 @@ public class PhotonView : Photon.MonoBehaviour
 			try { m.Invoke(c, new object[] { stream, info }); }
 			catch (TargetInvocationException e) { PlayerLoop.Report(e.InnerException); }
 		}
-		return stream.ToArray();
 	}
 
 	static readonly Dictionary<Type, MethodInfo> serializers = new Dictionary<Type, MethodInfo>();

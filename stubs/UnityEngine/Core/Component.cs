@@ -24,9 +24,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
-		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, parameter, options);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => go.BroadcastMessage(methodName, options);
 	}
 
 	public class Behaviour : Component
@@ -42,7 +39,6 @@ namespace UnityEngine
 				if (value) PlayerLoop.Activate(this); else PlayerLoop.Deactivate(this, false);
 			}
 		}
-		public bool isActiveAndEnabled => enabledF && go.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour

@@ -80,10 +80,7 @@ namespace UnityEngine
 			foreach (var k in transform.kids.ToArray()) foreach (var c in k.go.Tree(inactive)) yield return c;
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => PlayerLoop.Send(this, methodName, value, options, false);
-		public void SendMessage(string methodName, SendMessageOptions options) => PlayerLoop.Send(this, methodName, null, options, false);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => PlayerLoop.Send(this, methodName, parameter, options, true);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => PlayerLoop.Send(this, methodName, null, options, true);
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => PlayerLoop.Send(this, methodName, value, options);
 
 		static IEnumerable<GameObject> Scene() => PlayerLoop.objects.ToArray().Where(g => !g.destroyed && !g.isAsset && g.activeInHierarchy);
 		public static GameObject Find(string name)

@@ -6,27 +6,22 @@ namespace UnityEngine
 {
 	public sealed class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), release = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), release = new HashSet<KeyCode>();
 		static readonly bool[] mHeld = new bool[7], mDown = new bool[7], mUp = new bool[7];
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Touch[] ts = new Touch[0];
 
-		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 		public static Vector3 mousePosition { get; private set; }
-		public static bool GetMouseButton(int button) => mHeld[button];
 		public static bool GetMouseButtonDown(int button) => mDown[button];
 		public static bool GetMouseButtonUp(int button) => mUp[button];
 		public static int touchCount => ts.Length;
 		public static Touch[] touches => (Touch[])ts.Clone();
-		public static Touch GetTouch(int index) => ts[index];
 
 		/// <summary>Key goes down for the coming frame, is held, and goes up the frame after.</summary>
-		public static void PressKey(KeyCode k) { down.Add(k); held.Add(k); release.Add(k); }
-		public static void SetKey(KeyCode k, bool isHeld) { release.Remove(k); if (isHeld ? held.Add(k) : held.Remove(k)) (isHeld ? down : up).Add(k); }
+		public static void PressKey(KeyCode k) { down.Add(k); release.Add(k); }
 		public static void SetAxis(string name, float value) => axes[name] = value;
 		public static void SetMousePosition(Vector3 p) => mousePosition = p;
 		public static void SetMouseButton(int button, bool isHeld) { if (mHeld[button] != isHeld) { mHeld[button] = isHeld; (isHeld ? mDown : mUp)[button] = true; } }
@@ -35,26 +30,21 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			down.Clear(); up.Clear();
-			foreach (var k in release) { held.Remove(k); up.Add(k); }
+			foreach (var k in release) up.Add(k);
 			release.Clear();
 			Array.Clear(mDown, 0, 7); Array.Clear(mUp, 0, 7);
 		}
 		internal static void Reset()
 		{
-			EndFrame(); held.Clear(); up.Clear(); axes.Clear(); Array.Clear(mHeld, 0, 7);
+			EndFrame(); up.Clear(); axes.Clear(); Array.Clear(mHeld, 0, 7);
 			ts = new Touch[0]; mousePosition = Vector3.zero;
 		}
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
 	}
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public enum KeyCode
 	{

@@ -185,12 +185,12 @@ namespace UnityEngine
 			objects.RemoveAll(x => x.destroyed);
 		}
 
-		internal static void Send(GameObject g, string name, object value, SendMessageOptions options, bool down)
+		internal static void Send(GameObject g, string name, object value, SendMessageOptions options)
 		{
 			if (g.destroyed || g.isAsset || !g.activeInHierarchy) return;
 			bool hit = false;
 			var args = new[] { value };
-			foreach (var c in down ? g.GetComponentsInChildren<MonoBehaviour>() : g.GetComponents<MonoBehaviour>()) if (!c.destroyed && Call(c, name, args)) hit = true;
+			foreach (var c in g.GetComponents<MonoBehaviour>()) if (!c.destroyed && Call(c, name, args)) hit = true;
 			if (!hit && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 

@@ -35,7 +35,5 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0f) => D.TryGetValue(key, out var v) && v is double d ? (float)d : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteKey(string key) { if (D.Remove(key)) Save(); }
-		public static void DeleteAll() { D.Clear(); Save(); }
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		/// <summary>Marks root as an asset (see PlayerLoop.Asset) and makes Resources.Load(path) return it.</summary>
 		public static void RegisterPrefab(string path, GameObject root) { PlayerLoop.Asset(root); registered[path] = root; }
-		/// <summary>Makes Resources.Load(path) return asset (clips, textures, data).</summary>
-		public static void RegisterAsset(string path, Object asset) => registered[path] = asset;
 		internal static void Reset() { foreach (var o in loaded.Values) o.destroyed = true; registered.Clear(); loaded.Clear(); }
 
 		public static Object Load(string path) => Load(path, typeof(Object));

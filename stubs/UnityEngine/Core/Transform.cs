@@ -36,7 +36,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
-		public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
 		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
 		{
 			var q = Quaternion.Euler(eulerAngles);
@@ -45,12 +44,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
 		{
 			if (relativeTo == Space.Self) lr = lr * Quaternion.AngleAxis(angle, axis); else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
@@ -95,7 +88,6 @@ namespace UnityEngine
 			return t;
 		}
 		public Transform FindChild(string name) => Find(name);
-		public bool IsChildOf(Transform parent) { for (var t = this; t is not null; t = t.p) if (ReferenceEquals(t, parent)) return true; return false; }
 		public void DetachChildren() { foreach (var k in kids.ToArray()) k.SetParent(null, true); }
 		public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 	}

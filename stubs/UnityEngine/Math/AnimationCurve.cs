@@ -17,16 +17,6 @@ namespace UnityEngine
 		List<Keyframe> k = new List<Keyframe>();
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public Keyframe[] keys { get => k.ToArray(); set { k = new List<Keyframe>(value ?? new Keyframe[0]); k.Sort((a, b) => a.time.CompareTo(b.time)); } }
-		public int length => k.Count;
-		public Keyframe this[int i] => k[i];
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe key)
-		{
-			int i = k.FindIndex(x => x.time >= key.time);
-			if (i >= 0 && k[i].time == key.time) return -1;
-			if (i < 0) i = k.Count;
-			k.Insert(i, key); return i;
-		}
 		public float Evaluate(float time)
 		{
 			if (k.Count == 0) return 0f;
@@ -39,11 +29,5 @@ namespace UnityEngine
 			float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
 			return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * dt * a.outTangent + (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * dt * b.inTangent;
 		}
-		public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-		{
-			float m = t1 != t0 ? (v1 - v0) / (t1 - t0) : 0f;
-			return new AnimationCurve(new Keyframe(t0, v0, 0f, m), new Keyframe(t1, v1, m, 0f));
-		}
-		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 	}
 }

@@ -34,7 +34,7 @@ namespace UnityEngine
 
 	public class Physics
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+		public const int DefaultRaycastLayers = ~4, AllLayers = -1;
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
 		static IEnumerable<Collider> Live(int mask, bool triggers)
