@@ -79,7 +79,6 @@ public interface GoogleMobileAdBanner
 	bool IsOnScreen { get; }
 	Action<GoogleMobileAdBanner> OnLoadedAction { get; set; }
 	void Show();
-	void Hide();
 }
 
 public class AndroidAdMobController : SA_Singleton<AndroidAdMobController>
@@ -95,7 +94,6 @@ public class AndroidAdMobController : SA_Singleton<AndroidAdMobController>
 		public bool IsOnScreen { get; set; }
 		public Action<GoogleMobileAdBanner> OnLoadedAction { get; set; }
 		public void Show() => IsOnScreen = true;
-		public void Hide() => IsOnScreen = false;
 	}
 
 	public string bannerUnitId, interstitialUnitId;

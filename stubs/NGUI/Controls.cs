@@ -100,8 +100,6 @@ public class UITextList : MonoBehaviour
 		Show();
 	}
 
-	public void Clear() { paragraphs.Clear(); Show(); }
-
 	void Show()
 	{
 		var lb = textLabel != null ? textLabel : GetComponent<UILabel>();

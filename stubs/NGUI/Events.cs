@@ -1,7 +1,6 @@
 // Replacement for NGUI (events): working replacement, EventDelegate wiring by reflection, UIEventListener, UICamera delivery entry points (Click/Press/Submit), NGUIText.StripSymbols.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -12,41 +11,8 @@ public class EventDelegate
 	public delegate void Callback();
 	const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-	[Serializable]
-	public class Parameter
-	{
-		public UnityEngine.Object obj;
-		public string field;
-		[SerializeField] object mValue;
-		public Type expectedType = typeof(void);
-
-		public Parameter() { }
-		public Parameter(UnityEngine.Object obj, string field) { this.obj = obj; this.field = field; }
-		public Parameter(object value) { mValue = value; }
-
-		public object value
-		{
-			get
-			{
-				if (mValue != null) return mValue;
-				if (obj == null) return null;
-				if (string.IsNullOrEmpty(this.field)) return obj;
-				for (var t = obj.GetType(); t != null; t = t.BaseType)
-				{
-					var f = t.GetField(this.field, Flags);
-					if (f != null) return f.GetValue(obj);
-					var p = t.GetProperty(this.field, Flags);
-					if (p != null) return p.GetValue(obj);
-				}
-				return null;
-			}
-			set { mValue = value; }
-		}
-	}
-
 	[SerializeField] MonoBehaviour mTarget;
 	[SerializeField] string mMethodName;
-	[SerializeField] Parameter[] mParameters;
 	[NonSerialized] Callback mCallback;
 	[NonSerialized] MethodInfo mMethod;
 	[NonSerialized] bool mCached;
@@ -57,7 +23,6 @@ public class EventDelegate
 
 	public MonoBehaviour target { get { return mTarget; } set { mTarget = value; mCached = false; } }
 	public string methodName { get { return mMethodName; } set { mMethodName = value; mCached = false; } }
-	public Parameter[] parameters { get { Cache(); return mParameters; } }
 	public bool isValid { get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); } }
 	public bool isEnabled { get { return mCallback != null || (mTarget != null && mTarget.enabled); } }
 
@@ -69,10 +34,7 @@ public class EventDelegate
 		for (var t = mTarget.GetType(); t != null && mMethod == null; t = t.BaseType)
 			foreach (var m in t.GetMethods(Flags))
 				if (m.Name == mMethodName) { mMethod = m; break; }
-		if (mMethod == null) { Debug.LogWarning("EventDelegate: no method " + mMethodName + " on " + mTarget.GetType().Name); return; }
-		var ps = mMethod.GetParameters();
-		if (mParameters == null || mParameters.Length != ps.Length) Array.Resize(ref mParameters, ps.Length);
-		for (int i = 0; i < ps.Length; i++) (mParameters[i] ??= new Parameter()).expectedType = ps[i].ParameterType;
+		if (mMethod == null) Debug.LogWarning("EventDelegate: no method " + mMethodName + " on " + mTarget.GetType().Name);
 	}
 
 	public bool Execute()
@@ -82,21 +44,10 @@ public class EventDelegate
 		if (mMethod == null) return false;
 		var ps = mMethod.GetParameters();
 		var args = new object[ps.Length];
-		for (int i = 0; i < ps.Length; i++) args[i] = Convert(mParameters[i].value, ps[i].ParameterType);
+		for (int i = 0; i < ps.Length; i++) args[i] = ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
 		try { mMethod.Invoke(mTarget, args); }
 		catch (TargetInvocationException e) { PlayerLoop.Report(e.InnerException); }
 		return true;
-	}
-
-	static object Convert(object v, Type t)
-	{
-		if (v is UnityEngine.Object o && o == null) v = null;
-		if (v != null && t.IsInstanceOfType(v)) return v;
-		if (v is Component c && t == typeof(GameObject)) return c.gameObject;
-		if (v is Component c2 && typeof(Component).IsAssignableFrom(t)) return c2.GetComponent(t);
-		if (v is GameObject g && typeof(Component).IsAssignableFrom(t)) return g.GetComponent(t);
-		if (v is IConvertible && typeof(IConvertible).IsAssignableFrom(t)) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
-		return t.IsValueType ? Activator.CreateInstance(t) : null;
 	}
 
 	public static void Execute(List<EventDelegate> list)
@@ -108,10 +59,6 @@ public class EventDelegate
 			if (d != null && d.isValid && d.isEnabled) d.Execute();
 		}
 	}
-
-	public static EventDelegate Add(List<EventDelegate> list, EventDelegate del) { list.Add(del); return del; }
-	public static EventDelegate Add(List<EventDelegate> list, Callback call) { return Add(list, new EventDelegate(call)); }
-	public static void Set(List<EventDelegate> list, EventDelegate del) { list.Clear(); list.Add(del); }
 }
 
 public class UIEventListener : MonoBehaviour

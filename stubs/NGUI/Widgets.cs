@@ -9,13 +9,12 @@ public abstract class UIRect : MonoBehaviour
 public class UIWidget : UIRect
 {
 	[SerializeField] Color mColor = Color.white;
-	[SerializeField] int mWidth = 100, mHeight = 100, mDepth;
+	[SerializeField] int mWidth = 100, mHeight = 100;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public override float alpha { get { return mColor.a; } set { mColor.a = Mathf.Clamp01(value); } }
 	public int width { get { return mWidth; } set { mWidth = Mathf.Max(2, value); } }
 	public int height { get { return mHeight; } set { mHeight = Mathf.Max(2, value); } }
-	public int depth { get { return mDepth; } set { mDepth = value; } }
 }
 
 public class UILabel : UIWidget

@@ -37,7 +37,6 @@ public static class PhotonNetwork
 		if (id == player.ID) return player;
 		return room == null ? null : room.players.FirstOrDefault(p => p.ID == id);
 	}
-	internal static PhotonPlayer masterClient { get { return room == null ? null : room.master; } }
 	public static bool isMasterClient { get { return isOffline || room != null && room.master == player; } }
 	public static double time { get { return Time.realtimeSinceStartup; } }
 	public static int countOfRooms { get { return connected && !isOffline ? serverRooms.Count : 0; } }

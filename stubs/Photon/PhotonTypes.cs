@@ -33,10 +33,7 @@ public class ServerSettings : ScriptableObject
 	public string AppID = "";
 }
 
-public class TypedLobby
-{
-	public string Name = "";
-}
+public class TypedLobby { }
 
 public class RoomOptions
 {
@@ -54,8 +51,6 @@ public class PhotonPlayer
 	public Hashtable customProperties { get; private set; }
 
 	internal PhotonPlayer(bool local, int id, string name) { isLocal = local; ID = id; this.name = name ?? ""; customProperties = new Hashtable(); }
-
-	public bool isMasterClient { get { return PhotonNetwork.masterClient == this; } }
 
 	public void SetCustomProperties(Hashtable propertiesToSet)
 	{

@@ -24,7 +24,6 @@ namespace UnityEngine
 		public static void SetSystemLanguage(SystemLanguage l) => systemLanguage = l;
 		public static void SetDataPath(string path) => dataPath = path;
 
-		public static void LoadLevel(string name) => PlayerLoop.LoadScene(name);
 		public static AsyncOperation LoadLevelAsync(string name) { var op = new AsyncOperation(); PlayerLoop.LoadAsync(name, op); return op; }
 		public static void OpenURL(string url) => Console.Out.WriteLine("OpenURL: " + url);
 		// Writes the (blank) screen as a PNG, as Texture2D.ReadPixels reads it.
@@ -76,13 +75,9 @@ namespace UnityEngine
 	{
 		static void Write(string prefix, object m) => Console.Out.WriteLine(prefix + (m ?? "Null"));
 		public static void Log(object message) => Write("", message);
-		public static void Log(object message, Object context) => Write("", message);
 		public static void LogWarning(object message) => Write("Warning: ", message);
-		public static void LogWarning(object message, Object context) => Write("Warning: ", message);
 		public static void LogError(object message) => Write("Error: ", message);
-		public static void LogError(object message, Object context) => Write("Error: ", message);
 		public static void LogException(Exception e) => Write("Exception: ", e.GetType().Name + ": " + e.Message + " " + (e.StackTrace ?? "").Split('\n')[0].Trim());
-		public static void LogException(Exception e, Object context) => LogException(e);
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
 	}

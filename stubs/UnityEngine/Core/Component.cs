@@ -14,13 +14,9 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component[] GetComponents(Type type) => go.GetComponents(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
@@ -58,8 +54,6 @@ namespace UnityEngine
 			return Coroutine.Begin(this, routine, name);
 		}
 		public void StopCoroutine(string methodName) { foreach (var c in PlayerLoop.coroutines) if (ReferenceEquals(c.owner, this) && c.name == methodName) c.done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in PlayerLoop.coroutines) if (ReferenceEquals(c.owner, this) && c.routine == routine) c.done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopAllCoroutines() => PlayerLoop.StopAll(this);
 	}
 }

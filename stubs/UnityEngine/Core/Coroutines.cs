@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -13,7 +12,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress => isDone ? 1f : 0f;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -73,8 +71,6 @@ namespace UnityEngine
 		public string error { get; }
 		public byte[] bytes { get; } = new byte[0];
 		public bool isDone => true;
-		public float progress => 1f;
-		public string text => Encoding.UTF8.GetString(bytes);
 		public Texture2D texture => new Texture2D(8, 8);
 
 		public WWW(string url)

@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool activeSelfF = true, isAsset, keep;
 		internal string tagF = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			nm = name ?? "";
@@ -42,8 +41,7 @@ namespace UnityEngine
 		{
 			if (type.IsAbstract) { Debug.LogError("AddComponent: cannot add abstract " + type.Name); return null; }
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var q in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (q != null && !q.IsAbstract && GetComponent(q) is null) AddComponent(q);
+				if (r.m_Type0 != null && !r.m_Type0.IsAbstract && GetComponent(r.m_Type0) is null) AddComponent(r.m_Type0);
 			var c = Attach(type);
 			if (c is Behaviour b) PlayerLoop.Activate(b);
 			return c;
@@ -60,11 +58,9 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component[] GetComponents(Type type) => comps.Where(type.IsInstanceOfType).ToArray();
 		public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 		public Component GetComponentInChildren(Type type) => Tree(false).FirstOrDefault(type.IsInstanceOfType);
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).Where(type.IsInstanceOfType).ToArray();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).OfType<T>().ToArray();
 		public Component GetComponentInParent(Type type)
 		{

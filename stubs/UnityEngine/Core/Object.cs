@@ -41,7 +41,6 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) => PlayerLoop.Live(type).FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => PlayerLoop.Live(typeof(T)).Cast<T>().ToArray();
-		public static Object[] FindObjectsOfType(Type type) => PlayerLoop.Live(type).ToArray();
 
 		public static Object Instantiate(Object original) => Clone(original, null, default);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation);

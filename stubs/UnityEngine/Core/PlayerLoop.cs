@@ -85,8 +85,7 @@ namespace UnityEngine
 		}
 		internal static void LoadAsync(string name, AsyncOperation op) => asyncLoads.Add((name, op));
 
-		/// <summary>Runs build with Awake/OnEnable deferred until it returns (so fields can be set first), as scene builders do.</summary>
-		public static void Build(Action build) => Build(build, null);
+		// Runs build with Awake/OnEnable deferred until it returns (so fields can be set first).
 		static void Build(Action build, Action before)
 		{
 			Application.isPlaying = true;

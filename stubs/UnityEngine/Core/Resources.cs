@@ -23,7 +23,6 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance) =>
 			registered.TryGetValue(path, out var o) && Fit(o, systemTypeInstance) is Object r ? r : FromJson(path, systemTypeInstance);
 
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
 		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
 	public class PhysicMaterial : Object
 	{
-		public PhysicMaterial() { }
-		public PhysicMaterial(string name) { this.name = name; }
 	}
 
 	public class Collider : Component
@@ -15,7 +13,6 @@ namespace UnityEngine
 		public bool enabled { get => en; set => en = value; }
 		public bool isTrigger { get; set; }
 		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get => material; set => material = value; }
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		internal bool Live => this && en && gameObject.activeInHierarchy;
 		internal virtual Shape Shape() => new Shape { a = transform.position, b = transform.position };

@@ -12,7 +12,6 @@ namespace UnityEngine
 	public sealed class AudioListener : Behaviour
 	{
 		public static bool pause { get; set; }
-		public static float volume { get; set; } = 1;
 	}
 
 	public class AudioSource : Behaviour

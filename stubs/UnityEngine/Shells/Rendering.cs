@@ -45,7 +45,6 @@ namespace UnityEngine
 		Material[] shared = new Material[0];
 		[System.NonSerialized] Renderer instancedFor;
 		public bool enabled { get; set; } = true;
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 
 		public Material sharedMaterial
 		{
