@@ -42,11 +42,7 @@ public class UIProgressBar : UIWidgetContainer
 
 public class UISlider : UIProgressBar { }
 
-public class UIScrollBar : UISlider
-{
-	[SerializeField] float mSize = 1f;
-	public float barSize { get { return mSize; } set { mSize = Mathf.Clamp01(value); } }
-}
+public class UIScrollBar : UISlider { }
 
 public class UIInput : MonoBehaviour
 {
@@ -103,8 +99,6 @@ public class UITextList : MonoBehaviour
 		while (paragraphs.Count > Mathf.Max(1, paragraphHistory)) paragraphs.RemoveAt(0);
 		Show();
 	}
-
-	public void Clear() { paragraphs.Clear(); Show(); }
 
 	void Show()
 	{

@@ -33,10 +33,7 @@ public class ServerSettings : ScriptableObject
 	public string AppID = "";
 }
 
-public class TypedLobby
-{
-	public string Name = "";
-}
+public class TypedLobby { }
 
 public class RoomOptions
 {
@@ -54,8 +51,6 @@ public class PhotonPlayer
 	public Hashtable customProperties { get; private set; }
 
 	internal PhotonPlayer(bool local, int id, string name) { isLocal = local; ID = id; this.name = name ?? ""; customProperties = new Hashtable(); }
-
-	public bool isMasterClient { get { return PhotonNetwork.masterClient == this; } }
 
 	public void SetCustomProperties(Hashtable propertiesToSet)
 	{
@@ -126,13 +121,8 @@ public class PhotonStream
 	int next;
 	public PhotonStream(bool write, object[] incoming) { isWriting = write; data = incoming == null ? new List<object>() : incoming.ToList(); }
 	public bool isWriting { get; private set; }
-	public bool isReading { get { return !isWriting; } }
-	public void SendNext(object obj) { if (isWriting) data.Add(obj); }
-	public object ReceiveNext() { return isReading && next < data.Count ? data[next++] : null; }
 	public void Serialize<T>(ref T value)
 	{
-		if (isWriting) data.Add(value);
-		else if (next < data.Count) value = (T)data[next++];
+		if (!isWriting && next < data.Count) value = (T)data[next++];
 	}
-	public object[] ToArray() { return data.ToArray(); }
 }

@@ -14,19 +14,12 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component[] GetComponents(Type type) => go.GetComponents(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
-		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, parameter, options);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => go.BroadcastMessage(methodName, options);
 	}
 
 	public class Behaviour : Component
@@ -42,7 +35,6 @@ namespace UnityEngine
 				if (value) PlayerLoop.Activate(this); else PlayerLoop.Deactivate(this, false);
 			}
 		}
-		public bool isActiveAndEnabled => enabledF && go.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -62,8 +54,6 @@ namespace UnityEngine
 			return Coroutine.Begin(this, routine, name);
 		}
 		public void StopCoroutine(string methodName) { foreach (var c in PlayerLoop.coroutines) if (ReferenceEquals(c.owner, this) && c.name == methodName) c.done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in PlayerLoop.coroutines) if (ReferenceEquals(c.owner, this) && c.routine == routine) c.done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopAllCoroutines() => PlayerLoop.StopAll(this);
 	}
 }

@@ -86,8 +86,7 @@ namespace UnityEngine
 		}
 		internal static void LoadAsync(string name, AsyncOperation op) => asyncLoads.Add((name, op));
 
-		/// <summary>Runs build with Awake/OnEnable deferred until it returns (so fields can be set first), as scene builders do.</summary>
-		public static void Build(Action build) => Build(build, null);
+		// Runs build with Awake/OnEnable deferred until it returns (so fields can be set first).
 		static void Build(Action build, Action before)
 		{
 			Application.isPlaying = true;
@@ -186,12 +185,12 @@ namespace UnityEngine
 			objects.RemoveAll(x => x.destroyed);
 		}
 
-		internal static void Send(GameObject g, string name, object value, SendMessageOptions options, bool down)
+		internal static void Send(GameObject g, string name, object value, SendMessageOptions options)
 		{
 			if (g.destroyed || g.isAsset || !g.activeInHierarchy) return;
 			bool hit = false;
 			var args = new[] { value };
-			foreach (var c in down ? g.GetComponentsInChildren<MonoBehaviour>() : g.GetComponents<MonoBehaviour>()) if (!c.destroyed && Call(c, name, args)) hit = true;
+			foreach (var c in g.GetComponents<MonoBehaviour>()) if (!c.destroyed && Call(c, name, args)) hit = true;
 			if (!hit && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 
