@@ -33,12 +33,14 @@ public static partial class Scenes
 			new J.EventManager.Objective { title = Lang("Mission 1", "임무 1"), msg = Lang("Destroy the marked enemies", "표시된 적을 파괴하라"), caster = caster },
 			new J.EventManager.Objective { title = Lang("Mission 2", "임무 2"), msg = Lang("Collect the red beans", "빨간 콩을 모아라"), requiredCount = 3 },
 		};
+		// Straight ahead of the resting ship: wide enough to meet it wherever its idle hover (up to ~10 sideways) has left it,
+		// and far enough apart that a bean the ship pushes ahead does not knock the next one off the line first.
 		for (int i = 0; i < 3; i++)
 		{
-			var bean = Add<SphereCollider>("redBean" + i, stage, c => c.radius = 4).gameObject;
+			var bean = Add<SphereCollider>("redBean" + i, stage, c => c.radius = 8).gameObject;
 			Add<Rigidbody>(bean, r => { r.useGravity = false; r.mass = 0.05f; });
 			bean.tag = "RedBean";
-			bean.transform.position = new Vector3(0, 0, 80 + 40 * i);
+			bean.transform.position = new Vector3(0, 0, 85 + 80 * i);
 		}
 
 		// player rig
