@@ -63,6 +63,7 @@ namespace UnityEngine
 			foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
 			objects.Clear(); scripts.Clear(); coroutines.Clear(); doomed.Clear(); scenes.Clear(); sceneNames.Clear(); asyncLoads.Clear(); Errors.Clear();
 			pending = null; levelLoaded = false; Application.isPlaying = true;
+			Random.Reseed();   // a fresh engine draws the same random numbers again, so runs repeat whatever ran before
 			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); Resources.Reset(); PlayerPrefs.Reload();
 			PhysicsReset(); TweenReset(); NetworkReset(); UiReset();
 		}

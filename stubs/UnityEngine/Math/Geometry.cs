@@ -37,6 +37,7 @@ namespace UnityEngine
 	public sealed class Random
 	{
 		static System.Random rng = new System.Random();
+		internal static void Reseed() => rng = new System.Random(0);
 		// [0, 1] inclusive as in Unity.
 		public static float value => rng.Next(0x1000001) / (float)0x1000000;
 		public static float Range(float min, float max) => min + (max - min) * value;
