@@ -19,19 +19,11 @@ public static partial class Scenes
 		sm.btn_changeServer = Button("btn_changeServer", sm.transform, (EventDelegate.Callback)null, "Change server");
 		sm.regionCodes = new[] { CloudRegionCode.eu, CloudRegionCode.us, CloudRegionCode.asia, CloudRegionCode.jp };
 
-		var row = Go("roomListItem");
-		Add<UIWidget>(row, w => { w.width = 600; w.height = 100; });
-		var li = Add<PopupRoomListItem>(row);
-		li.lb_roomTitle = Label("lb_roomTitle", row.transform, "");
-		li.lb_info1 = Label("lb_info1", row.transform, "");
-		li.lb_info2 = Label("lb_info2", row.transform, "");
-		Button("btn_join", row.transform, li, "OnClick_join", "Join");
-		Asset(row);
 
 		var list = Add<PopupRoomList>("popup_roomList", uiRoot);
 		Add<UIPanel>(list.gameObject, p => p.depth = 26);
 		Label("lb_title", list.transform, "Rooms");
-		list.p_listItem = li;
+		list.p_listItem = RoomRow();
 		list.ins_lis = new List<PopupRoomListItem>();
 		list.scrollView = Add<UIScrollView>("Scroll View", list.transform);
 		list.scrollBar = Add<UIScrollBar>("scrollBar", list.transform);
