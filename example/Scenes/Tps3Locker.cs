@@ -12,12 +12,17 @@ public static partial class Scenes
 		Label("lb_title", ui, "Locker");
 
 		// Popups stay active (off screen) so the managers and rows find them in Awake; JPopup shows and hides them.
-		var chars = Add<PopupCharacterList>("PopupCharacterList", ui);
-		Add<UIPanel>(chars.gameObject, p => p.depth = 24);
-		chars.transform.localPosition = new Vector3(0, 800, 0);
-		Label("lb_title", chars.transform, "Characters");
-		Add<UIScrollView>("Scroll View", chars.transform);
-		Button("btn_close", chars.transform, chars, "Hide", "Close");
+		T Popup<T>(string name, int depth, string title) where T : MonoBehaviour
+		{
+			var p = Add<T>(name, ui);
+			Add<UIPanel>(p.gameObject, x => x.depth = depth);
+			p.transform.localPosition = new Vector3(0, 800, 0);
+			Label("lb_title", p.transform, title);
+			Add<UIScrollView>("Scroll View", p.transform);
+			Button("btn_close", p.transform, p, "Hide", "Close");
+			return p;
+		}
+		var chars = Popup<PopupCharacterList>("PopupCharacterList", 24, "Characters");
 		chars.p_listItem = Row<ListItemCharacter>("listItemCharacter", "OnClick_btn", (r, t) =>
 		{
 			r.lb_characterName = Label("lb_characterName", t, "");
@@ -26,12 +31,7 @@ public static partial class Scenes
 			return r.lb_btn = Label("lb_btn", t, "");
 		});
 
-		var items = Add<PopupItemList>("PopupItemList", ui);
-		Add<UIPanel>(items.gameObject, p => p.depth = 26);
-		items.transform.localPosition = new Vector3(0, 800, 0);
-		Label("lb_title", items.transform, "Items");
-		Add<UIScrollView>("Scroll View", items.transform);
-		Button("btn_close", items.transform, items, "Hide", "Close");
+		var items = Popup<PopupItemList>("PopupItemList", 26, "Items");
 		items.p_listItemItem = Row<ListItemItem>("listItemItem", "OnClick_btn", (r, t) =>
 		{
 			r.lb_itemName = Label("lb_itemName", t, "");
