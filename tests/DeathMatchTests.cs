@@ -17,7 +17,6 @@ public class DeathMatchTests : TestBase
 	}
 
 	static JCharacter Me() => Object.FindObjectsOfType<JCharacter>().Single(c => c.isLocal && c.enabled);
-	static string Text(string path) => Host.Find(path).GetComponent<UILabel>().text;
 
 	// A remote player of `team` whose character stands `ahead` metres in front of mine, facing me (or away), holding `item`.
 	static JCharacterHealth Other(string team, float ahead, float hp = 100, bool away = false, ItemInfo.Type item = ItemInfo.Type.Fist)

@@ -6,7 +6,6 @@ using Xunit;
 public class FightTests : TestBase
 {
 	static GameObject At(string path) => Host.Find(path);
-	static T Get<T>(string path) where T : Component => At(path).GetComponent<T>();
 	static J.Destroyable Ship => Object.FindObjectOfType<Cynotia.SpaceShip>().GetComponent<J.Destroyable>();
 	static J.Detector Detector => Object.FindObjectOfType<Cynotia.SpaceShip>().detector;
 	static Transform[] Pooled(string prefab) => Get<Transform>("PoolManager").Cast<Transform>().Where(t => t.name == prefab + "(Clone)").ToArray();

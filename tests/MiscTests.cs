@@ -7,7 +7,6 @@ using Xunit;
 public class MiscTests : TestBase
 {
 	static GameObject Go(string path) => Host.Find(path);
-	static T Get<T>(string path) where T : Component => Go(path).GetComponent<T>();
 
 	[Fact]
 	public void BuoySplashesIntoWaterBobsAtTheSurfaceAndGetsGravityBackOnLeaving()

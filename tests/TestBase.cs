@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,4 +19,8 @@ public abstract class TestBase : IDisposable
 	protected string Run(params string[] lines) => string.Join("\n", lines.SelectMany(Host.Exec));
 
 	protected string Shown() => string.Join("\n", Host.Show());
+
+	protected static T Get<T>(string path) where T : Component => Host.Find(path).GetComponent<T>();
+
+	protected static string Text(string path) => Get<UILabel>(path).text;
 }

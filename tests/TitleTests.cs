@@ -7,8 +7,6 @@ using Xunit;
 /// <summary>The space-ship title (issue 8): start-up and scene changes, sign-in and profile, options, store link, messages and popups.</summary>
 public class TitleTests : TestBase
 {
-	static T Get<T>(string path) where T : Component => Host.Find(path).GetComponent<T>();
-	static string Text(string path) => Get<UILabel>(path).text;
 	static AudioSource Music => App.ins.GetComponent<AudioSource>();
 	static JSceneManager.SceneInfo Info(string scene) => JSceneManager.instance.sceneInfos.Find(i => i.sceneName == scene);
 	static AndroidAdMobController Ads => SA_Singleton<AndroidAdMobController>.instance;
@@ -39,6 +37,11 @@ public class TitleTests : TestBase
 		Assert.Equal(tip, Text("Panel_fadeScreen(Clone)/Sprite_fadeScreen/Label_explain"));
 		Assert.Equal("bgm_lobby", Music.clip.name);
 		Assert.Empty(PlayerLoop.Errors);
+
+		Cynotia.User.ins.s1.myShips[0].name = "Saved";
+		Cynotia.User.ins.Save();
+		Host.Start("cynotia_1_title");
+		Assert.Equal("Saved", Cynotia.User.ins.s1.myShips.Single().name);
 	}
 
 	[Fact]

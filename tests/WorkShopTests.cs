@@ -7,7 +7,6 @@ public class WorkShopTests : TestBase
 {
 	const string Panel = "UI Root/WorkShopManager/shipInfoPanel/";
 
-	static string Text(string path) => Host.Find(path).GetComponent<UILabel>().text;
 	static string Row(int i, string label) => Text(Panel + "equipLiRoot/p_li_weapon(Clone)[" + i + "]/" + label);
 	static bool Active(string name) => Host.Find(Panel + name).activeSelf;
 	static string Saved() => PlayerPrefs.GetString("cynotiaUserS1");
