@@ -50,6 +50,7 @@ public class UserInfoManager : MonoBehaviour {
             delegate {
                 Cynotia.User.ins.s.userName = JPopup.instance.textInTextField;
                 Cynotia.User.ins.Save();
+                lb_nick.text = Cynotia.User.ins.s.userName;
             },
             delegate {});
     }

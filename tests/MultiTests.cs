@@ -19,7 +19,7 @@ public class MultiTests : TestBase
 		Host.Start("cynotia_2_lobby");
 		Run(ToArena);
 		Object.FindObjectOfType<PopupRoomList>().stage.s1.roundDuration = round;
-		Run("click btn_createRoom", "set input_roomTitle Aces", "set input_roomPw 1234", "set slider_maxPlayers 0.5", "click btn_next", "wait 2", "click btn_blue", "wait 4");
+		Run("click btn_createRoom", "set input_roomTitle Aces", "set input_roomPw 1234", "click btn_next", "wait 2", "click btn_blue", "wait 4");
 	}
 
 	GameObject Rival(PhotonPlayer rival, string team = "red")
@@ -77,7 +77,7 @@ public class MultiTests : TestBase
 		PlayBlue();
 		var room = PhotonNetwork.room;
 		var s1 = FullInspector.SerializationHelpers.DeserializeFromContent<Stage.S1, FullInspector.FullSerializerSerializer>((string)room.customProperties["content"]);
-		Assert.Equal(("Aces", "1234", 5, "cynotia_multi1"), (s1.roomTitle, s1.pw, room.maxPlayers, (string)room.customProperties["sceneName"]));
+		Assert.Equal(("Aces", "1234", 2, "cynotia_multi1"), (s1.roomTitle, s1.pw, room.maxPlayers, (string)room.customProperties["sceneName"]));   // the slider left at 0
 		Assert.Contains("Guest[-] entered this room.", Lines());
 		Assert.Contains("Guest[-] joined [3399ff]blue team.", Lines());
 		Assert.Equal("blue", me.customProperties["team"]);

@@ -51,10 +51,11 @@ public class TitleTests : TestBase
 		Assert.Equal("Guest", Text("UserInfo/lb_nick"));
 		Assert.Equal("Player", Cynotia.User.ins.s.userName);
 
-		Run("click btn_changeNick", "set popup_textField/input Ace", "click popup_textField/btn_ok", "wait 0.6");
-		Assert.Equal("Ace", Cynotia.User.ins.s.userName);
+		Run("click btn_changeNick", "set popup_textField/input Ace Of Spades!! 12345678", "click popup_textField/btn_ok", "wait 0.6");
+		Assert.Equal("aceofspades12345", Cynotia.User.ins.s.userName);   // 16 characters of lowercase letters and digits
+		Assert.Equal("aceofspades12345", Text("UserInfo/lb_nick"));
 		Assert.False(Host.Find("popup_textField").activeSelf);
-		Assert.Contains("Ace", File.ReadAllText(prefsPath));
+		Assert.Contains("aceofspades12345", File.ReadAllText(prefsPath));
 
 		Cynotia.User.ins.s.kills = 7;
 		string log = Printed("click btn_ranking");
@@ -62,7 +63,7 @@ public class TitleTests : TestBase
 		Assert.Contains("onScoreSubmited", log);
 
 		Host.Start("cynotia_1_title");
-		Assert.Equal("Ace", Text("UserInfo/lb_nick"));
+		Assert.Equal("aceofspades12345", Text("UserInfo/lb_nick"));
 		Run("load cynotia_1_title");
 		Assert.Equal("Player", Text("UserInfo/lb_nick"));
 	}
@@ -73,15 +74,16 @@ public class TitleTests : TestBase
 		Host.Start("cynotia_1_title");
 		Run("click btn_option");
 		Assert.Equal(0.5f, Get<UISlider>("slider_lookSpeed").value);
-		Run("set slider_lookSpeed 0.8", "set slider_lookSmooth 0.2", "click popup_option/btn_save", "wait 0.6");
+		Run("set slider_lookSpeed 1", "set slider_lookSmooth 0.2", "click popup_option/btn_save", "wait 0.6");
 		Assert.False(Host.Find("popup_option").activeSelf);
 
 		Host.Start("cynotia_1_title");
 		Run("click btn_option");
-		Assert.Equal(0.8f, Get<UISlider>("slider_lookSpeed").value);
 		Assert.Equal(0.2f, Get<UISlider>("slider_lookSmooth").value);
-		Run("set slider_lookSpeed 0.1", "click popup_option/btn_close");
-		Assert.Equal(0.8f, Cynotia.User.ins.s.option.lookSpeed);
+		Run("set slider_lookSmooth 0.4", "click popup_option/btn_save", "wait 0.6");   // the look speed slider, untouched, keeps the saved 1
+		Assert.Equal((1f, 0.4f), (Cynotia.User.ins.s.option.lookSpeed, Cynotia.User.ins.s.option.lookSmooth));
+		Run("click btn_option", "set slider_lookSpeed 0.1", "click popup_option/btn_close");
+		Assert.Equal(1f, Cynotia.User.ins.s.option.lookSpeed);
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 // Replacement for NGUI (controls): working replacement, buttons, bars, inputs, scroll views and text lists keep their values and fire their onChange/onSubmit wiring.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class UIWidgetContainer : MonoBehaviour { }
@@ -27,10 +28,17 @@ public class UIProgressBar : UIWidgetContainer
 			float v = Mathf.Clamp01(value);
 			if (v == mValue) return;
 			mValue = v;
-			if (!enabled || !gameObject.activeInHierarchy) return;
-			var prev = current; current = this;
-			try { EventDelegate.Execute(onChange); } finally { current = prev; }
+			if (enabled && gameObject.activeInHierarchy) Tell();
 		}
+	}
+
+	// Listeners hear the starting value once, as NGUI's Start tells it.
+	void Start() { Tell(); }
+
+	void Tell()
+	{
+		var prev = current; current = this;
+		try { EventDelegate.Execute(onChange); } finally { current = prev; }
 	}
 
 	public float alpha
@@ -64,13 +72,20 @@ public class UIInput : MonoBehaviour
 		get { return mValue; }
 		set
 		{
-			value = value ?? "";
+			value = Validate(value ?? "");
 			if (value == mValue) return;
 			mValue = value;
 			if (label == null) label = GetComponentInChildren<UILabel>();
 			if (label != null) label.text = mValue.Length > 0 ? mValue : defaultText;
 			Fire(onChange);
 		}
+	}
+
+	// As NGUI, the text keeps to the validation (Username: letters and digits, capitals lowered) and then to the limit.
+	string Validate(string s)
+	{
+		if (validation == Validation.Username) s = new string(s.Where(char.IsAsciiLetterOrDigit).Select(char.ToLowerInvariant).ToArray());
+		return characterLimit > 0 && s.Length > characterLimit ? s.Substring(0, characterLimit) : s;
 	}
 
 	internal void Fire(List<EventDelegate> list)
