@@ -75,7 +75,18 @@ public static class Host
 					if (wh.Length != 2) throw new HostError("usage: screen WIDTH HEIGHT");
 					Screen.SetResolution((int)Num(wh[0]), (int)Num(wh[1]), true);
 					break;
-				default: throw new HostError("unknown command '" + cmd + "' (click press release tap set submit key axis mouse wait show inspect load quit)");
+				case "touch":   // one finger on the screen point X Y (from the bottom left) for one frame
+					var t = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					if (t.Length != 2) throw new HostError("usage: touch X Y");
+					Input.SetTouches(new Touch { position = new Vector2(Num(t[0]), Num(t[1])) });
+					PlayerLoop.Frame();
+					Input.SetTouches();
+					break;
+				case "pause":   // the app goes to the background (on) and comes back (off)
+					if (arg != "on" && arg != "off") throw new HostError("usage: pause on|off");
+					PlayerLoop.Broadcast("OnApplicationPause", arg == "on");
+					break;
+				default: throw new HostError("unknown command '" + cmd + "' (click press release tap touch set submit key axis mouse screen pause wait show inspect load quit)");
 			}
 			PlayerLoop.Run(StepAfterCommand);
 		}

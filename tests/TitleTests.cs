@@ -168,12 +168,9 @@ public class TitleTests : TestBase
 		{
 			Host.Start("cynotia_1_title", RuntimePlatform.Android);
 			PhotonNetwork.ConnectToBestCloudServer("1.0");
-			Input.SetTouches(new Touch { position = new Vector2(x, y) });
-			Run("wait 0.2");
-			Input.SetTouches();
+			Run("touch " + x + " " + y);
 			Assert.Equal(kept, JSceneManager.instance.isBannerClicked);
-			PlayerLoop.Broadcast("OnApplicationPause", true);
-			Run("wait 0.2");
+			Run("pause on");
 			Assert.Equal(kept, PhotonNetwork.connected);
 		}
 	}
