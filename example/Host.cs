@@ -246,6 +246,7 @@ public static class Host
 		{
 			case null: return "null";
 			case string s: return Quote(s);
+			case Texture x when x: return x.name + " (" + x.GetType().Name + " " + x.width + "x" + x.height + ")";
 			case UnityEngine.Object u: return u ? u.name + " (" + u.GetType().Name + ")" : "null (destroyed " + u.GetType().Name + ")";
 			case EventDelegate ed: return ed.target ? ed.target.name + "." + ed.methodName : "(code)";
 			case Delegate d: return string.Join(" + ", d.GetInvocationList().Select(x => x.Method.Name));

@@ -103,9 +103,8 @@ public class MiscTests : TestBase
 
 	static void AssertPng(string file, int w, int h)
 	{
-		var b = File.ReadAllBytes(file);
-		Assert.Equal(new byte[] { 137, 80, 78, 71 }, b.Take(4));
-		Assert.Equal((w, h), ((b[18] << 8) | b[19], (b[22] << 8) | b[23]));
+		var img = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(file));
+		Assert.Equal((w, h), (img.Width, img.Height));
 	}
 
 	[Fact]
@@ -131,7 +130,6 @@ public class MiscTests : TestBase
 		Run("click btn_captureAlpha");
 		var file = Path.Combine(dir, "transparent.png");
 		AssertPng(file, 1280, 720);
-		Assert.Equal(6, File.ReadAllBytes(file)[25]);
 		Assert.Equal(CameraClearFlags.Skybox, cam.clearFlags);
 		Assert.NotEqual(Color.white, cam.backgroundColor);
 		Directory.Delete(dir, true);

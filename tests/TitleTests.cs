@@ -182,12 +182,15 @@ public class TitleTests : TestBase
 		Host.Start("cynotia_1_title");
 		Assert.Null(Get<UITexture>("tex_userIcon").mainTexture);
 		string png = Path.ChangeExtension(prefsPath, ".png");
-		File.WriteAllBytes(png, new Texture2D(2, 2).EncodeToPNG());
+		var src = new Texture2D(3, 2);
+		src.SetPixel(0, 0, Color.red);
+		File.WriteAllBytes(png, src.EncodeToPNG());
 		Cynotia.User.ins.s.userIconUrl = new Uri(png).AbsoluteUri;
 		Cynotia.User.ins.Save();
 		Host.Start("cynotia_1_title");
 		File.Delete(png);
-		Assert.NotNull(Get<UITexture>("tex_userIcon").mainTexture);
+		var icon = (Texture2D)Get<UITexture>("tex_userIcon").mainTexture;
+		Assert.Equal((3, 2, Color.red, Color.white), (icon.width, icon.height, icon.GetPixel(0, 0), icon.GetPixel(0, 1)));
 	}
 
 	[Fact]

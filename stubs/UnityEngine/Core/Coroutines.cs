@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine coroutines and yield instructions (Coroutine, WaitFor*, AsyncOperation, WWW): plain stand-in; WWW reads file:// URLs only, no network.
+// Stand-in for UnityEngine coroutines and yield instructions (Coroutine, WaitFor*, AsyncOperation, WWW): plain stand-in; WWW reads file:// URLs only, no network, and decodes its texture with StbImageSharp.
 using System;
 using System.Collections;
 using System.IO;
@@ -71,7 +71,8 @@ namespace UnityEngine
 		public string error { get; }
 		public byte[] bytes { get; } = new byte[0];
 		public bool isDone => true;
-		public Texture2D texture => new Texture2D(8, 8);
+		// What was read, decoded by StbImageSharp; bytes that are no image give Unity's 8x8 stand-in texture.
+		public Texture2D texture { get { try { return Texture2D.Decode(bytes); } catch (Exception) { return new Texture2D(8, 8); } } }
 
 		public WWW(string url)
 		{

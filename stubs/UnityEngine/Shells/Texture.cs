@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine textures (Texture, Texture2D, RenderTexture): working replacement for pixels and EncodeToPNG (real RGBA PNG); reading the screen gives a blank screen.
+// Stand-in for UnityEngine textures (Texture, Texture2D, RenderTexture): working replacement for pixels and EncodeToPNG (an RGBA PNG written by StbImageWriteSharp); reading the screen gives a blank screen.
 using System;
 using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -47,56 +46,28 @@ namespace UnityEngine
 				for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.clear);
 		}
 
+		// Unity's rows run bottom-up (GetPixel(0,0) is the bottom-left); a PNG's run top-down.
 		public byte[] EncodeToPNG()
 		{
-			var rows = new byte[height * (1 + 4 * width)];
+			var rgba = new byte[width * height * 4];
 			int at = 0;
-			for (int row = height - 1; row >= 0; row--)
+			for (int i = 0; i < pixels.Length; i++)
 			{
-				rows[at++] = 0;
-				for (int x = 0; x < width; x++)
-				{
-					Color c = pixels[row * width + x];
-					foreach (float f in new[] { c.r, c.g, c.b, c.a }) rows[at++] = (byte)Math.Round(Mathf.Clamp01(f) * 255);
-				}
+				Color c = pixels[(height - 1 - i / width) * width + i % width];
+				foreach (float f in new[] { c.r, c.g, c.b, c.a }) rgba[at++] = (byte)Math.Round(Mathf.Clamp01(f) * 255);
 			}
-			var raw = new MemoryStream();
-			using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true)) z.Write(rows);   // one write: byte-at-a-time deflate took seconds for a screen
 			var png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-			var ihdr = new byte[13];
-			Put32(ihdr, 0, (uint)width); Put32(ihdr, 4, (uint)height);
-			ihdr[8] = 8; ihdr[9] = 6;
-			Chunk(png, "IHDR", ihdr);
-			Chunk(png, "IDAT", raw.ToArray());
-			Chunk(png, "IEND", new byte[0]);
+			new StbImageWriteSharp.ImageWriter().WritePng(rgba, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, png);
 			return png.ToArray();
 		}
 
-		static void Put32(byte[] b, int at, uint v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
-
-		static void Chunk(Stream s, string type, byte[] data)
+		internal static Texture2D Decode(byte[] bytes)
 		{
-			var b = new byte[12 + data.Length];
-			Put32(b, 0, (uint)data.Length);
-			for (int i = 0; i < 4; i++) b[4 + i] = (byte)type[i];
-			data.CopyTo(b, 8);
-			Put32(b, 8 + data.Length, Crc32(b, 4, 4 + data.Length));
-			s.Write(b);
-		}
-
-		static uint[] crcTable;
-		internal static uint Crc32(byte[] b, int start, int count)
-		{
-			if (crcTable == null)
-			{
-				var t = new uint[256];
-				for (uint n = 0; n < 256; n++) { uint c = n; for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1; t[n] = c; }
-				crcTable = t;
-			}
-			uint crc = 0xFFFFFFFF;
-			for (int i = start; i < start + count; i++) crc = crcTable[(crc ^ b[i]) & 0xFF] ^ (crc >> 8);
-			return crc ^ 0xFFFFFFFF;
+			var img = StbImageSharp.ImageResult.FromMemory(bytes, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+			var t = new Texture2D(img.Width, img.Height);
+			for (int i = 0; i < t.pixels.Length; i++)
+				t.pixels[(img.Height - 1 - i / img.Width) * img.Width + i % img.Width] = new Color32(img.Data[i * 4], img.Data[i * 4 + 1], img.Data[i * 4 + 2], img.Data[i * 4 + 3]);
+			return t;
 		}
 	}
 }
