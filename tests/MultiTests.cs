@@ -40,7 +40,7 @@ public class MultiTests : TestBase
 		Assert.Equal(1, me.customProperties["lv"]);
 		Assert.StartsWith("Guest", (string)me.customProperties["id"]);
 		Assert.Contains("Connected successfully.", Shown());
-		Assert.Contains("lb_serverInfo = \"Server : us\\nPing : 30ms\\nPlayers in Server : 1\\nPlayers on Gaming : 0\\nRooms : 0\"", Shown());
+		Assert.Contains("lb_serverInfo = \"Server : us\\nPing : " + PhotonNetwork.GetPing() + "ms\\nPlayers in Server : 1\\nPlayers on Gaming : 0\\nRooms : 0\"", Shown());
 
 		Run("click btn_changeServer", "wait 1", "click popup_list(Clone)/Scroll View/listItem(Clone)/btn_select", "wait 1.5");
 		Assert.True(PhotonNetwork.insideLobby);

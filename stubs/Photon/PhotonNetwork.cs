@@ -16,9 +16,9 @@ public static class PhotonNetwork
 
 	// Server side: every room on the stand-in server (remote ones from AddRemoteRoom and the local player's).
 	static readonly List<Room> serverRooms = new List<Room>();
-	static readonly List<(int due, Action act)> pending = new List<(int, Action)>();
+	static readonly List<(int due, float sent, Action act)> pending = new List<(int, float, Action)>();
 	static int lastViewId, nextRemoteId;
-	static float lastSerialize;
+	static float lastSerialize, roundTrip;
 	static bool connecting, isOffline;
 
 	/// <summary>Every RPC this client sent, in order (host/test API).</summary>
@@ -42,7 +42,8 @@ public static class PhotonNetwork
 	public static int countOfRooms { get { return connected && !isOffline ? serverRooms.Count : 0; } }
 	public static int countOfPlayersInRooms { get { return connected && !isOffline ? serverRooms.Sum(r => r.players.Count) : 0; } }
 	public static int countOfPlayers { get { return countOfPlayersInRooms + (connected && !isOffline && !inRoom ? 1 : 0); } }
-	public static int GetPing() { return connected && !isOffline ? 30 : 0; }
+	// The round trip of the last call the in-process server answered, in ms of the game clock.
+	public static int GetPing() { return connected && !isOffline ? Mathf.RoundToInt(roundTrip * 1000) : 0; }
 
 	public static bool offlineMode
 	{
@@ -228,14 +229,14 @@ public static class PhotonNetwork
 
 	internal static void Send(string message, params object[] args) { PlayerLoop.Broadcast(message, args); }
 	// Runs on the next frame's NetworkTick (the server's answer).
-	internal static void Later(Action act) { pending.Add((Time.frameCount, act)); }
+	internal static void Later(Action act) { pending.Add((Time.frameCount, Time.realtimeSinceStartup, act)); }
 
 	internal static void Tick()
 	{
 		var due = pending.Where(p => p.due < Time.frameCount).ToList();
 		pending.RemoveAll(p => p.due < Time.frameCount);
 		foreach (var p in due)
-			try { p.act(); } catch (Exception e) { PlayerLoop.Report(e); }
+			try { roundTrip = Time.realtimeSinceStartup - p.sent; p.act(); } catch (Exception e) { PlayerLoop.Report(e); }
 		if (!inRoom || isOffline || Time.realtimeSinceStartup - lastSerialize < 1f / sendRateOnSerialize) return;
 		lastSerialize = Time.realtimeSinceStartup;
 		foreach (var v in PhotonView.views.Values.ToList())
@@ -246,7 +247,7 @@ public static class PhotonNetwork
 	{
 		serverRooms.Clear(); pending.Clear(); sentRpcs.Clear();
 		PhotonView.views.Clear(); PhotonView.lastSceneId = 0;
-		lastViewId = 0; nextRemoteId = 0; lastSerialize = -1f;
+		lastViewId = 0; nextRemoteId = 0; lastSerialize = -1f; roundTrip = 0;
 		connected = connecting = insideLobby = isOffline = false;
 		room = null;
 		player = new PhotonPlayer(true, -1, "");
