@@ -39,14 +39,14 @@ public class CharacterIndicator : Photon.MonoBehaviour
 		maxHp = Mathf.Max(maxHp, health.hp);
 		slider_hp.value = maxHp > 0 ? health.hp / maxHp : 0;
 
-		Vector3 p = Camera.main ? Camera.main.WorldToScreenPoint(transform.position + Vector3.up * height) : -Vector3.forward;
+		Vector3 p = Camera.main.WorldToScreenPoint(transform.position + Vector3.up * height);
 		bool isShown = p.z > 0 && health.hp > 0;
 		if (ins_indicator.activeSelf != isShown)
 			ins_indicator.SetActive(isShown);
 		if (isShown)
 		{
 			// Screen pixels to the UI layout, centred, as Detectable does.
-			Vector2 res = App.ins ? App.ins.targetResolution : new Vector2(1280, 720);
+			Vector2 res = App.ins.targetResolution;
 			ins_indicator.transform.localPosition = new Vector3((p.x - Screen.width * 0.5f) * res.x / Screen.width, (p.y - Screen.height * 0.5f) * res.y / Screen.height, 0);
 		}
 	}

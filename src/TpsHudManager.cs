@@ -36,9 +36,9 @@ public class TpsHudManager : MonoBehaviour
 			return;
 		Weapon weapon = weaponManager.weapon;
 		InvenItemInfo item = TpsUser.ins.equipedItems[weapon.type];
-		lb_weaponName.text = item != null ? item.itemInfo.itemName : ((ItemInfo.Type)weapon.type).ToString();
+		lb_weaponName.text = item.itemInfo.itemName;
 
-		if (item == null || weapon.type == (int)ItemInfo.Type.Fist || weapon.type == (int)ItemInfo.Type.Knife)
+		if (weapon.type == (int)ItemInfo.Type.Fist || weapon.type == (int)ItemInfo.Type.Knife)
 			lb_ammo.text = string.Empty;
 		else if (weapon.type == (int)ItemInfo.Type.Grenade || weapon.type == (int)ItemInfo.Type.Etc)
 			lb_ammo.text = item.bulletQuantity.ToString();

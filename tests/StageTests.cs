@@ -123,8 +123,6 @@ public class StageTests : TestBase
 		foreach (var d in caster.targets.ToList()) Object.Destroy(d.gameObject);   // the marked enemies shot down
 		int gold = Cynotia.User.ins.s.gold;
 		Run("wait 1", "set scrollBar_zoom 0.7", "wait 40");
-		var em = Object.FindObjectOfType<J.EventManager>();
-		Assert.True(em.isSucceeded);
 		Assert.Equal(gold + 50, Cynotia.User.ins.s.gold);
 		Run("wait 8");
 		Assert.Equal("Mission Success", Lb(Result + "lb_title").text);

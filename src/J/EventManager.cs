@@ -30,8 +30,6 @@ namespace J
 
 		public List<Objective> objectives = new List<Objective>();
 		public int bonusGold;
-		[HideInInspector]
-		public bool isSucceeded;
 
 		int index = -1;
 		int goldAtStart;
@@ -73,7 +71,6 @@ namespace J
 					}
 				}
 			}
-			isSucceeded = true;
 			var sgm = FindObjectOfType<Cynotia.SingleGameManager>();
 			if (sgm) sgm.StopCoroutine("IEnum_checkLeftTime");
 			JUi.instance.PopMessage(JUi.MsgType.Notice, JLang.Get("Mission Complete", "미션 완료"), 2f);
