@@ -76,6 +76,7 @@ public class GameRoomManager : Photon.MonoBehaviour {
 		ro.isOpen = true;
 		ro.isVisible = true;
 		ro.customRoomPropertiesForLobby = new string[]{"content","sceneName","scoreRed","scoreBlue"};
-		PhotonNetwork.CreateRoom(s1.roomTitle, ro, new TypedLobby());
+		// The server name is unique, as the space-ship game names its rooms; the title travels in "content".
+		PhotonNetwork.CreateRoom(PhotonNetwork.time.ToString(), ro, new TypedLobby());
 	}
 }

@@ -59,8 +59,9 @@ public class PopupRoomList : BaseBehavior {
 	}
 	
 	public void OnClick_createNewRoom(){
-		// The popup is inactive while hidden, where FindObjectOfType cannot see it.
-		PopupCreateRoom popup = FindObjectOfType<Cynotia.MultiLobbyManager>().popup_createRoom;
+		// The popup is inactive while hidden, where FindObjectOfType cannot see it; each game's lobby manager holds it.
+		Cynotia.MultiLobbyManager multiLobby = FindObjectOfType<Cynotia.MultiLobbyManager>();
+		PopupCreateRoom popup = multiLobby ? multiLobby.popup_createRoom : FindObjectOfType<LobbyManager>().popup_createRoom;
 		popup.Show(stage);
 	}
 }

@@ -37,18 +37,32 @@ public class TpsLobbyTests : TestBase
 		Run("wait 1");
 		Assert.True(PhotonNetwork.insideLobby);
 		Assert.Contains("Connected successfully.", Shown());
-		var s1 = new Cynotia.Stage.S1 { sceneName = "dust", roomTitle = "Alpha room" };
-		var content = FullInspector.SerializationHelpers.SerializeToContent<Cynotia.Stage.S1, FullInspector.FullSerializerSerializer>(s1);
-		PhotonNetwork.AddRemoteRoom("Alpha", new Hashtable { { "content", content }, { "sceneName", "dust" } }, 3, 8);
-		Run("wait 0.5");
-		Assert.Equal(new[] { "1 room\n[sub]3 players[/sub]", "0 room\n[sub]0 player[/sub]" }, Texts("lb_roomCount"));
+		Run("click btn_otherRooms", "wait 0.5");
+		Assert.Equal(new[] { "1 room\n[sub]3 players[/sub]", "1 room\n[sub]1 player[/sub]" }, Texts("lb_roomCount"));
 
 		Run("click listItemRoomCategory(Clone)#1", "wait 1");
-		Assert.Equal("Alpha room", Texts("lb_roomTitle").Single());
-		Assert.Equal("3/8 Players", Texts("lb_info1").Single());
-		Run("click btn_join", "wait 2");
-		Assert.Equal("Alpha", PhotonNetwork.room.name);
+		Assert.Equal(new[] { "Veterans", "Come On!" }, Texts("lb_roomTitle"));
+		Assert.Equal(new[] { "1/4 Players", "3/8 Players" }, Texts("lb_info1"));
+		Run("click listItemRoom(Clone)#2/btn_join", "wait 2");
+		Assert.Equal("room_Come On!", PhotonNetwork.room.name);
 		Assert.Equal("dust", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void RoomListOpensTheFormAndMakesARoomWhoseTitleAnOpenRoomHas()
+	{
+		Host.Start("2_lobby");
+		Run("wait 1");
+		var s1 = new Cynotia.Stage.S1 { sceneName = "dust", roomTitle = "Come On!" };
+		var content = FullInspector.SerializationHelpers.SerializeToContent<Cynotia.Stage.S1, FullInspector.FullSerializerSerializer>(s1);
+		PhotonNetwork.AddRemoteRoom("Come On!", new Hashtable { { "content", content }, { "sceneName", "dust" } }, 1, 8);   // named after its title
+		Run("wait 0.5", "click listItemRoomCategory(Clone)#1", "wait 1", "click btn_createNewRoom", "wait 1");
+		Assert.Equal(("dust", "Come On!"), (Text("PopupCreateRoom/lb_map"), Text("input_roomTitle/Label")));
+
+		Run("click PopupCreateRoom/btn_next", "wait 2");
+		Assert.Equal("dust", Application.loadedLevelName);
+		Assert.NotEqual("Come On!", PhotonNetwork.room.name);
+		Assert.Equal("Come On!", FullInspector.SerializationHelpers.DeserializeFromContent<Cynotia.Stage.S1, FullInspector.FullSerializerSerializer>((string)PhotonNetwork.room.customProperties["content"]).roomTitle);
 	}
 
 	[Fact]

@@ -61,10 +61,10 @@ public static partial class Scenes
 		Button("btn_otherRooms", others, () => { RemoteRoom("Rookies", 3, 2); RemoteRoom("Veterans", 8, 1); }, "Others open rooms");
 	}
 
-	/// <summary>A room other players opened on the stage "cynotia_multi1", with the lobby properties MultiGameManager gives its rooms.</summary>
-	public static RoomInfo RemoteRoom(string title, int maxPlayers, int players, float roundDuration = 300)
+	/// <summary>A room other players opened on a stage ("cynotia_multi1" unless given), with the lobby properties MultiGameManager and GameRoomManager give their rooms.</summary>
+	public static RoomInfo RemoteRoom(string title, int maxPlayers, int players, float roundDuration = 300, string scene = "cynotia_multi1")
 	{
-		var s1 = new Cynotia.Stage.S1 { sceneName = "cynotia_multi1", roomTitle = title, photonRoomName = "room_" + title, maxPlayers = maxPlayers, roundDuration = roundDuration };
+		var s1 = new Cynotia.Stage.S1 { sceneName = scene, roomTitle = title, photonRoomName = "room_" + title, maxPlayers = maxPlayers, roundDuration = roundDuration };
 		var content = FullInspector.SerializationHelpers.SerializeToContent<Cynotia.Stage.S1, FullInspector.FullSerializerSerializer>(s1);
 		return PhotonNetwork.AddRemoteRoom(s1.photonRoomName, new ExitGames.Client.Photon.Hashtable { { "content", content }, { "sceneName", s1.sceneName },
 			{ "scoreRed", 0 }, { "scoreBlue", 0 } }, players, maxPlayers);

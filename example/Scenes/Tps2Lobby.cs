@@ -15,7 +15,7 @@ public static partial class Scenes
 		firstSelectedItemType = ItemInfo.Type.Fist,
 	};
 
-	// Shooter lobby: LobbyManager connects; GameRoomManager lists a row per stage; room list and create-room popups; locker button.
+	// Shooter lobby: LobbyManager connects; GameRoomManager lists a row per stage; room list and create-room popups; locker button; other players' rooms.
 	static void Tps2Lobby()
 	{
 		var ui = TpsBase("2_lobby");
@@ -65,6 +65,11 @@ public static partial class Scenes
 		lobby.popup_roomList = roomList;
 		lobby.popup_createRoom = create;
 		Button("btn_locker", ui, () => App.ins.LoadLevel("3_locker"), "Locker");
+
+		// The host's stand-in for other players on the server, as in the space-ship lobby: rooms on the shooter's stages appear in the list.
+		var others = Go("OtherPlayers", ui).transform;
+		others.localPosition = new Vector3(560, -300, 0);
+		Button("btn_otherRooms", others, () => { RemoteRoom("Come On!", 8, 3, scene: "dust"); RemoteRoom("Veterans", 4, 1, scene: "office"); }, "Others open rooms");
 		Button("btn_back", ui, () => App.ins.LoadLevel("1_title"), "Back");
 	}
 
