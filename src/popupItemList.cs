@@ -24,6 +24,8 @@ public class PopupItemList : MonoBehaviour {
 			Destroy (ins_listItemItems [i]);
 		}
 		ins_listItemItems.Clear ();
+		// Shown before the rows are made: their Awake finds this popup only while it is active.
+		Show ();
 		List<ItemInfo> weaponInfos = infos.OrderBy (x => x.price_gold).ThenBy (x => x.price_cash).ToList ();
 		for (int i = 0; i < weaponInfos.Count; i++) {
 			GameObject go = Instantiate (p_listItemItem) as GameObject;
@@ -35,7 +37,6 @@ public class PopupItemList : MonoBehaviour {
 			ins_listItemItems.Add (go);
 		}
 
-		Show ();
 		// The scroll position is reset after showing the popup so a long list starts at the top.
 		listRoot.GetComponent<UIScrollView> ().ResetPosition ();
 	}

@@ -140,8 +140,9 @@ public class TpsLobbyTests : TestBase
 		Host.Start("3_locker");
 		TpsUser.ins.gold = 400;
 		Run("wait 1", "click listItemEquipedItem(Clone)#2/btn", "click listItemItem(Clone)#1/btn", "wait 1",
-			"click listItemEquipedItem(Clone)#2/btn", "click listItemItem(Clone)#2/btn", "wait 1",
-			"click listItemEquipedItem(Clone)#2/btn", "click listItemItem(Clone)#1/btn", "wait 1");
+			"click listItemEquipedItem(Clone)#2/btn", "click listItemItem(Clone)#2/btn", "wait 1");
+		Assert.DoesNotContain("popup:", Shown());   // the second list closed too
+		Run("click listItemEquipedItem(Clone)#2/btn", "click listItemItem(Clone)#1/btn", "wait 1");
 		Assert.Equal(new[] { "Fist", "M9", "Desert Eagle" }, TpsUser.ins.itemsInInven.Select(i => i.itemName));
 		Assert.Equal((50, "M9"), (TpsUser.ins.gold, TpsUser.ins.equipedItems[1].itemName));
 		Assert.False(TpsUser.ins.itemsInInven[2].isEquiped);
