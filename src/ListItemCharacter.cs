@@ -97,6 +97,7 @@ public class ListItemCharacter : MonoBehaviour {
         }
         else {
             manager.SetCharacter(characterInfo);
+            TpsUser.ins.Save_basicStat();
         }
 
         // Reached after a purchase or a select, and also for an unowned character with both prices

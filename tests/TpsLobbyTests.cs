@@ -107,6 +107,7 @@ public class TpsLobbyTests : TestBase
 
 		Run("click btn_changeCharacter", "wait 1", "click listItemCharacter(Clone)#1/btn", "wait 1");
 		Assert.Equal((200, "Recruit", "char_recruit(Clone)"), (TpsUser.ins.gold, TpsUser.ins.tpsCharacterInfo.characterName, locker.ins_character.name));
+		Assert.Equal("Recruit", PlayerPrefs.GetString("selectedCharacterName"));
 	}
 
 	[Fact]
