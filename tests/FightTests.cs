@@ -37,6 +37,13 @@ public class FightTests : TestBase
 		Run("wait 3");
 		Assert.All(Pooled("bullet_vulcan"), b => Assert.False(b.gameObject.activeSelf));
 		Assert.NotEmpty(Pooled("spark"));
+
+		Host.Start("cynotia_stage1");
+		Run("wait 4", "axis Mouse X 0.1", "wait 0.9", "axis Mouse X 0", "wait 8", "click btn_fire", "wait 0.5");   // turned away to the right
+		var ship = At("player").transform;
+		Assert.InRange(ship.eulerAngles.y, 45, 90);
+		Assert.All(Pooled("bullet_vulcan"), b => Assert.True(Vector3.Angle(ship.forward, b.position - ship.position) < 3));   // they go where it faces
+		Assert.Equal(10.5f, Get<J.Destroyable>("turret").hp, 3);
 	}
 
 	[Fact]
@@ -166,8 +173,9 @@ public class FightTests : TestBase
 		Run("wait 5");
 		var shots = Object.FindObjectsOfType<Bullet>().Where(b => b.name == "bullet_enemy(Clone)").ToList();
 		Assert.InRange(shots.Count(b => Mathf.Abs(b.transform.position.x) < 50), 13, 17);   // 2 roots, 0.4 s a pair, 3 s each in flight
-		int ring = shots.Count(b => b.transform.position.x >= 400);                          // rings of 12 every second, sent to the right
-		Assert.True(ring >= 24 && ring % 12 == 0, ring + " ring shots");
+		var ring = shots.Where(b => b.transform.position.x > 420).ToList();                 // rings of 12 every second, sent to the right
+		Assert.True(ring.Count >= 24 && ring.Count % 12 == 0, ring.Count + " ring shots");
+		Assert.True(ring.Max(b => b.transform.position.y) - ring.Min(b => b.transform.position.y) > 50);   // spread in their 5-degree cone
 		Assert.True(Vector3.Angle(hunter.forward, player.position - hunter.position) < angle - 90);   // turned to fight the player
 		Assert.True(At("raider").transform.position.z > 1800);                    // left its spot for the waypoints
 		Assert.InRange(Get<Rigidbody>("raider").velocity.magnitude, 80, 110);

@@ -165,7 +165,8 @@ public static partial class Scenes
 	static GameObject Shot(string name, int mask)
 	{
 		if (shots.TryGetValue(name, out var s) && s) return s;
-		var go = Go(name, null, typeof(JBullet_vulcan), typeof(TrailRenderer));
+		var go = Go(name, null, typeof(TrailRenderer));
+		Go("mesh", go.transform, typeof(JBullet_vulcan));   // the spinner turns the mesh, not the flight's aim
 		Add<Bullet>(go, b => { b.layerMask = mask; b.p_spark = Spark(); b.p_waterSplash = Spark(); });
 		return shots[name] = Asset(go);
 	}
