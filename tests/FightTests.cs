@@ -169,6 +169,7 @@ public class FightTests : TestBase
 		var core = At("eightLegs/core").transform;
 		var hunter = At("hunter").transform;
 		var player = At("player").transform;
+		Vector3 raider = At("raider").transform.position, legs = At("eightLegs").transform.position;
 		float angle = Vector3.Angle(hunter.forward, player.position - hunter.position);
 		Run("wait 5");
 		var shots = Object.FindObjectsOfType<Bullet>().Where(b => b.name == "bullet_enemy(Clone)").ToList();
@@ -177,9 +178,9 @@ public class FightTests : TestBase
 		Assert.True(ring.Count >= 24 && ring.Count % 12 == 0, ring.Count + " ring shots");
 		Assert.True(ring.Max(b => b.transform.position.y) - ring.Min(b => b.transform.position.y) > 50);   // spread in their 5-degree cone
 		Assert.True(Vector3.Angle(hunter.forward, player.position - hunter.position) < angle - 90);   // turned to fight the player
-		Assert.True(At("raider").transform.position.z > 1800);                    // left its spot for the waypoints
+		Assert.True(Vector3.Distance(raider, At("raider").transform.position) > 300);   // left its spot for the waypoints
 		Assert.InRange(Get<Rigidbody>("raider").velocity.magnitude, 80, 110);
-		Assert.NotEqual(new Vector3(-1200, 50, 900), At("eightLegs").transform.position);
+		Assert.NotEqual(legs, At("eightLegs").transform.position);
 		Assert.NotEqual(0f, core.localEulerAngles.y);
 	}
 

@@ -115,19 +115,20 @@ public class StageTests : TestBase
 	}
 
 	[Fact]
-	public void MissionWithEveryEventMetEndsInSuccessWithBonus()
+	public void MissionWonByPlayEndsInSuccessWithBonus()
 	{
 		Host.Start("cynotia_stage1");
-		var caster = At("caster_enemies").GetComponent<J.EventCaster_onDestroyed>();
-		Run("wait 4");
-		foreach (var d in caster.targets.ToList()) Object.Destroy(d.gameObject);   // the marked enemies shot down
 		int gold = Cynotia.User.ins.s.gold;
-		Run("wait 1", "set scrollBar_zoom 0.7", "wait 40");
+		// Turned 20 degrees left to the line of the eight-legs and the raider (the turret, in range, keeps the guns firing), back to
+		// the turret, then on into the red beans.
+		Run("wait 4", "axis Mouse X -0.03", "wait 0.9", "axis Mouse X 0", "click btn_fire", "wait 27",
+			"axis Mouse X 0.03", "wait 0.9", "axis Mouse X 0", "wait 10", "set scrollBar_zoom 1", "wait 14");
 		var em = Object.FindObjectOfType<J.EventManager>();
 		Assert.True(em.isSucceeded);
-		Assert.Equal(gold + 50, Cynotia.User.ins.s.gold);
-		Run("wait 8");
+		Assert.Equal(gold + 6 + 50, Cynotia.User.ins.s.gold);   // the three kills' prizes and the bonus
+		Run("wait 10");
 		Assert.Equal("Mission Success", Lb(Result + "lb_title").text);
+		Assert.Equal("in Mission : 6", Lb(Result + "lb_achievedGold").text);
 		Assert.Equal("Success Bonus : 50", Lb(Result + "lb_bonusGold").text);
 	}
 

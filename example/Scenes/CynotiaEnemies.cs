@@ -8,8 +8,8 @@ public static partial class Scenes
 {
 	// Enemies are layer 9 ("red"); the player's detector (layer 24) hunts 9, theirs (layer 25) hunt the player's layer 8.
 	// The player stops near (0, 0, 71) facing +z: the turret waits ahead in its attack range (aiming only within 400), the ring
-	// turret fires rings away to the right, the eight-legs drifts far to the left (marked, out of reach), gold lies to the left and
-	// a rock to the right, the raider patrols a square beyond, and the hunter (target: the player) comes from more than a round away.
+	// turret fires rings away to the right, the eight-legs and the raider keep to a line 20 degrees to the left (marked, beyond the
+	// attack range), gold lies to the left and a rock to the right, and the hunter (target: the player) comes from more than a round away.
 	static void StageEnemies(Transform root)
 	{
 		var turret = Enemy("turret", "Turret", new Vector3(0, 0, 500), 2, 10, 12, true);
@@ -27,17 +27,23 @@ public static partial class Scenes
 		Add<JTurret>(ring, t => { t.type = JTurret.Type.Circle; t.p_shot = jt.p_shot; t.fireRoots = new[] { Go("fireRoot", ring.transform).transform }; });
 		ring.transform.rotation = Quaternion.LookRotation(Vector3.right);
 
-		var legs = Enemy("eightLegs", "Eight legs", new Vector3(-1200, 50, 900), 1, 8, 15, false);
+		// The line from the resting ship: the eight-legs drifts along it (its right axis; facing up, it keeps to the line), the raider
+		// patrols it.
+		var line = Quaternion.Euler(0, -20, 0);
+		Vector3 On(float d) => new Vector3(0, 0, 71) + line * Vector3.forward * d;
+		var legs = Enemy("eightLegs", "Eight legs", On(1100), 1, 8, 15, false);
+		legs.transform.rotation = Quaternion.LookRotation(Vector3.up, line * Vector3.right);
 		Add<Cynotia.AI_8legs>(legs, a => { a.core = Go("core", legs.transform).transform; a.shell = Go("shell", legs.transform).transform; });
 
 		var path = Add<J.JPath>("path_raider", root, p => { p.isLoop = true; p.color_gizmos = Color.red; p.wps = new List<J.JWaypoint>(); });
-		foreach (var v in new[] { new Vector3(-500, 300, 1800), new Vector3(500, 300, 1800), new Vector3(500, 300, 2800), new Vector3(-500, 300, 2800) })
+		foreach (var v in new[] { On(500), On(1200) })
 		{
 			var wp = Add<J.JWaypoint>("wp" + path.wps.Count, path.transform);
 			wp.transform.position = v;
 			path.wps.Add(wp);
 		}
-		var raider = AiShip("raider", "Raider", new Vector3(-500, 300, 1700), 3, path, null);
+		var raider = AiShip("raider", "Raider", On(1500), 3, path, null);
+		raider.transform.rotation = Quaternion.LookRotation(line * Vector3.back);
 		var hunter = AiShip("hunter", "Hunter", new Vector3(0, 600, 9000), 2, path, GameObject.Find("player")?.transform);
 
 		var gold = Add<Collectable>("gold", root, c => c.itemNames = Lang("Gold", "골드"));
