@@ -82,6 +82,7 @@ public class MultiTests : TestBase
 		Assert.Contains("Guest[-] joined [3399ff]blue team.", Lines());
 		Assert.Equal("blue", me.customProperties["team"]);
 		Assert.True(MyShip);
+		Assert.True(MyShip.GetComponent<SpaceShip>().engine.r.audio_engine.isPlaying);
 		Assert.Contains("btn_fire", Shown());
 
 		var rival = PhotonNetwork.AddRemotePlayer("Rival");

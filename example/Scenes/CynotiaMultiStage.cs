@@ -49,7 +49,8 @@ public static partial class Scenes
 		rig.transform.localPosition = rig.offset;
 		Add<Camera>("Camera", rig.transform);
 
-		// The HUD: joystick, control and attack groups, timer, hit effects and the team popup.
+		// The HUD: indicator panel, joystick, control and attack groups, timer, hit effects and the team popup.
+		Add<UIPanel>("Panel_indicators", ui);
 		var hud = Go("HUD", ui);
 		var joy = Add<Joystic>("Joystic", hud.transform);
 		joy.scrollBar_zoom = Add<UIScrollBar>("scrollBar_zoom", joy.transform, s => s.value = 0.3f);
@@ -78,36 +79,14 @@ public static partial class Scenes
 		OtherPlayers(ui);
 	}
 
-	/// <summary>Registers the ship prefabs as Resources "spaceShips/NAME" and gives them what a flight needs:
-	/// hull collider, sounds, shield renderer, explosion, engine jets, the vulcan's muzzle and bullet, detector lists.</summary>
+	/// <summary>Registers the ship prefabs as Resources "spaceShips/NAME" with the flight parts of the single stage (engine jets,
+	/// flare and sounds, trails; the fight parts come with every ship) and the hull collider other players' shots hit.</summary>
 	static void MultiShips()
 	{
 		foreach (var ship in Ships())
 		{
-			var go = ship.gameObject;
-			Prefab("spaceShips/" + ship.s.name, go);
-			if (go.GetComponent<AudioSource>()) continue;
-			Add<AudioSource>(go);
-			Add<SphereCollider>(go, c => c.radius = 5);
-			Add<J.Destroyable>(go, d =>
-			{
-				d.hp = ship.body.hp; d.shieldHp = ship.shield.hp;
-				d.sound_onShieldHitted = Clip("shield_hit"); d.sound_onBodyHitted = Clip("body_hit");
-				d.p_explosionMedium = Asset(Go("explosion", null, typeof(ParticleSystem)));
-			});
-			go.GetComponent<J.Detectable>().eventCasters = new List<J.EventCaster_onDestroyed>();
-			Add<Renderer>(ship.shield.gameObject);
-			foreach (var f in typeof(Engine.R).GetFields())
-				f.SetValue(ship.engine.r, Go(f.Name, ship.engine.transform, f.FieldType).GetComponent(f.FieldType));
-			var vulcan = (Cynotia.Vulcan)ship.weapons[0];
-			vulcan.root_fire = Go("root_fire", vulcan.transform).transform;
-			vulcan.detector = ship.detector;
-			var bullet = Add<Bullet>("bullet_vulcan", null, b => b.p_spark = Asset(Go("spark", null, typeof(ParticleSystem))));
-			vulcan.p_bulletValcan = Asset(bullet.gameObject);
-			ship.selectedWeapon = vulcan;
-			ship.detector.detectedObjs = new List<GameObject>();
-			ship.detector.actions_enemyDetected = new UnityEvent();
-			ship.detector.acitons_enemyNotDetected = new UnityEvent();
+			Prefab("spaceShips/" + ship.s.name, FlightParts(ship).gameObject);
+			Add<SphereCollider>(ship.gameObject, c => c.radius = 5);
 		}
 	}
 
