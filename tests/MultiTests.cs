@@ -30,6 +30,8 @@ public class MultiTests : TestBase
 
 	PhotonView MyShip => GameObject.FindWithTag("Player").GetComponentInChildren<PhotonView>();
 
+	JSpaceshipMovement Move => GameObject.FindWithTag("Player").GetComponent<JSpaceshipMovement>();
+
 	[Fact]
 	public void LobbyConnectsShowsServerChangesRegionAndBacksOut()
 	{
@@ -146,6 +148,7 @@ public class MultiTests : TestBase
 		PlayBlue(10);
 		Run("wait 9");
 		Assert.Contains("lb_leftTime = \"00 : 0", Shown());
+		Assert.InRange(Move.rigidbody.velocity.magnitude, 1, Move.maxSpeed);
 		Run("wait 3");
 		Assert.False(MyShip);
 		Assert.Contains("popup: UI Root/JPopup/popup_tdmPause", Shown());
@@ -154,6 +157,8 @@ public class MultiTests : TestBase
 		Run("click btn_blue", "wait 4");
 		Assert.True(MyShip);
 		Assert.Matches("lb_leftTime = \"00 : 0[89]\"", Shown());
+		Run("wait 4");
+		Assert.InRange(Move.rigidbody.velocity.magnitude, 1, Move.maxSpeed);
 
 		// A joined player only shows what the master sends.
 		Host.Start("cynotia_2_lobby");

@@ -34,7 +34,7 @@ public static partial class Scenes
 		// The player rig: movement, ship builder, controls, collision checks and the chase camera.
 		var player = Go("player");
 		player.tag = "Player";
-		Add<Rigidbody>(player, r => r.useGravity = false);
+		Add<Rigidbody>(player, r => { r.useGravity = false; r.drag = 2; });
 		Add<AudioSource>(player);
 		Add<Cynotia.JSpaceshipMovement>(player, m => m.ptc_speedEffect = Add<ParticleSystem>("ptc_speedEffect", player.transform));
 		Add<Cynotia.SpaceShipCustomizer>(player);
