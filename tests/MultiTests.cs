@@ -87,6 +87,8 @@ public class MultiTests : TestBase
 		Assert.True(MyShip.GetComponent<SpaceShip>().engine.r.audio_engine.isPlaying);
 		Assert.Contains("btn_fire", Shown());
 
+		Run("click btn_rivalJoins", "click btn_rivalLeaves");   // left before choosing a team
+		Assert.Contains("[00ff00]<Lv.3> Rival[-] left this room.", Lines());
 		var rival = PhotonNetwork.AddRemotePlayer("Rival");
 		Rival(rival);
 		PhotonNetwork.ReceiveRpc(rival, MyShip, "Rpc_applyDmg", rival, 100f, Vector3.forward);
@@ -122,6 +124,8 @@ public class MultiTests : TestBase
 		Run("wait 0.5");
 		Assert.Contains(PoolManager.ins.GetComponentsInChildren<Bullet>(), b => b.gameObject.activeSelf);
 		PhotonNetwork.ReceiveRpc(rival, view, "StopFire", "vulcan");
+		Run("wait 3.5");
+		Assert.DoesNotContain(PoolManager.ins.GetComponentsInChildren<Bullet>(), b => b.gameObject.activeSelf);
 
 		PhotonNetwork.ReceiveRpc(rival, view, "Rpc_applyDmg", me, 30f, Vector3.forward);
 		var hp = ship.GetComponent<J.Destroyable>();

@@ -91,7 +91,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>The host's stand-in for other players' clients on the Photon server ("OtherPlayers/btn_..."):
-	/// a rival joins, takes the red team with a ship, moves it, fires, hits the player, is shot down, leaves;
+	/// a rival joins (with what its lobby set), takes the red team with a ship, moves it, fires and stops, hits the player,
+	/// is shot down (its client reports the kill line its game builds from both players' team and lv), leaves;
 	/// the server drops the connection.</summary>
 	static void OtherPlayers(Transform ui)
 	{
@@ -100,16 +101,21 @@ public static partial class Scenes
 		PhotonPlayer rival = null;
 		GameObject ship = null;
 		PhotonView View() => ship ? ship.GetComponent<PhotonView>() : null;
-		Button("btn_rivalJoins", root, () => rival = PhotonNetwork.AddRemotePlayer("Rival"), "Rival joins");
+		Button("btn_rivalJoins", root, () =>
+		{
+			rival = PhotonNetwork.AddRemotePlayer("Rival");
+			rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "lv", 3 }, { "id", "Rival" + PhotonNetwork.time } });
+		}, "Rival joins");
 		Button("btn_rivalRed", root, () =>
 		{
 			var mine = PhotonNetwork.player.customProperties["shipData"];
-			rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "team", "red" }, { "lv", 3 }, { "kills", 0 }, { "deaths", 0 }, { "shipData", mine } });
+			rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "team", "red" }, { "kills", 0 }, { "deaths", 0 }, { "shipData", mine } });
 			ship = PhotonNetwork.InstantiateAs(rival, "spaceShips/Falcon", new Vector3(400, 0, 0), Quaternion.Euler(0, -90, 0));
 		}, "Rival spawns red");
 		Button("btn_rivalMoves", root, () => PhotonNetwork.ReceiveSerialize(View(), ship.transform.position + Vector3.left * 50,
 			Quaternion.Euler(0, -90, 0), new Vector2(10, 0), 200f), "Rival moves");
 		Button("btn_rivalFires", root, () => PhotonNetwork.ReceiveRpc(rival, View(), "StartFire", "vulcan"), "Rival fires");
+		Button("btn_rivalStops", root, () => PhotonNetwork.ReceiveRpc(rival, View(), "StopFire", "vulcan"), "Rival stops firing");
 		Button("btn_rivalHits", root, () =>
 		{
 			var mine = GameObject.FindWithTag("Player").GetComponentInChildren<PhotonView>();
@@ -119,7 +125,8 @@ public static partial class Scenes
 		{
 			PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_destroyThis", PhotonNetwork.player);
 			var mm = Object.FindObjectOfType<Cynotia.MultiGameManager>();
-			PhotonNetwork.ReceiveRpc(rival, mm.GetComponent<PhotonView>(), "Rpc_sendTextListMsg", "[3399ff]<Lv.1>" + PhotonNetwork.player.name + "[-] destroyed [ff4444]<Lv.3>Rival[-].");
+			string Named(PhotonPlayer p) => J.Methods.GetColorString((string)p.customProperties["team"], "<Lv." + p.customProperties["lv"] + ">" + p.name);
+			PhotonNetwork.ReceiveRpc(rival, mm.GetComponent<PhotonView>(), "Rpc_sendTextListMsg", Named(PhotonNetwork.player) + " destroyed " + Named(rival) + ".");
 		}, "You shoot the rival down");
 		Button("btn_rivalLeaves", root, () => PhotonNetwork.RemoveRemotePlayer(rival), "Rival leaves");
 		Button("btn_serverLost", root, () => PhotonNetwork.Disconnect(), "Server drops");
