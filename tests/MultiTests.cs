@@ -30,6 +30,8 @@ public class MultiTests : TestBase
 
 	PhotonView MyShip => GameObject.FindWithTag("Player").GetComponentInChildren<PhotonView>();
 
+	JSpaceshipMovement Move => GameObject.FindWithTag("Player").GetComponent<JSpaceshipMovement>();
+
 	[Fact]
 	public void LobbyConnectsShowsServerChangesRegionAndBacksOut()
 	{
@@ -82,8 +84,11 @@ public class MultiTests : TestBase
 		Assert.Contains("Guest[-] joined [3399ff]blue team.", Lines());
 		Assert.Equal("blue", me.customProperties["team"]);
 		Assert.True(MyShip);
+		Assert.True(MyShip.GetComponent<SpaceShip>().engine.r.audio_engine.isPlaying);
 		Assert.Contains("btn_fire", Shown());
 
+		Run("click btn_rivalJoins", "click btn_rivalLeaves");   // left before choosing a team
+		Assert.Contains("[00ff00]<Lv.3> Rival[-] left this room.", Lines());
 		var rival = PhotonNetwork.AddRemotePlayer("Rival");
 		Rival(rival);
 		PhotonNetwork.ReceiveRpc(rival, MyShip, "Rpc_applyDmg", rival, 100f, Vector3.forward);
@@ -119,6 +124,8 @@ public class MultiTests : TestBase
 		Run("wait 0.5");
 		Assert.Contains(PoolManager.ins.GetComponentsInChildren<Bullet>(), b => b.gameObject.activeSelf);
 		PhotonNetwork.ReceiveRpc(rival, view, "StopFire", "vulcan");
+		Run("wait 3.5");
+		Assert.DoesNotContain(PoolManager.ins.GetComponentsInChildren<Bullet>(), b => b.gameObject.activeSelf);
 
 		PhotonNetwork.ReceiveRpc(rival, view, "Rpc_applyDmg", me, 30f, Vector3.forward);
 		var hp = ship.GetComponent<J.Destroyable>();
@@ -145,6 +152,7 @@ public class MultiTests : TestBase
 		PlayBlue(10);
 		Run("wait 9");
 		Assert.Contains("lb_leftTime = \"00 : 0", Shown());
+		Assert.InRange(Move.rigidbody.velocity.magnitude, 1, Move.maxSpeed);
 		Run("wait 3");
 		Assert.False(MyShip);
 		Assert.Contains("popup: UI Root/JPopup/popup_tdmPause", Shown());
@@ -153,6 +161,8 @@ public class MultiTests : TestBase
 		Run("click btn_blue", "wait 4");
 		Assert.True(MyShip);
 		Assert.Matches("lb_leftTime = \"00 : 0[89]\"", Shown());
+		Run("wait 4");
+		Assert.InRange(Move.rigidbody.velocity.magnitude, 1, Move.maxSpeed);
 
 		// A joined player only shows what the master sends.
 		Host.Start("cynotia_2_lobby");

@@ -34,7 +34,7 @@ public static partial class Scenes
 		// The player rig: movement, ship builder, controls, collision checks and the chase camera.
 		var player = Go("player");
 		player.tag = "Player";
-		Add<Rigidbody>(player, r => r.useGravity = false);
+		Add<Rigidbody>(player, r => { r.useGravity = false; r.drag = 2; });
 		Add<AudioSource>(player);
 		Add<Cynotia.JSpaceshipMovement>(player, m => m.ptc_speedEffect = Add<ParticleSystem>("ptc_speedEffect", player.transform));
 		Add<Cynotia.SpaceShipCustomizer>(player);
@@ -49,7 +49,8 @@ public static partial class Scenes
 		rig.transform.localPosition = rig.offset;
 		Add<Camera>("Camera", rig.transform);
 
-		// The HUD: joystick, control and attack groups, timer, hit effects and the team popup.
+		// The HUD: indicator panel, joystick, control and attack groups, timer, hit effects and the team popup.
+		Add<UIPanel>("Panel_indicators", ui);
 		var hud = Go("HUD", ui);
 		var joy = Add<Joystic>("Joystic", hud.transform);
 		joy.scrollBar_zoom = Add<UIScrollBar>("scrollBar_zoom", joy.transform, s => s.value = 0.3f);
@@ -78,41 +79,20 @@ public static partial class Scenes
 		OtherPlayers(ui);
 	}
 
-	/// <summary>Registers the ship prefabs as Resources "spaceShips/NAME" and gives them what a flight needs:
-	/// hull collider, sounds, shield renderer, explosion, engine jets, the vulcan's muzzle and bullet, detector lists.</summary>
+	/// <summary>Registers the ship prefabs as Resources "spaceShips/NAME" with the flight parts of the single stage (engine jets,
+	/// flare and sounds, trails; the fight parts come with every ship) and the hull collider other players' shots hit.</summary>
 	static void MultiShips()
 	{
 		foreach (var ship in Ships())
 		{
-			var go = ship.gameObject;
-			Prefab("spaceShips/" + ship.s.name, go);
-			if (go.GetComponent<AudioSource>()) continue;
-			Add<AudioSource>(go);
-			Add<SphereCollider>(go, c => c.radius = 5);
-			Add<J.Destroyable>(go, d =>
-			{
-				d.hp = ship.body.hp; d.shieldHp = ship.shield.hp;
-				d.sound_onShieldHitted = Clip("shield_hit"); d.sound_onBodyHitted = Clip("body_hit");
-				d.p_explosionMedium = Asset(Go("explosion", null, typeof(ParticleSystem)));
-			});
-			go.GetComponent<J.Detectable>().eventCasters = new List<J.EventCaster_onDestroyed>();
-			Add<Renderer>(ship.shield.gameObject);
-			foreach (var f in typeof(Engine.R).GetFields())
-				f.SetValue(ship.engine.r, Go(f.Name, ship.engine.transform, f.FieldType).GetComponent(f.FieldType));
-			var vulcan = (Cynotia.Vulcan)ship.weapons[0];
-			vulcan.root_fire = Go("root_fire", vulcan.transform).transform;
-			vulcan.detector = ship.detector;
-			var bullet = Add<Bullet>("bullet_vulcan", null, b => b.p_spark = Asset(Go("spark", null, typeof(ParticleSystem))));
-			vulcan.p_bulletValcan = Asset(bullet.gameObject);
-			ship.selectedWeapon = vulcan;
-			ship.detector.detectedObjs = new List<GameObject>();
-			ship.detector.actions_enemyDetected = new UnityEvent();
-			ship.detector.acitons_enemyNotDetected = new UnityEvent();
+			Prefab("spaceShips/" + ship.s.name, FlightParts(ship).gameObject);
+			Add<SphereCollider>(ship.gameObject, c => c.radius = 5);
 		}
 	}
 
 	/// <summary>The host's stand-in for other players' clients on the Photon server ("OtherPlayers/btn_..."):
-	/// a rival joins, takes the red team with a ship, moves it, fires, hits the player, is shot down, leaves;
+	/// a rival joins (with what its lobby set), takes the red team with a ship, moves it, fires and stops, hits the player,
+	/// is shot down (its client reports the kill line its game builds from both players' team and lv), leaves;
 	/// the server drops the connection.</summary>
 	static void OtherPlayers(Transform ui)
 	{
@@ -121,16 +101,21 @@ public static partial class Scenes
 		PhotonPlayer rival = null;
 		GameObject ship = null;
 		PhotonView View() => ship ? ship.GetComponent<PhotonView>() : null;
-		Button("btn_rivalJoins", root, () => rival = PhotonNetwork.AddRemotePlayer("Rival"), "Rival joins");
+		Button("btn_rivalJoins", root, () =>
+		{
+			rival = PhotonNetwork.AddRemotePlayer("Rival");
+			rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "lv", 3 }, { "id", "Rival" + PhotonNetwork.time } });
+		}, "Rival joins");
 		Button("btn_rivalRed", root, () =>
 		{
 			var mine = PhotonNetwork.player.customProperties["shipData"];
-			rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "team", "red" }, { "lv", 3 }, { "kills", 0 }, { "deaths", 0 }, { "shipData", mine } });
+			rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "team", "red" }, { "kills", 0 }, { "deaths", 0 }, { "shipData", mine } });
 			ship = PhotonNetwork.InstantiateAs(rival, "spaceShips/Falcon", new Vector3(400, 0, 0), Quaternion.Euler(0, -90, 0));
 		}, "Rival spawns red");
 		Button("btn_rivalMoves", root, () => PhotonNetwork.ReceiveSerialize(View(), ship.transform.position + Vector3.left * 50,
 			Quaternion.Euler(0, -90, 0), new Vector2(10, 0), 200f), "Rival moves");
 		Button("btn_rivalFires", root, () => PhotonNetwork.ReceiveRpc(rival, View(), "StartFire", "vulcan"), "Rival fires");
+		Button("btn_rivalStops", root, () => PhotonNetwork.ReceiveRpc(rival, View(), "StopFire", "vulcan"), "Rival stops firing");
 		Button("btn_rivalHits", root, () =>
 		{
 			var mine = GameObject.FindWithTag("Player").GetComponentInChildren<PhotonView>();
@@ -140,7 +125,8 @@ public static partial class Scenes
 		{
 			PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_destroyThis", PhotonNetwork.player);
 			var mm = Object.FindObjectOfType<Cynotia.MultiGameManager>();
-			PhotonNetwork.ReceiveRpc(rival, mm.GetComponent<PhotonView>(), "Rpc_sendTextListMsg", "[3399ff]<Lv.1>" + PhotonNetwork.player.name + "[-] destroyed [ff4444]<Lv.3>Rival[-].");
+			string Named(PhotonPlayer p) => J.Methods.GetColorString((string)p.customProperties["team"], "<Lv." + p.customProperties["lv"] + ">" + p.name);
+			PhotonNetwork.ReceiveRpc(rival, mm.GetComponent<PhotonView>(), "Rpc_sendTextListMsg", Named(PhotonNetwork.player) + " destroyed " + Named(rival) + ".");
 		}, "You shoot the rival down");
 		Button("btn_rivalLeaves", root, () => PhotonNetwork.RemoveRemotePlayer(rival), "Rival leaves");
 		Button("btn_serverLost", root, () => PhotonNetwork.Disconnect(), "Server drops");
