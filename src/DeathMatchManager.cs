@@ -14,6 +14,19 @@ public class DeathMatchManager : MonoBehaviour
 
 	bool isFirstSpawnDone;
 
+	// The locker's Play loads the stage's scene outside a room: the room is made here, as the lobby makes it,
+	// once the lobby is reached.
+	void Start()
+	{
+		if (PhotonNetwork.insideLobby)
+			OnJoinedLobby();
+	}
+
+	void OnJoinedLobby()
+	{
+		GameRoomManager.CreateRoom();
+	}
+
 	public void OnClick_red()
 	{
 		if (!isFirstSpawnDone) Spawn("red");

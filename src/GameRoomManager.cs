@@ -61,7 +61,7 @@ public class GameRoomManager : Photon.MonoBehaviour {
 	/// Made as the space-ship game makes its rooms, from the chosen stage; "content" and
 	/// "sceneName" are listed in the lobby so the categories can count and show them.
 	/// </summary>
-	public void CreateRoom(){
+	public static void CreateRoom(){
 		Cynotia.Stage.S1 s1 = TpsUser.ins.stage.s1;
 		Hashtable hash_room = new Hashtable();
 		hash_room.Add("content", FullInspector.SerializationHelpers.SerializeToContent<Cynotia.Stage.S1, FullInspector.FullSerializerSerializer>(s1));

@@ -67,7 +67,7 @@ public class ListItemRoomCategory : MonoBehaviour {
 				JPopup.instance.ShowPopupYesNo("No Room","Do you want to make one?",
 				()=>{
 					TpsUser.ins.stage = stage;
-					roomManager.CreateRoom();
+					GameRoomManager.CreateRoom();
 				},
 				()=>{
 					return;

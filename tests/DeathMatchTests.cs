@@ -7,13 +7,31 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 /// <summary>The "dust" death match: spawn, weapons, health and death, chat; other players come through the Photon stand-in.</summary>
 public class DeathMatchTests : TestBase
 {
-	// The item bar's static event outlives PlayerLoop.Reset (a scene unload would have unsubscribed).
 	static void Start(string team = "btn_red")
 	{
-		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Host.Start("dust");
+		Equipped();
+		Load("dust");
 		Host.Exec("click " + team);
 		Host.Exec("wait 1");
+	}
+
+	// The item bar's static event outlives PlayerLoop.Reset (a scene unload would have unsubscribed).
+	static void Load(string scene)
+	{
+		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Host.Start(scene);
+	}
+
+	// A player's saved data as the locker leaves it (TpsUser.Save_slotOpens, Save_itemsInInven) after opening every slot
+	// and buying the first item of each kind.
+	static void Equipped()
+	{
+		var names = Resources.LoadAll<ItemInfo>("datas/items").GroupBy(i => i.category).Select(g => g.First().itemName).ToArray();
+		PlayerPrefs.SetFloat("exp", 0);
+		PlayerPrefsX.SetBoolArray("isSlotOpens", names.Select(_ => true).ToArray());
+		PlayerPrefsX.SetStringArray("invenItems_names", names);
+		PlayerPrefsX.SetBoolArray("invenItems_isEquiped", names.Select(_ => true).ToArray());
+		PlayerPrefsX.SetIntArray("invenItems_quantity", names.Select(_ => 1).ToArray());
 	}
 
 	static JCharacter Me() => Object.FindObjectsOfType<JCharacter>().Single(c => c.isLocal && c.enabled);
@@ -26,6 +44,18 @@ public class DeathMatchTests : TestBase
 		var me = Me().transform;
 		var go = PhotonNetwork.InstantiateAs(p, "characters/char_recruit", me.position + me.forward * ahead, Quaternion.LookRotation(away ? me.forward : -me.forward));
 		return go.GetComponent<JCharacterHealth>();
+	}
+
+	[Fact]
+	public void PlayInTheLockerMakesTheRoomAsTheLobbyDoesAndBringsJustTheLockersItems()
+	{
+		Load("2_lobby");
+		TpsUser.ins.gold = 100;
+		Run("wait 1", "click btn_locker", "wait 2", "click listItemEquipedItem(Clone)#2/btn", "click listItemItem(Clone)#1/btn", "click btn_next", "wait 2", "click btn_red", "wait 1");
+		Assert.Equal(("dust", "dust"), (Application.loadedLevelName, (string)PhotonNetwork.room.customProperties["sceneName"]));
+		Assert.NotNull(PhotonNetwork.room.customProperties["content"]);   // GameRoomManager.CreateRoom's stage
+		Assert.Equal(new[] { "slot_Fist", "slot_Pistol" }, Host.Find("root_slots").transform.Cast<Transform>().Select(t => t.name));
+		Assert.Equal(new[] { "Fist", "M9" }, TpsUser.ins.itemsInInven.Select(i => i.itemName));
 	}
 
 	[Fact]
@@ -224,8 +254,8 @@ public class DeathMatchTests : TestBase
 
 	static void Single()
 	{
-		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Host.Start("dust_single");
+		Equipped();
+		Load("dust_single");
 	}
 
 	[Fact]

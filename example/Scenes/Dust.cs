@@ -1,6 +1,5 @@
 using UnityEngine;
 using static Build;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public static partial class Scenes
 {
@@ -8,7 +7,8 @@ public static partial class Scenes
 	// HUD, item bar, chat, team choice; the characters come from TpsPrefabs.
 	static void Dust()
 	{
-		var ui = DustMap(false);
+		var ui = DustMap();
+		Add<DustHost>("DustHost", null);
 		Transform Points(string team, float x)
 		{
 			var root = Go("spawnPoints_" + team).transform;
@@ -44,11 +44,10 @@ public static partial class Scenes
 	}
 
 	/// <summary>What the match and the single-play stage share: user, prefabs, ground and walls, camera rig, sticks, HUD, item bar.</summary>
-	static Transform DustMap(bool single)
+	static Transform DustMap()
 	{
 		var ui = TpsBase("2_lobby");
 		TpsPrefabs();
-		Add<DustHost>("DustHost", null, h => h.single = single);
 		Add<PoolManager>("PoolManager", null);
 
 		void Box(string n, Vector3 pos, Vector3 size) => Add<BoxCollider>(n, null, b => b.size = size).transform.position = pos;
@@ -94,35 +93,12 @@ public static partial class Scenes
 	}
 }
 
-/// <summary>The lobby's part when "dust" is started directly (not from a room): the first item of each kind is
-/// equipped where the slot is empty, and (unless single play) a death-match room is made as GameRoomManager.CreateRoom makes one.</summary>
+/// <summary>The lobby's part when "dust" is reached unconnected (started directly, or from a locker started directly):
+/// it connects as LobbyManager does; DeathMatchManager then makes the room.</summary>
 public class DustHost : MonoBehaviour
 {
-	public bool single;
-
 	void Start()
 	{
-		if (PhotonNetwork.inRoom) return;
-		var u = TpsUser.ins;
-		foreach (var item in u.allItems)
-		{
-			int i = (int)item.category;
-			if (u.equipedItems[i] == null) u.itemsInInven.Add(u.equipedItems[i] = new InvenItemInfo(item.itemName, item, true, 1, item.maxBulletQuatity));
-		}
-		if (single) return;
-		if (PhotonNetwork.insideLobby) OnJoinedLobby();
-		else if (!PhotonNetwork.connected) PhotonNetwork.ConnectToBestCloudServer(App.ins.serverVersion);
-	}
-
-	void OnJoinedLobby()
-	{
-		if (PhotonNetwork.inRoom) return;
-		var s1 = TpsUser.ins.stage.s1;
-		PhotonNetwork.CreateRoom(null, new RoomOptions
-		{
-			maxPlayers = s1.maxPlayers,
-			customRoomProperties = new Hashtable { { "sceneName", s1.sceneName }, { "scoreRed", 0 }, { "scoreBlue", 0 }, { "roundDuratoin", s1.roundDuration } },
-			customRoomPropertiesForLobby = new[] { "sceneName", "scoreRed", "scoreBlue" },
-		}, new TypedLobby());
+		if (!PhotonNetwork.connected) PhotonNetwork.ConnectToBestCloudServer(App.ins.serverVersion);
 	}
 }

@@ -8,7 +8,7 @@ public static partial class Scenes
 	// and grenades with their starting ammo; the player stands at (-10, 0, 0) facing +x, a JAi soldier wanders at (0, 0, -20).
 	static void DustSingle()
 	{
-		DustMap(true);
+		DustMap();
 		var allowed = new[] { (ItemInfo.Type.Knife, 0), (ItemInfo.Type.Pistol, 24), (ItemInfo.Type.Grenade, 2) };
 		var stage = TpsStage("dust_single", 1, System.Array.ConvertAll(allowed, a => a.Item1));
 		stage.s1.mode = Cynotia.Stage.ObjectiveOfS1.ModeName.Mission;

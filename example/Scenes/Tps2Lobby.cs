@@ -51,7 +51,7 @@ public static partial class Scenes
 
 		var rooms = Add<GameRoomManager>("GameRoomManager", ui);
 		var onNext = new UnityEvent<Cynotia.Stage>();
-		onNext.AddListener(_ => rooms.CreateRoom());
+		onNext.AddListener(_ => GameRoomManager.CreateRoom());
 		create.actions_onClickNext = new List<UnityEvent<Cynotia.Stage>> { onNext };
 		rooms.popup_roomList = roomList;
 		rooms.popup_createRoom = create;
