@@ -95,10 +95,12 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 			anim.Play("Idle_melee", 1);
 		}
 
-		// Only equips when that slot holds an item; otherwise no weapon is created.
+		// Only equips when that slot holds an item; otherwise no weapon is created. Only the local
+		// character's choice is the user's (a remote copy's category is its owner's).
 		if(TpsUser.ins.equipedItems[category] != null)
 		{
-			TpsUser.ins.currentEquipIndex = category;
+			if(character.isLocal)
+				TpsUser.ins.currentEquipIndex = category;
 			SelectItem(TpsUser.ins.equipedItems[category].itemInfo.prefabName);
 		}
 	}

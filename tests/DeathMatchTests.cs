@@ -105,31 +105,34 @@ public class DeathMatchTests : TestBase
 	public void BodyShotsHurtHeadshotsDoubleAndAKillIsScoredAndAnnounced()
 	{
 		Start();
-		var enemy = Other("blue", 10, hp: 60);
-		Run("click slot_Rifle", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
-		Assert.Equal(60, enemy.hp);                                  // five untouchable seconds after its spawn
+		Run("click btn_rivalJoins", "click btn_rivalSpawns", "click btn_rivalMoves", "click slot_Rifle", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
+		var enemy = Object.FindObjectsOfType<JCharacterHealth>().Single(h => h != Me().GetComponent<JCharacterHealth>());
+		Assert.Equal((9, 100f), (enemy.gameObject.layer, enemy.hp));   // on the other team; five untouchable seconds after its spawn
 		Run("wait 4", "press btn_fire", "release btn_fire", "wait 0.5");
-		Assert.Equal(60 - 25 * 0.8f, enemy.hp);                      // spine
+		Assert.Equal(100 - 25 * 0.8f, enemy.hp);                     // spine
 		Run("axis Mouse Y 0.0476", "axis Mouse Y 0", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
-		Assert.Equal(0, enemy.hp);                                   // head: 25 x 2
+		Assert.Equal(30, enemy.hp);                                  // head: 25 x 2
+		Run("press btn_fire", "release btn_fire", "wait 0.5");
+		Assert.Equal(0, enemy.hp);
 		Assert.False(enemy.pelvis.rigidbody.isKinematic);
 		Assert.False(enemy.enabled);
-		Assert.Equal((1, 1), (TpsUser.ins.kills, (int)PhotonNetwork.player.customProperties["kills"]));
+		Assert.Equal((1, 1, 12), (TpsUser.ins.kills, (int)PhotonNetwork.player.customProperties["kills"], TpsUser.ins.gold));   // 3 gold a level of the rival's 4
 		Assert.Equal(1, (int)PhotonNetwork.room.customProperties["scoreRed"]);
-		Assert.EndsWith(" kills Enemy", Text("chat_textList"));
+		Assert.EndsWith(" kills Rival", Text("chat_textList"));
 		Assert.Contains("Head Shot!", string.Join("\n", Host.Show()));
+		Run("click btn_rivalLeaves");
+		Assert.False(enemy);
 	}
 
 	[Fact]
 	public void AtZeroHpThePlayerFallsCountsADeathAndRespawns()
 	{
 		Start();
-		var other = Other("blue", 5).photonView;
 		var me = Me();
-		PhotonNetwork.ReceiveRpc(other.owner, me.photonView, "Rpc_applyDmg", other.owner, 40f, "spine", Vector3.right);
-		Assert.Equal(60, me.GetComponent<JCharacterHealth>().hp);
-		Assert.Equal(1, Host.Find("sprite_blood").GetComponent<UIWidget>().alpha);
-		PhotonNetwork.ReceiveRpc(other.owner, me.photonView, "Rpc_applyDmg", other.owner, 40f, "head", Vector3.right);
+		Run("click btn_rivalJoins", "click btn_rivalSpawns", "click btn_rivalFires");
+		Assert.Equal(80, me.GetComponent<JCharacterHealth>().hp);
+		Assert.InRange(Host.Find("sprite_blood").GetComponent<UIWidget>().alpha, 0.5f, 1);   // fading since the hit
+		Run("click btn_rivalFires", "click btn_rivalFires", "click btn_rivalFires", "click btn_rivalFires");
 		Assert.False(me.GetComponent<JCharacterHealth>().head.rigidbody.isKinematic);
 		Assert.Equal((1, 1), (TpsUser.ins.deaths, (int)PhotonNetwork.player.customProperties["deaths"]));
 		Run("wait 3.5");
@@ -174,12 +177,11 @@ public class DeathMatchTests : TestBase
 	public void ChatReachesTheRoomWithTheSenderAndFades()
 	{
 		Start();
-		var other = PhotonNetwork.AddRemotePlayer("Enemy");
-		Run("set input_chat hello", "submit input_chat");
+		Run("click btn_rivalJoins", "set input_chat hello", "submit input_chat");
 		var sent = PhotonNetwork.sentRpcs.Last(r => r.method == "SendChatMessage");
 		Assert.Equal(new object[] { " hello", "red" }, sent.args);
-		PhotonNetwork.ReceiveRpc(other, Host.Find("Chat").GetComponent<PhotonView>(), "SendChatMessage", " hi", "blue");
-		Assert.Equal(new[] { "[99ff00]  " + PhotonNetwork.player.name + ": [-]: hello", "[99ff00]  Enemy: [-]: hi" }, Host.Find("chat_textList").GetComponent<UITextList>().paragraphs.ToArray());
+		Run("click btn_rivalChats");
+		Assert.Equal(new[] { "[99ff00]  " + PhotonNetwork.player.name + ": [-]: hello", "[99ff00]  Rival: [-]: gg" }, Host.Find("chat_textList").GetComponent<UITextList>().paragraphs.ToArray());
 		Assert.Equal(1, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);
 		Run("wait 6.5");
 		Assert.Equal(0, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);

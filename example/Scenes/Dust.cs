@@ -1,5 +1,6 @@
 using UnityEngine;
 using static Build;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public static partial class Scenes
 {
@@ -41,6 +42,64 @@ public static partial class Scenes
 		Button("btn_red", teams, dm, "OnClick_red", "Red");
 		Button("btn_blue", teams, dm, "OnClick_blue", "Blue");
 		dm.panel_teamSelect = teams.gameObject;
+		Rival(ui, dm);
+	}
+
+	/// <summary>The host's stand-in for another player's client ("OtherPlayers/btn_..."), as in cynotia_multi1: a rival joins,
+	/// spawns (again, once dead) with the project's character prefab and a rifle on the team you did not take, comes 10 m in
+	/// front of you, shoots you, cuts you from behind with its knife (the hit its client reports), chats and leaves. It sends
+	/// only what its client would send: properties, instantiation, destroy, position updates and RPCs; your shots, knife and
+	/// grenades hurt it through the game's own damage path.</summary>
+	static void Rival(Transform ui, DeathMatchManager dm)
+	{
+		var root = Go("OtherPlayers", ui).transform;
+		root.localPosition = new Vector3(560, -300, 0);
+		var info = Resources.Load<TpsCharacterInfo>("datas/tpsCharacterInfos/recruit");
+		PhotonPlayer rival = null;
+		GameObject body = null;
+		PhotonView View() => body.GetComponent<PhotonView>();
+		Transform Me() => System.Array.Find(Object.FindObjectsOfType<JCharacter>(), c => c.isLocal && c.enabled).transform;
+		// Its client changes weapon as the owner of a character does (TpsWeaponManager.OnItemSelected).
+		void Hold(ItemInfo.Type type, string prefab)
+		{
+			if ((int)rival.customProperties["selectedItemCategory"] == (int)type) return;
+			rival.SetCustomProperties(new Hashtable { { "selectedItemCategory", (int)type } });
+			PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_weaponChange", prefab);
+		}
+		Button("btn_rivalJoins", root, () => rival = PhotonNetwork.AddRemotePlayer("Rival"), "Rival joins");
+		Button("btn_rivalSpawns", root, () =>
+		{
+			string team = (string)PhotonNetwork.player.customProperties["team"] == "blue" ? "red" : "blue";
+			var props = new Hashtable { { "team", team }, { "lv", 4 }, { "characterName", info.characterName }, { "selectedItemCategory", (int)ItemInfo.Type.Rifle },
+				{ "initHp", info.hp }, { "hp", info.hp } };
+			if (!body) { props.Add("kills", 0); props.Add("deaths", 0); }
+			rival.SetCustomProperties(props);
+			if (body) Object.Destroy(body);
+			var at = (team == "blue" ? dm.spawnPoints_blue : dm.spawnPoints_red)[0];
+			body = PhotonNetwork.InstantiateAs(rival, "characters/" + info.prefabName, at.position, at.rotation);
+		}, "Rival spawns");
+		Button("btn_rivalMoves", root, () =>
+		{
+			var me = Me();
+			PhotonNetwork.ReceiveSerialize(View(), me.position + me.forward * 10, Vector3.zero, -me.forward, me.position + Vector3.up * 1.5f);
+		}, "Rival comes in front of you");
+		Button("btn_rivalFires", root, () =>
+		{
+			var me = Me();
+			Hold(ItemInfo.Type.Rifle, "rifle_ak47");
+			var muzzle = body.GetComponent<TpsWeaponManager>().weapon.fireRoot.position;
+			PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_fire", muzzle, Quaternion.LookRotation(me.position + Vector3.up * 1.35f - muzzle));
+			PhotonNetwork.ReceiveRpc(rival, me.GetComponent<PhotonView>(), "Rpc_applyDmg", rival, 20f, "spine", -me.forward);   // its AK47's 25 on your spine (0.8)
+		}, "Rival shoots you");
+		Button("btn_rivalCuts", root, () =>
+		{
+			var me = Me();
+			Hold(ItemInfo.Type.Knife, "knife_combat");
+			PhotonNetwork.ReceiveSerialize(View(), me.position - me.forward, Vector3.zero, me.forward, me.position + Vector3.up);
+			PhotonNetwork.ReceiveRpc(rival, me.GetComponent<PhotonView>(), "Rpc_applyMeleeAttack", rival, 35f, "spine", me.forward);   // its knife's power
+		}, "Rival cuts you from behind");
+		Button("btn_rivalChats", root, () => PhotonNetwork.ReceiveRpc(rival, ChatAndMsgManager.ins.photonView, "SendChatMessage", " gg", rival.customProperties["team"]), "Rival chats");
+		Button("btn_rivalLeaves", root, () => { PhotonNetwork.RemoveRemotePlayer(rival); body = null; }, "Rival leaves");
 	}
 
 	/// <summary>What the match and the single-play stage share: user, prefabs, ground and walls, camera rig, sticks, HUD, item bar.</summary>
