@@ -129,8 +129,8 @@ public class Bullet : MonoBehaviour {
 				if(pViewShooter != null)
 				{
 					// Only the shooter's own client sends damage, so each networked hit is applied
-					// once and not once per client.
-					if(pViewShooter.owner == PhotonNetwork.player)
+					// once and not once per client; offline (single play) this client is the only one.
+					if(!PhotonNetwork.connected || pViewShooter.owner == PhotonNetwork.player)
 					{
 						hit.transform.SendMessage("ApplyDmg", new DamageInfo(pViewShooter.owner, power, transform.forward), SendMessageOptions.DontRequireReceiver);
 					}

@@ -217,6 +217,12 @@ public class JCharacterHealth : Photon.MonoBehaviour
     {
         if (isUntouchable)
             return;
+        // Offline (single play) the hit is applied here, as in ApplyDmg.
+        if (!PhotonNetwork.connected)
+        {
+            Rpc_applyDmg(attaker.GetPhotonView().owner, dmg, string.Empty, attackDir);
+            return;
+        }
         if (attaker.GetPhotonView().owner != PhotonNetwork.player)
             return;
 

@@ -277,6 +277,22 @@ public class DeathMatchTests : TestBase
 	}
 
 	[Fact]
+	public void InSinglePlayAPistolShotAndAGrenadeHurtTheAi()
+	{
+		Single();
+		var soldier = Object.FindObjectOfType<JAi>();
+		var ai = soldier.GetComponent<JCharacterHealth>();
+		var me = Me().transform;
+		Run("wait 5", "click slot_Pistol", "axis Mouse Y -0.0476", "axis Mouse Y 0", "wait 1");   // aimed a little low
+		soldier.transform.position = me.position + me.forward * 2.5f;            // it has come at me: it stands and strikes
+		soldier.target = me;
+		Run("wait 1", "press btn_fire", "release btn_fire", "wait 0.3");
+		Assert.Equal(100 - 30 * 0.8f, ai.hp);                                    // the Desert Eagle's 30 on its spine
+		Run("click slot_Grenade", "axis Mouse Y -2", "axis Mouse Y 0", "wait 1", "press btn_fire", "release btn_fire", "wait 3");   // thrown at the ground ahead
+		Assert.InRange(ai.hp, 0, 75);
+	}
+
+	[Fact]
 	public void TheSingleStageAllowsOnlyItsItemsWithTheirStartingAmmo()
 	{
 		Single();
