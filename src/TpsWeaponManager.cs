@@ -124,6 +124,9 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 		if(TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
 			return;
 		StopCoroutine("IEnum_afterOnWeaponEquiped");
+		// With no grenade left, none is taken.
+		if(index == (int)ItemInfo.Type.Grenade && TpsUser.ins.equipedItems[index].bulletQuantity <= 0)
+			return;
 		// Leaving a held grenade puts it away first: Rpc_changeGrenadeToOther goes back to the last
 		// weapon on all clients, then selects the new slot.
 		if(weapon && weapon.type == (int)ItemInfo.Type.Grenade)

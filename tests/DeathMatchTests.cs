@@ -170,7 +170,10 @@ public class DeathMatchTests : TestBase
 		Run("wait 5", "click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 3");
 		Assert.InRange(far.hp, 0, 99);
 		Assert.Equal(100, mate.hp);
-		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown (the data gave the grenade a magazine of 1, so a throw cost two)
+		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown
+		for (int i = 0; i < 2; i++) Run("click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 1");
+		Run("click slot_Grenade", "wait 1");
+		Assert.Equal((0, "Combat Knife"), (TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity, Text("lb_weaponName")));   // none left, none taken
 	}
 
 	[Fact]
