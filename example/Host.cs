@@ -11,6 +11,7 @@ public static class Host
 {
 	public const string DefaultScene = "cynotia_1_title";
 	public const float StepAfterCommand = 0.1f;
+	static float step = StepAfterCommand;   // "step SECONDS" changes it, e.g. for a double tap quicker than 0.1 s
 
 	class HostError : Exception { public HostError(string m) : base(m) { } }
 
@@ -19,6 +20,7 @@ public static class Host
 		SystemLanguage language = SystemLanguage.English)
 	{
 		PlayerLoop.Reset();
+		step = StepAfterCommand;
 		Application.SetPlatform(platform);
 		Application.SetSystemLanguage(language);
 		Application.SetDataPath(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "example_data", "Assets")).FullName);   // captures land beside it, not in the repo
@@ -49,6 +51,7 @@ public static class Host
 				case "show": return Show();
 				case "inspect": return Inspect(Need(arg));
 				case "wait": PlayerLoop.Run(Num(arg)); return outp;
+				case "step": step = Num(arg); return outp;
 				case "load": Load(arg); return outp;
 				case "click": UICamera.Click(Need(arg)); break;
 				case "press": UICamera.Press(Need(arg), true); break;
@@ -75,9 +78,9 @@ public static class Host
 					if (wh.Length != 2) throw new HostError("usage: screen WIDTH HEIGHT");
 					Screen.SetResolution((int)Num(wh[0]), (int)Num(wh[1]), true);
 					break;
-				default: throw new HostError("unknown command '" + cmd + "' (click press release tap set submit key axis mouse wait show inspect load quit)");
+				default: throw new HostError("unknown command '" + cmd + "' (click press release tap set submit key axis mouse wait step show inspect load quit)");
 			}
-			PlayerLoop.Run(StepAfterCommand);
+			PlayerLoop.Run(step);
 		}
 		catch (HostError e) { outp.Add("error: " + e.Message); }
 		catch (Exception e)

@@ -15,7 +15,7 @@ public static class Program
 			Host.Start(scene, platform, lang);
 		}
 		catch (Exception e) { Console.WriteLine("error: " + e.Message); return 1; }
-		Console.WriteLine("loaded " + scene + "; commands: click press release PATH, tap PATH, set PATH VALUE, submit PATH, key KEYCODE, axis NAME VALUE, mouse X Y, wait SECONDS, show, inspect PATH, load SCENE, quit");
+		Console.WriteLine("loaded " + scene + "; commands: click press release PATH, tap PATH, set PATH VALUE, submit PATH, key KEYCODE, axis NAME VALUE, mouse X Y, wait SECONDS, step SECONDS, show, inspect PATH, load SCENE, quit");
 		bool echo = Console.IsInputRedirected;
 		string line;
 		while ((line = Console.ReadLine()) != null && line.Trim() != "quit")

@@ -216,14 +216,12 @@ public class DeathMatchTests : TestBase
 	{
 		Start();
 		var health = Me().GetComponent<JCharacterHealth>();
-		var jump = Host.Find("btn_jump");                               // a double tap, quicker than the host's 0.1 s per command
-		foreach (var down in new[] { true, false, true, false }) { UICamera.Press(jump, down); PlayerLoop.Run(0.05f); }
-		Run("wait 0.5");
+		Run("step 0.05", "press btn_jump", "release btn_jump", "press btn_jump", "release btn_jump", "step 0.1", "wait 0.5");   // a double tap quicker than 0.1 s a command
 		Assert.InRange(health.stamina, 60, 62);                      // 80 - 20, refilling 1 per 0.3 s
-		Run("wait 2");
-		Me().transform.position += Vector3.up * 12;                   // as if off a roof
-		Run("wait 3");
-		Assert.InRange(health.hp, 1, 80);
+		Run("wait 2", "axis Mouse X 4.2857", "axis Mouse X 0", "axis Vertical 1", "wait 3",                  // to the ledge's wall
+			"press btn_jump", "release btn_jump", "wait 0.2", "axis Vertical 0", "wait 0.5", "axis Vertical 1", "wait 1.5",   // onto it, to the roof's wall
+			"press btn_jump", "release btn_jump", "wait 0.2", "axis Vertical 0", "wait 0.5", "axis Vertical 1", "wait 3.5", "axis Vertical 0", "wait 1");
+		Assert.InRange(health.hp, 1, 80);                            // onto the roof and off its back: a 7.6 m fall
 	}
 
 	[Fact]

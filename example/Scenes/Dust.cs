@@ -113,6 +113,7 @@ public static partial class Scenes
 		Box("ground", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 		Box("wall_high", new Vector3(0, 3, 6), new Vector3(10, 6, 1));       // wall-jump
 		Box("ledge", new Vector3(-10, 1.7f, -8), new Vector3(10, 3.4f, 5));  // right of the red spawn: a wall-jump catches its edge (3.4 m), then climb onto it
+		Box("roof", new Vector3(-10, 5.5f, -9.5f), new Vector3(10, 4.2f, 2));  // on the ledge's back: another wall-jump and climb reach 7.6 m, high enough to be hurt falling off
 		Box("crate", new Vector3(6, 0.5f, -6), new Vector3(2, 1, 2));        // climb over
 		var camRoot = Add<TpsCamRoot>("TpsCamRoot", null, r => { r.layerMask_forCam = 1; r.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); });
 		var tpsCam = Add<TpsCam>("TpsCam", camRoot.transform, c => { c.aimingRoot = camRoot.transform; c.layerMask = 1 | 1 << 21; c.positionDampSpeed = 10; });
