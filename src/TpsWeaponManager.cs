@@ -103,6 +103,11 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 				TpsUser.ins.currentEquipIndex = category;
 			SelectItem(TpsUser.ins.equipedItems[category].itemInfo.prefabName);
 		}
+		// A remote copy holds its owner's category even when this user has no item of it.
+		else if(!character.isLocal && PhotonNetwork.inRoom)
+		{
+			SelectItem(TpsUser.ins.allItems.Find(x => (int)x.category == category).prefabName);
+		}
 	}
 	void OnDestroy()
 	{

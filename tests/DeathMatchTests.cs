@@ -56,6 +56,9 @@ public class DeathMatchTests : TestBase
 		Assert.NotNull(PhotonNetwork.room.customProperties["content"]);   // GameRoomManager.CreateRoom's stage
 		Assert.Equal(new[] { "slot_Fist", "slot_Pistol" }, Host.Find("root_slots").transform.Cast<Transform>().Select(t => t.name));
 		Assert.Equal(new[] { "Fist", "M9" }, TpsUser.ins.itemsInInven.Select(i => i.itemName));
+		Run("click btn_rivalJoins", "click btn_rivalSpawns", "wait 0.5");
+		var rival = Object.FindObjectsOfType<TpsWeaponManager>().Single(w => w != Me().weaponManager);
+		Assert.Equal("rifle_ak47(Clone)", rival.weapon.name);             // its rifle, though this player owns none
 	}
 
 	[Fact]
