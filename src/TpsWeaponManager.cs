@@ -95,11 +95,18 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 			anim.Play("Idle_melee", 1);
 		}
 
-		// Only equips when that slot holds an item; otherwise no weapon is created.
+		// Only equips when that slot holds an item; otherwise no weapon is created. Only the local
+		// character's choice is the user's (a remote copy's category is its owner's).
 		if(TpsUser.ins.equipedItems[category] != null)
 		{
-			TpsUser.ins.currentEquipIndex = category;
+			if(character.isLocal)
+				TpsUser.ins.currentEquipIndex = category;
 			SelectItem(TpsUser.ins.equipedItems[category].itemInfo.prefabName);
+		}
+		// A remote copy holds its owner's category even when this user has no item of it.
+		else if(!character.isLocal && PhotonNetwork.inRoom)
+		{
+			SelectItem(TpsUser.ins.allItems.Find(x => (int)x.category == category).prefabName);
 		}
 	}
 	void OnDestroy()
@@ -122,6 +129,9 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 		if(TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
 			return;
 		StopCoroutine("IEnum_afterOnWeaponEquiped");
+		// With no grenade left, none is taken.
+		if(index == (int)ItemInfo.Type.Grenade && TpsUser.ins.equipedItems[index].bulletQuantity <= 0)
+			return;
 		// Leaving a held grenade puts it away first: Rpc_changeGrenadeToOther goes back to the last
 		// weapon on all clients, then selects the new slot.
 		if(weapon && weapon.type == (int)ItemInfo.Type.Grenade)

@@ -7,13 +7,31 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 /// <summary>The "dust" death match: spawn, weapons, health and death, chat; other players come through the Photon stand-in.</summary>
 public class DeathMatchTests : TestBase
 {
-	// The item bar's static event outlives PlayerLoop.Reset (a scene unload would have unsubscribed).
 	static void Start(string team = "btn_red")
 	{
-		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Host.Start("dust");
+		Equipped();
+		Load("dust");
 		Host.Exec("click " + team);
 		Host.Exec("wait 1");
+	}
+
+	// The item bar's static event outlives PlayerLoop.Reset (a scene unload would have unsubscribed).
+	static void Load(string scene)
+	{
+		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Host.Start(scene);
+	}
+
+	// A player's saved data as the locker leaves it (TpsUser.Save_slotOpens, Save_itemsInInven) after opening every slot
+	// and buying the first item of each kind.
+	static void Equipped()
+	{
+		var names = Resources.LoadAll<ItemInfo>("datas/items").GroupBy(i => i.category).Select(g => g.First().itemName).ToArray();
+		PlayerPrefs.SetFloat("exp", 0);
+		PlayerPrefsX.SetBoolArray("isSlotOpens", names.Select(_ => true).ToArray());
+		PlayerPrefsX.SetStringArray("invenItems_names", names);
+		PlayerPrefsX.SetBoolArray("invenItems_isEquiped", names.Select(_ => true).ToArray());
+		PlayerPrefsX.SetIntArray("invenItems_quantity", names.Select(_ => 1).ToArray());
 	}
 
 	static JCharacter Me() => Object.FindObjectsOfType<JCharacter>().Single(c => c.isLocal && c.enabled);
@@ -26,6 +44,21 @@ public class DeathMatchTests : TestBase
 		var me = Me().transform;
 		var go = PhotonNetwork.InstantiateAs(p, "characters/char_recruit", me.position + me.forward * ahead, Quaternion.LookRotation(away ? me.forward : -me.forward));
 		return go.GetComponent<JCharacterHealth>();
+	}
+
+	[Fact]
+	public void PlayInTheLockerMakesTheRoomAsTheLobbyDoesAndBringsJustTheLockersItems()
+	{
+		Load("2_lobby");
+		TpsUser.ins.gold = 100;
+		Run("wait 1", "click btn_locker", "wait 2", "click listItemEquipedItem(Clone)#2/btn", "click listItemItem(Clone)#1/btn", "click btn_next", "wait 2", "click btn_red", "wait 1");
+		Assert.Equal(("dust", "dust"), (Application.loadedLevelName, (string)PhotonNetwork.room.customProperties["sceneName"]));
+		Assert.NotNull(PhotonNetwork.room.customProperties["content"]);   // GameRoomManager.CreateRoom's stage
+		Assert.Equal(new[] { "slot_Fist", "slot_Pistol" }, Host.Find("root_slots").transform.Cast<Transform>().Select(t => t.name));
+		Assert.Equal(new[] { "Fist", "M9" }, TpsUser.ins.itemsInInven.Select(i => i.itemName));
+		Run("click btn_rivalJoins", "click btn_rivalSpawns", "wait 0.5");
+		var rival = Object.FindObjectsOfType<TpsWeaponManager>().Single(w => w != Me().weaponManager);
+		Assert.Equal("rifle_ak47(Clone)", rival.weapon.name);             // its rifle, though this player owns none
 	}
 
 	[Fact]
@@ -75,31 +108,34 @@ public class DeathMatchTests : TestBase
 	public void BodyShotsHurtHeadshotsDoubleAndAKillIsScoredAndAnnounced()
 	{
 		Start();
-		var enemy = Other("blue", 10, hp: 60);
-		Run("click slot_Rifle", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
-		Assert.Equal(60, enemy.hp);                                  // five untouchable seconds after its spawn
+		Run("click btn_rivalJoins", "click btn_rivalSpawns", "click btn_rivalMoves", "click slot_Rifle", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
+		var enemy = Object.FindObjectsOfType<JCharacterHealth>().Single(h => h != Me().GetComponent<JCharacterHealth>());
+		Assert.Equal((9, 100f), (enemy.gameObject.layer, enemy.hp));   // on the other team; five untouchable seconds after its spawn
 		Run("wait 4", "press btn_fire", "release btn_fire", "wait 0.5");
-		Assert.Equal(60 - 25 * 0.8f, enemy.hp);                      // spine
+		Assert.Equal(100 - 25 * 0.8f, enemy.hp);                     // spine
 		Run("axis Mouse Y 0.0476", "axis Mouse Y 0", "wait 1", "press btn_fire", "release btn_fire", "wait 0.5");
-		Assert.Equal(0, enemy.hp);                                   // head: 25 x 2
+		Assert.Equal(30, enemy.hp);                                  // head: 25 x 2
+		Run("press btn_fire", "release btn_fire", "wait 0.5");
+		Assert.Equal(0, enemy.hp);
 		Assert.False(enemy.pelvis.rigidbody.isKinematic);
 		Assert.False(enemy.enabled);
-		Assert.Equal((1, 1), (TpsUser.ins.kills, (int)PhotonNetwork.player.customProperties["kills"]));
+		Assert.Equal((1, 1, 12), (TpsUser.ins.kills, (int)PhotonNetwork.player.customProperties["kills"], TpsUser.ins.gold));   // 3 gold a level of the rival's 4
 		Assert.Equal(1, (int)PhotonNetwork.room.customProperties["scoreRed"]);
-		Assert.EndsWith(" kills Enemy", Text("chat_textList"));
+		Assert.EndsWith(" kills Rival", Text("chat_textList"));
 		Assert.Contains("Head Shot!", string.Join("\n", Host.Show()));
+		Run("click btn_rivalLeaves");
+		Assert.False(enemy);
 	}
 
 	[Fact]
 	public void AtZeroHpThePlayerFallsCountsADeathAndRespawns()
 	{
 		Start();
-		var other = Other("blue", 5).photonView;
 		var me = Me();
-		PhotonNetwork.ReceiveRpc(other.owner, me.photonView, "Rpc_applyDmg", other.owner, 40f, "spine", Vector3.right);
-		Assert.Equal(60, me.GetComponent<JCharacterHealth>().hp);
-		Assert.Equal(1, Host.Find("sprite_blood").GetComponent<UIWidget>().alpha);
-		PhotonNetwork.ReceiveRpc(other.owner, me.photonView, "Rpc_applyDmg", other.owner, 40f, "head", Vector3.right);
+		Run("click btn_rivalJoins", "click btn_rivalSpawns", "click btn_rivalFires");
+		Assert.Equal(80, me.GetComponent<JCharacterHealth>().hp);
+		Assert.InRange(Host.Find("sprite_blood").GetComponent<UIWidget>().alpha, 0.5f, 1);   // fading since the hit
+		Run("click btn_rivalFires", "click btn_rivalFires", "click btn_rivalFires", "click btn_rivalFires");
 		Assert.False(me.GetComponent<JCharacterHealth>().head.rigidbody.isKinematic);
 		Assert.Equal((1, 1), (TpsUser.ins.deaths, (int)PhotonNetwork.player.customProperties["deaths"]));
 		Run("wait 3.5");
@@ -137,19 +173,21 @@ public class DeathMatchTests : TestBase
 		Run("wait 5", "click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 3");
 		Assert.InRange(far.hp, 0, 99);
 		Assert.Equal(100, mate.hp);
-		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown (the data gave the grenade a magazine of 1, so a throw cost two)
+		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown
+		for (int i = 0; i < 2; i++) Run("click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 1");
+		Run("click slot_Grenade", "wait 1");
+		Assert.Equal((0, "Combat Knife"), (TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity, Text("lb_weaponName")));   // none left, none taken
 	}
 
 	[Fact]
 	public void ChatReachesTheRoomWithTheSenderAndFades()
 	{
 		Start();
-		var other = PhotonNetwork.AddRemotePlayer("Enemy");
-		Run("set input_chat hello", "submit input_chat");
+		Run("click btn_rivalJoins", "set input_chat hello", "submit input_chat");
 		var sent = PhotonNetwork.sentRpcs.Last(r => r.method == "SendChatMessage");
 		Assert.Equal(new object[] { " hello", "red" }, sent.args);
-		PhotonNetwork.ReceiveRpc(other, Host.Find("Chat").GetComponent<PhotonView>(), "SendChatMessage", " hi", "blue");
-		Assert.Equal(new[] { "[99ff00]  " + PhotonNetwork.player.name + ": [-]: hello", "[99ff00]  Enemy: [-]: hi" }, Host.Find("chat_textList").GetComponent<UITextList>().paragraphs.ToArray());
+		Run("click btn_rivalChats");
+		Assert.Equal(new[] { "[99ff00]  " + PhotonNetwork.player.name + ": [-]: hello", "[99ff00]  Rival: [-]: gg" }, Host.Find("chat_textList").GetComponent<UITextList>().paragraphs.ToArray());
 		Assert.Equal(1, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);
 		Run("wait 6.5");
 		Assert.Equal(0, Host.Find("chat_textArea").GetComponent<UILabel>().alpha);
@@ -181,14 +219,12 @@ public class DeathMatchTests : TestBase
 	{
 		Start();
 		var health = Me().GetComponent<JCharacterHealth>();
-		var jump = Host.Find("btn_jump");                               // a double tap, quicker than the host's 0.1 s per command
-		foreach (var down in new[] { true, false, true, false }) { UICamera.Press(jump, down); PlayerLoop.Run(0.05f); }
-		Run("wait 0.5");
+		Run("step 0.05", "press btn_jump", "release btn_jump", "press btn_jump", "release btn_jump", "step 0.1", "wait 0.5");   // a double tap quicker than 0.1 s a command
 		Assert.InRange(health.stamina, 60, 62);                      // 80 - 20, refilling 1 per 0.3 s
-		Run("wait 2");
-		Me().transform.position += Vector3.up * 12;                   // as if off a roof
-		Run("wait 3");
-		Assert.InRange(health.hp, 1, 80);
+		Run("wait 2", "axis Mouse X 4.2857", "axis Mouse X 0", "axis Vertical 1", "wait 3",                  // to the ledge's wall
+			"press btn_jump", "release btn_jump", "wait 0.2", "axis Vertical 0", "wait 0.5", "axis Vertical 1", "wait 1.5",   // onto it, to the roof's wall
+			"press btn_jump", "release btn_jump", "wait 0.2", "axis Vertical 0", "wait 0.5", "axis Vertical 1", "wait 3.5", "axis Vertical 0", "wait 1");
+		Assert.InRange(health.hp, 1, 80);                            // onto the roof and off its back: a 7.6 m fall
 	}
 
 	[Fact]
@@ -224,8 +260,8 @@ public class DeathMatchTests : TestBase
 
 	static void Single()
 	{
-		typeof(ItemSelector).GetField("onItemSelected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Host.Start("dust_single");
+		Equipped();
+		Load("dust_single");
 	}
 
 	[Fact]
@@ -242,6 +278,22 @@ public class DeathMatchTests : TestBase
 		Assert.Equal(me.transform, ai.target);
 		Assert.InRange(Vector3.Distance(ai.transform.position, me.transform.position), 1, 2.5f);
 		Assert.Contains("attack_voice", ai.audio.played);                      // the knife swing (its clip's event)
+	}
+
+	[Fact]
+	public void InSinglePlayAPistolShotAndAGrenadeHurtTheAi()
+	{
+		Single();
+		var soldier = Object.FindObjectOfType<JAi>();
+		var ai = soldier.GetComponent<JCharacterHealth>();
+		var me = Me().transform;
+		Run("wait 5", "click slot_Pistol", "axis Mouse Y -0.0476", "axis Mouse Y 0", "wait 1");   // aimed a little low
+		soldier.transform.position = me.position + me.forward * 2.5f;            // it has come at me: it stands and strikes
+		soldier.target = me;
+		Run("wait 1", "press btn_fire", "release btn_fire", "wait 0.3");
+		Assert.Equal(100 - 30 * 0.8f, ai.hp);                                    // the Desert Eagle's 30 on its spine
+		Run("click slot_Grenade", "axis Mouse Y -2", "axis Mouse Y 0", "wait 1", "press btn_fire", "release btn_fire", "wait 3");   // thrown at the ground ahead
+		Assert.InRange(ai.hp, 0, 75);
 	}
 
 	[Fact]

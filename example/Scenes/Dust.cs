@@ -8,7 +8,8 @@ public static partial class Scenes
 	// HUD, item bar, chat, team choice; the characters come from TpsPrefabs.
 	static void Dust()
 	{
-		var ui = DustMap(false);
+		var ui = DustMap();
+		Add<DustHost>("DustHost", null);
 		Transform Points(string team, float x)
 		{
 			var root = Go("spawnPoints_" + team).transform;
@@ -41,20 +42,78 @@ public static partial class Scenes
 		Button("btn_red", teams, dm, "OnClick_red", "Red");
 		Button("btn_blue", teams, dm, "OnClick_blue", "Blue");
 		dm.panel_teamSelect = teams.gameObject;
+		Rival(ui, dm);
+	}
+
+	/// <summary>The host's stand-in for another player's client ("OtherPlayers/btn_..."), as in cynotia_multi1: a rival joins,
+	/// spawns (again, once dead) with the project's character prefab and a rifle on the team you did not take, comes 10 m in
+	/// front of you, shoots you, cuts you from behind with its knife (the hit its client reports), chats and leaves. It sends
+	/// only what its client would send: properties, instantiation, destroy, position updates and RPCs; your shots, knife and
+	/// grenades hurt it through the game's own damage path.</summary>
+	static void Rival(Transform ui, DeathMatchManager dm)
+	{
+		var root = Go("OtherPlayers", ui).transform;
+		root.localPosition = new Vector3(560, -300, 0);
+		var info = Resources.Load<TpsCharacterInfo>("datas/tpsCharacterInfos/recruit");
+		PhotonPlayer rival = null;
+		GameObject body = null;
+		PhotonView View() => body.GetComponent<PhotonView>();
+		Transform Me() => System.Array.Find(Object.FindObjectsOfType<JCharacter>(), c => c.isLocal && c.enabled).transform;
+		// Its client changes weapon as the owner of a character does (TpsWeaponManager.OnItemSelected).
+		void Hold(ItemInfo.Type type, string prefab)
+		{
+			if ((int)rival.customProperties["selectedItemCategory"] == (int)type) return;
+			rival.SetCustomProperties(new Hashtable { { "selectedItemCategory", (int)type } });
+			PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_weaponChange", prefab);
+		}
+		Button("btn_rivalJoins", root, () => rival = PhotonNetwork.AddRemotePlayer("Rival"), "Rival joins");
+		Button("btn_rivalSpawns", root, () =>
+		{
+			string team = (string)PhotonNetwork.player.customProperties["team"] == "blue" ? "red" : "blue";
+			var props = new Hashtable { { "team", team }, { "lv", 4 }, { "characterName", info.characterName }, { "selectedItemCategory", (int)ItemInfo.Type.Rifle },
+				{ "initHp", info.hp }, { "hp", info.hp } };
+			if (!body) { props.Add("kills", 0); props.Add("deaths", 0); }
+			rival.SetCustomProperties(props);
+			if (body) Object.Destroy(body);
+			var at = (team == "blue" ? dm.spawnPoints_blue : dm.spawnPoints_red)[0];
+			body = PhotonNetwork.InstantiateAs(rival, "characters/" + info.prefabName, at.position, at.rotation);
+		}, "Rival spawns");
+		Button("btn_rivalMoves", root, () =>
+		{
+			var me = Me();
+			PhotonNetwork.ReceiveSerialize(View(), me.position + me.forward * 10, Vector3.zero, -me.forward, me.position + Vector3.up * 1.5f);
+		}, "Rival comes in front of you");
+		Button("btn_rivalFires", root, () =>
+		{
+			var me = Me();
+			Hold(ItemInfo.Type.Rifle, "rifle_ak47");
+			var muzzle = body.GetComponent<TpsWeaponManager>().weapon.fireRoot.position;
+			PhotonNetwork.ReceiveRpc(rival, View(), "Rpc_fire", muzzle, Quaternion.LookRotation(me.position + Vector3.up * 1.35f - muzzle));
+			PhotonNetwork.ReceiveRpc(rival, me.GetComponent<PhotonView>(), "Rpc_applyDmg", rival, 20f, "spine", -me.forward);   // its AK47's 25 on your spine (0.8)
+		}, "Rival shoots you");
+		Button("btn_rivalCuts", root, () =>
+		{
+			var me = Me();
+			Hold(ItemInfo.Type.Knife, "knife_combat");
+			PhotonNetwork.ReceiveSerialize(View(), me.position - me.forward, Vector3.zero, me.forward, me.position + Vector3.up);
+			PhotonNetwork.ReceiveRpc(rival, me.GetComponent<PhotonView>(), "Rpc_applyMeleeAttack", rival, 35f, "spine", me.forward);   // its knife's power
+		}, "Rival cuts you from behind");
+		Button("btn_rivalChats", root, () => PhotonNetwork.ReceiveRpc(rival, ChatAndMsgManager.ins.photonView, "SendChatMessage", " gg", rival.customProperties["team"]), "Rival chats");
+		Button("btn_rivalLeaves", root, () => { PhotonNetwork.RemoveRemotePlayer(rival); body = null; }, "Rival leaves");
 	}
 
 	/// <summary>What the match and the single-play stage share: user, prefabs, ground and walls, camera rig, sticks, HUD, item bar.</summary>
-	static Transform DustMap(bool single)
+	static Transform DustMap()
 	{
 		var ui = TpsBase("2_lobby");
 		TpsPrefabs();
-		Add<DustHost>("DustHost", null, h => h.single = single);
 		Add<PoolManager>("PoolManager", null);
 
 		void Box(string n, Vector3 pos, Vector3 size) => Add<BoxCollider>(n, null, b => b.size = size).transform.position = pos;
 		Box("ground", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 		Box("wall_high", new Vector3(0, 3, 6), new Vector3(10, 6, 1));       // wall-jump
 		Box("ledge", new Vector3(-10, 1.7f, -8), new Vector3(10, 3.4f, 5));  // right of the red spawn: a wall-jump catches its edge (3.4 m), then climb onto it
+		Box("roof", new Vector3(-10, 5.5f, -9.5f), new Vector3(10, 4.2f, 2));  // on the ledge's back: another wall-jump and climb reach 7.6 m, high enough to be hurt falling off
 		Box("crate", new Vector3(6, 0.5f, -6), new Vector3(2, 1, 2));        // climb over
 		var camRoot = Add<TpsCamRoot>("TpsCamRoot", null, r => { r.layerMask_forCam = 1; r.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); });
 		var tpsCam = Add<TpsCam>("TpsCam", camRoot.transform, c => { c.aimingRoot = camRoot.transform; c.layerMask = 1 | 1 << 21; c.positionDampSpeed = 10; });
@@ -94,35 +153,12 @@ public static partial class Scenes
 	}
 }
 
-/// <summary>The lobby's part when "dust" is started directly (not from a room): the first item of each kind is
-/// equipped where the slot is empty, and (unless single play) a death-match room is made as GameRoomManager.CreateRoom makes one.</summary>
+/// <summary>The lobby's part when "dust" is reached unconnected (started directly, or from a locker started directly):
+/// it connects as LobbyManager does; DeathMatchManager then makes the room.</summary>
 public class DustHost : MonoBehaviour
 {
-	public bool single;
-
 	void Start()
 	{
-		if (PhotonNetwork.inRoom) return;
-		var u = TpsUser.ins;
-		foreach (var item in u.allItems)
-		{
-			int i = (int)item.category;
-			if (u.equipedItems[i] == null) u.itemsInInven.Add(u.equipedItems[i] = new InvenItemInfo(item.itemName, item, true, 1, item.maxBulletQuatity));
-		}
-		if (single) return;
-		if (PhotonNetwork.insideLobby) OnJoinedLobby();
-		else if (!PhotonNetwork.connected) PhotonNetwork.ConnectToBestCloudServer(App.ins.serverVersion);
-	}
-
-	void OnJoinedLobby()
-	{
-		if (PhotonNetwork.inRoom) return;
-		var s1 = TpsUser.ins.stage.s1;
-		PhotonNetwork.CreateRoom(null, new RoomOptions
-		{
-			maxPlayers = s1.maxPlayers,
-			customRoomProperties = new Hashtable { { "sceneName", s1.sceneName }, { "scoreRed", 0 }, { "scoreBlue", 0 }, { "roundDuratoin", s1.roundDuration } },
-			customRoomPropertiesForLobby = new[] { "sceneName", "scoreRed", "scoreBlue" },
-		}, new TypedLobby());
+		if (!PhotonNetwork.connected) PhotonNetwork.ConnectToBestCloudServer(App.ins.serverVersion);
 	}
 }
