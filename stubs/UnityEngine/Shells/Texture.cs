@@ -46,14 +46,16 @@ namespace UnityEngine
 				for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.clear);
 		}
 
-		// Unity's rows run bottom-up (GetPixel(0,0) is the bottom-left); a PNG's run top-down.
+		// Unity's rows run bottom-up (GetPixel(0,0) is the bottom-left); a PNG's run top-down: the pixel index of a PNG's i-th pixel.
+		static int FromTop(int i, int w, int h) => (h - 1 - i / w) * w + i % w;
+
 		public byte[] EncodeToPNG()
 		{
 			var rgba = new byte[width * height * 4];
 			int at = 0;
 			for (int i = 0; i < pixels.Length; i++)
 			{
-				Color c = pixels[(height - 1 - i / width) * width + i % width];
+				Color c = pixels[FromTop(i, width, height)];
 				foreach (float f in new[] { c.r, c.g, c.b, c.a }) rgba[at++] = (byte)Math.Round(Mathf.Clamp01(f) * 255);
 			}
 			var png = new MemoryStream();
@@ -66,7 +68,7 @@ namespace UnityEngine
 			var img = StbImageSharp.ImageResult.FromMemory(bytes, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
 			var t = new Texture2D(img.Width, img.Height);
 			for (int i = 0; i < t.pixels.Length; i++)
-				t.pixels[(img.Height - 1 - i / img.Width) * img.Width + i % img.Width] = new Color32(img.Data[i * 4], img.Data[i * 4 + 1], img.Data[i * 4 + 2], img.Data[i * 4 + 3]);
+				t.pixels[FromTop(i, img.Width, img.Height)] = new Color32(img.Data[i * 4], img.Data[i * 4 + 1], img.Data[i * 4 + 2], img.Data[i * 4 + 3]);
 			return t;
 		}
 	}
