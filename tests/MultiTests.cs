@@ -176,6 +176,22 @@ public class MultiTests : TestBase
 	}
 
 	[Fact]
+	public void AfterAMatchTheStagesShipHasNoHullAndIsWonAndTheNextMatchsShipHasOne()
+	{
+		PlayBlue();
+		Run("key Escape", "click btn_leave", "wait 2", "tap t_000_000", "wait 1", "click btn_move", "wait 4", "tap t_000_000", "wait 1.5", "click btn_enter", "wait 1");
+		Assert.Null(MyShip.GetComponent<SphereCollider>());
+		Run(StageTests.WinByPlay);
+		Run("wait 10");
+		Assert.Equal("Mission Success", Text("popup_gameReslut/lb_title"));
+
+		Run("click popup_gameReslut/btn_ok", "wait 3");
+		Run(ToArena);
+		Run("click btn_createRoom", "click btn_next", "wait 2", "click btn_blue", "wait 4");
+		Assert.Equal(5, MyShip.GetComponent<SphereCollider>().radius);
+	}
+
+	[Fact]
 	public void LosingTheServerReturnsToTheLobbyUnlessAnAdHasTheFocus()
 	{
 		PlayBlue();

@@ -114,15 +114,17 @@ public class StageTests : TestBase
 		Assert.Single(JPopup.instance.audio.played, "game_result");
 	}
 
+	// Turned 20 degrees left to the line of the eight-legs and the raider (the turret, in range, keeps the guns firing), back to
+	// the turret, then on into the red beans.
+	internal static readonly string[] WinByPlay = { "wait 4", "axis Mouse X -0.03", "wait 0.9", "axis Mouse X 0", "click btn_fire", "wait 27",
+		"axis Mouse X 0.03", "wait 0.9", "axis Mouse X 0", "wait 10", "set scrollBar_zoom 1", "wait 14" };
+
 	[Fact]
 	public void MissionWonByPlayEndsInSuccessWithBonus()
 	{
 		Host.Start("cynotia_stage1");
 		int gold = Cynotia.User.ins.s.gold;
-		// Turned 20 degrees left to the line of the eight-legs and the raider (the turret, in range, keeps the guns firing), back to
-		// the turret, then on into the red beans.
-		Run("wait 4", "axis Mouse X -0.03", "wait 0.9", "axis Mouse X 0", "click btn_fire", "wait 27",
-			"axis Mouse X 0.03", "wait 0.9", "axis Mouse X 0", "wait 10", "set scrollBar_zoom 1", "wait 14");
+		Run(WinByPlay);
 		Assert.Equal(gold + 6 + 50, Cynotia.User.ins.s.gold);   // the three kills' prizes and the bonus
 		Run("wait 10");
 		Assert.Equal("Mission Success", Lb(Result + "lb_title").text);

@@ -79,15 +79,19 @@ public static partial class Scenes
 		OtherPlayers(ui);
 	}
 
-	/// <summary>Registers the ship prefabs as Resources "spaceShips/NAME" with the flight parts of the single stage (engine jets,
-	/// flare and sounds, trails; the fight parts come with every ship) and the hull collider other players' shots hit.</summary>
+	static List<Cynotia.SpaceShip> multiShips;
+
+	/// <summary>Registers the multiplay's own ship prefabs as Resources "spaceShips/NAME": the ships with the flight parts of the single
+	/// stage (engine jets, flare and sounds, trails; the fight parts come with every ship) and the hull collider other players' shots hit.
+	/// They are kept apart from Ships(), so a scene built later gets only what it gives its ship.</summary>
 	static void MultiShips()
 	{
-		foreach (var ship in Ships())
+		if (multiShips == null || !multiShips.TrueForAll(s => s))
 		{
-			Prefab("spaceShips/" + ship.s.name, FlightParts(ship).gameObject);
-			Add<SphereCollider>(ship.gameObject, c => c.radius = 5);
+			multiShips = NewShips();
+			foreach (var ship in multiShips) Add<SphereCollider>(FlightParts(ship).gameObject, c => c.radius = 5);
 		}
+		foreach (var ship in multiShips) Prefab("spaceShips/" + ship.s.name, ship.gameObject);
 	}
 
 	/// <summary>The host's stand-in for other players' clients on the Photon server ("OtherPlayers/btn_..."):

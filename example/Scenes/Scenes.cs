@@ -62,9 +62,11 @@ public static partial class Scenes
 	/// <summary>The ship prefabs: [0] is owned at first, [1] is for sale for gold, [2] for cash.</summary>
 	public static List<Cynotia.SpaceShip> Ships()
 	{
-		if (ships == null || !ships.TrueForAll(s => s)) ships = new List<Cynotia.SpaceShip> { Ship("Falcon", 0, 0, 1), Ship("Raven", 3000, 0, 1.3f), Ship("Phoenix", 0, 10, 1.6f) };
+		if (ships == null || !ships.TrueForAll(s => s)) ships = NewShips();
 		return ships;
 	}
+
+	static List<Cynotia.SpaceShip> NewShips() => new List<Cynotia.SpaceShip> { Ship("Falcon", 0, 0, 1), Ship("Raven", 3000, 0, 1.3f), Ship("Phoenix", 0, 10, 1.6f) };
 
 	static Cynotia.SpaceShip Ship(string name, int gold, int cash, float k)
 	{
