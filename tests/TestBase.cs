@@ -11,7 +11,8 @@ public abstract class TestBase : IDisposable
 {
 	protected readonly string prefsPath = Path.Combine(Path.GetTempPath(), "prefs_" + Guid.NewGuid().ToString("N") + ".json");
 
-	protected TestBase() { Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsPath); }
+	// The reset drops the engine and the prefs the last test left in memory, so this test reads and writes its own file alone.
+	protected TestBase() { Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsPath); PlayerLoop.Reset(); }
 
 	public void Dispose() { if (File.Exists(prefsPath)) File.Delete(prefsPath); }
 
