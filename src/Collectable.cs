@@ -12,6 +12,7 @@ public class Collectable : BaseBehavior {
 	
 	GameUiManager um;
 	ScoreManager sc;
+	bool isCollected;
 
 	void Start()
 	{
@@ -27,8 +28,9 @@ public class Collectable : BaseBehavior {
 		{
 			print (col.tag);
 			// Checked on the root because the entering collider can be a child part of the ship.
-			if(col.transform.root.tag == "Player")
+			if(col.transform.root.tag == "Player" && !isCollected)
 			{
+				isCollected = true;
 				um.PlayAudio_collectItem();
 
 				User.ins.ChangeGold(1, () => {
@@ -44,8 +46,8 @@ public class Collectable : BaseBehavior {
 				};
 
 				JUi.instance.ShowTextList (JLang.GetString (itemNames) + JLang.GetString (tails.ToList ()));
-				// Destroyed right away so a second collider of the same ship cannot collect it
-				// twice.
+				// Destroyed only at the end of the frame, so isCollected keeps a second collider of the
+				// same ship, entering in the same step, from collecting it twice.
 				Destroy(gameObject);
 			}
 		}

@@ -149,6 +149,9 @@ public class FightTests : TestBase
 	{
 		Host.Start("cynotia_stage1");
 		int gold = Cynotia.User.ins.s.gold;
+		var wing = Build.Add<SphereCollider>("wing", At("player").transform, c => c.radius = 3);   // a ship of two colliders: both reach the gold in one step
+		wing.gameObject.layer = 8;
+		wing.transform.localPosition = Vector3.zero;
 		Run("wait 4", "axis Horizontal -1", "wait 1", "axis Horizontal 0");
 		Assert.Equal(gold + 1, Cynotia.User.ins.s.gold);
 		Assert.Equal(1, Get<ScoreManager>("ScoreManager").goldEarning);
