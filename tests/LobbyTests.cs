@@ -34,6 +34,11 @@ public class LobbyTests : TestBase
 		Assert.Contains("indicator_move/lb_actionPoints = \"2\"", shown);
 		Assert.Equal(new[] { "t_000_000", "t_002_000", "t_004_000" }, Object.FindObjectOfType<J.PathFinder>().finalPath.Select(n => n.name));
 
+		Run("tap t_003_003", "wait 1.5");   // bought but not walkable: its name and description slide back in, without buttons
+		Assert.Equal(443, GameObject.Find("panel_tileInfo").transform.localPosition.x, 1);
+		Assert.Contains("panel_tileInfo/lb_tileName = \"Asteroids\"", Shown());
+		Assert.False(Host.Find("panel_tileInfo/btn_move").activeSelf);
+
 		Run("tap t_000_000", "wait 1");   // the player's own tile: no path, the enter button
 		Assert.Empty(Object.FindObjectOfType<J.PathFinder>().finalPath);
 		Assert.True(GameObject.Find("btn_enter").activeSelf);

@@ -120,6 +120,7 @@ namespace Cynotia
 					this.panel.root_trialInterval.SetActive(false);
 					panel.btn_enter.SetActive(false);
 					panel.btn_move.SetActive(false);
+					LeanTween.moveLocalX(this.panel.root.gameObject, 443, 0.5f).setEase(LeanTweenType.easeOutQuint);
 				}
             }
 		}
