@@ -42,6 +42,17 @@ public class WorkShopTests : TestBase
 		Assert.Equal(App.ins.r.cash.icon, Host.Find(Panel + "btn_buy/uiTex_goldOrCashIcon").GetComponent<UITexture>().mainTexture);
 		Assert.Equal("missileLauncher", Row(5, "lb_name"));
 		Assert.Equal("Power : 5.0\nShot a Round : 12\nCapacity : 6", Row(5, "lb_description"));
+
+		Static.ships_inShop = Scenes.Ships().Take(2).ToList();   // a shop list of two replaces the scene's three
+		try
+		{
+			Run("load cynotia_3_workShop");
+			Next(2);
+			Assert.Equal(0, Camera.main.transform.position.y, 1);   // the camera stops at the last ship, Raven's place
+			Assert.Empty(PlayerLoop.Errors);
+			Assert.Equal("Raven", Text(Panel + "lb_shipName"));
+		}
+		finally { Static.ships_inShop = null; }
 	}
 
 	[Fact]

@@ -13,13 +13,13 @@ namespace Cynotia {
 		void Start() {
 			var cam = FindObjectOfType<J.RtsCam>();
 			cam.onItemSelected += OnItemSelected;
+			// This runs before minPos is computed, so the bound uses the count of the ships shown.
+			if(Static.ships_inShop != null) { ships = Static.ships_inShop; }
 			// Ships are stacked 10 units apart downward, so the camera's lowest y is 10 -
 			// (count-1)*10; 3 ships give -10.
 			cam.minPos = new Vector2(cam.minPos.x, 10 - (ships.Count - 1) * 10);
 			ui = GetComponent<WorkShopUiManager>();
 
-			// This runs after minPos is computed, so the bound uses the inspector list count.
-			if(Static.ships_inShop != null) { ships = Static.ships_inShop; }
 			var shipsParent = (GameObject.Find("ships")).transform;
 			for(int i = 0; i < ships.Count; i++) {
 				var ship = Instantiate(ships[i]) as SpaceShip;
