@@ -60,6 +60,7 @@ public class JSceneManager : BaseBehavior<FullSerializerSerializer>
             return;
         }
         instance = this;
+        DontDestroyOnLoad(gameObject);
     }
 
     void Start()
@@ -102,6 +103,7 @@ public class JSceneManager : BaseBehavior<FullSerializerSerializer>
         // focus, keeps the Photon connection.
         isInterstisialAdsOpen = true;
         SA_Singleton<AndroidAdMobController>.instance.StartInterstitialAd();
+        SA_Singleton<AndroidAdMobController>.instance.removeEventListener("on_interstitial_ad_closed", OnInterstisialsClosed);
         SA_Singleton<AndroidAdMobController>.instance.addEventListener("on_interstitial_ad_closed", OnInterstisialsClosed);
     }
 
@@ -224,6 +226,7 @@ public class JSceneManager : BaseBehavior<FullSerializerSerializer>
                     {
                         isInterstisialAdsOpen = true;
                         SA_Singleton<AndroidAdMobController>.instance.StartInterstitialAd();
+                        SA_Singleton<AndroidAdMobController>.instance.removeEventListener("on_interstitial_ad_closed", OnInterstisialsClosed);
                         SA_Singleton<AndroidAdMobController>.instance.addEventListener("on_interstitial_ad_closed", OnInterstisialsClosed);
                     }
                 }
@@ -260,7 +263,7 @@ public class JSceneManager : BaseBehavior<FullSerializerSerializer>
 
     /// <summary>
     /// Leaving the app drops the Photon connection unless the pause came from a banner touch or an
-    /// open interstitial ad.
+    /// open interstitial ad. Coming back clears the banner touch, so a later exit drops it again.
     /// </summary>
     void OnApplicationPause(bool pauseStatus)
     {
@@ -275,5 +278,7 @@ public class JSceneManager : BaseBehavior<FullSerializerSerializer>
                 PhotonNetwork.Disconnect();
             }
         } 
+        if (!pauseStatus)
+            isBannerClicked = false;
     }
 }

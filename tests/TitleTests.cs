@@ -172,6 +172,8 @@ public class TitleTests : TestBase
 			Assert.Equal(kept, JSceneManager.instance.isBannerClicked);
 			Run("pause on");
 			Assert.Equal(kept, PhotonNetwork.connected);
+			Run("pause off", "pause on");   // back in the app, then leaving it without a touch
+			Assert.False(PhotonNetwork.connected);
 		}
 	}
 
