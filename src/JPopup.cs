@@ -55,6 +55,8 @@ public class JPopup : FullInspector.BaseBehavior<FullInspector.FullSerializerSer
     public void ShowMaskPanel(UIPanel spawnPanel) {        
         print(spawnPanel.name + "set active..");
         spawnPanel.gameObject.SetActive(true);
+        // A popup shown again while open moves to the top of the stack instead of being listed twice.
+        activePopups.Remove(spawnPanel.gameObject);
         activePopups.Add(spawnPanel.gameObject);
         // The mask sits one depth under the newest popup, so it covers everything except that
         // popup. Each popup needs a UIPanel.
@@ -65,6 +67,8 @@ public class JPopup : FullInspector.BaseBehavior<FullInspector.FullSerializerSer
         // Popups start 800 units up and slide down on estimated time, so the slide still runs when
         // the time scale is 0.
         spawnPanel.transform.localPosition = new Vector3(0, 800, 0);
+        // Ends a slide-out still running, and its deactivation, on a popup shown again.
+        LeanTween.cancel(spawnPanel.gameObject);
         LeanTween.moveLocalY(spawnPanel.gameObject, 0, 0.5f).setEase(LeanTweenType.easeOutQuint).useEstimatedTime = true;
     }
     // if delete gameObject after hide. set tag = "PopupDestroyAfterHide".
@@ -83,7 +87,8 @@ public class JPopup : FullInspector.BaseBehavior<FullInspector.FullSerializerSer
             // The delay lets the 0.5 s slide-out finish before the panel is destroyed.
             Destroy(panel.gameObject , 0.5f);
         } else {
-            panel.gameObject.SetActive(false);
+            // Deactivated once the 0.5 s slide-out has been seen.
+            LeanTween.delayedCall(panel.gameObject, 0.5f, () => panel.gameObject.SetActive(false)).useEstimatedTime = true;
         }
     }
 
@@ -321,7 +326,7 @@ public class JPopup : FullInspector.BaseBehavior<FullInspector.FullSerializerSer
             panel.tag = "PopupDestroyAfterHide";
         }
         ShowMaskPanel(panel);
-        LeanTween.moveLocalY(panel.gameObject, 0, 0.5f).setEase(LeanTweenType.easeOutQuint);
+        LeanTween.moveLocalY(panel.gameObject, 0, 0.5f).setEase(LeanTweenType.easeOutQuint).useEstimatedTime = true;
     }
     public void HideCustomPopup (UIPanel panel) {
         instance.HideMaskPanel(panel);

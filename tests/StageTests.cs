@@ -142,7 +142,7 @@ public class StageTests : TestBase
 		string left = Lb("lb_leftTime").text;
 		Run("wait 2");
 		Assert.Equal(left, Lb("lb_leftTime").text);
-		Run("click popup_yesOrNo/btn_no");
+		Run("click popup_yesOrNo/btn_no", "wait 0.6");   // the popup slides out, then goes
 		Assert.Equal(1, Time.timeScale);
 		Assert.False(At("popup_yesOrNo").activeSelf);
 

@@ -109,6 +109,10 @@ public class TitleTests : TestBase
 		Assert.Equal(24, mask.depth);
 		Run("click popup_option/btn_close");
 		Assert.False(mask.gameObject.activeSelf);
+
+		Time.timeScale = 0;   // a popup shown while the game is paused still slides all the way in
+		Run("wait 0.6", "click btn_option", "wait 0.6");
+		Assert.Equal(0f, Host.Find("popup_option").transform.localPosition.y, 1);
 	}
 
 	// ---- rules the jobs rest on ----
