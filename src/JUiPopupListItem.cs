@@ -36,8 +36,7 @@ public class JUiPopupListItem : MonoBehaviour
         lb_itemName.text = itemName;
         uiSpr_img.sprite2D = spr_img;
         
-        // This overload sets no action or values, so clicking this item calls a null
-        // act_onClickSelect.
+        // This overload sets no action or values, so clicking this item only closes the list.
         UIEventListener.Get(btn_select).onClick += OnClick_select;
     }
 
@@ -46,7 +45,8 @@ public class JUiPopupListItem : MonoBehaviour
     /// </summary>
     void OnClick_select(GameObject go)
     {
-        act_onClickSelect(itemVals);
+        if (act_onClickSelect != null)
+            act_onClickSelect(itemVals);
         JPopup.instance.HidePopupList();
     }
 }

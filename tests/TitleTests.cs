@@ -242,6 +242,17 @@ public class TitleTests : TestBase
 		Run("wait 0.6");
 		Assert.Null(Host.Find("popup_list(Clone)"));
 		Assert.False(Host.Find("panel_mask").activeSelf);
+
+		// A row made through the picture overload has no action: its click only closes the list.
+		JPopup.instance.ShowPopupList("Pilots", new string[0], new object[0][], new Action<object[]>[0]);
+		var list = Get<JUiPopupList>("popup_list(Clone)");
+		var row = UnityEngine.Object.Instantiate(list.p_listItem).GetComponent<JUiPopupListItem>();
+		row.transform.parent = list.transform.FindChild("Scroll View");
+		row.Init(list, "Ace", null);
+		UICamera.Click(row.btn_select);
+		Run("wait 0.6");
+		Assert.Empty(PlayerLoop.Errors);
+		Assert.Null(Host.Find("popup_list(Clone)"));
 	}
 
 	[Fact]
