@@ -35,9 +35,12 @@ public class JIconMaker : MonoBehaviour {
 				tex.Apply();
 				obj_forCapturedTex.renderer.material.mainTexture = tex;
 				obj_forCapturedTex.transform.localPosition = new Vector3(0,0,0.047f);
+				camera.targetTexture = null;
+				RenderTexture.active = null;
+				DestroyImmediate(rt);
 
 				// Second pass, without depth of field or frame, keeps alpha (ARGB32) and is
-				// written as SavedScreen.png, one folder above Assets.
+				// written as SavedScreen.png, one folder above Assets; both come back after it.
 				GetComponent<DepthOfField34>().enabled = false;
 				obj_iconFrame.SetActive(false);
 
@@ -56,6 +59,8 @@ public class JIconMaker : MonoBehaviour {
 				camera.targetTexture = null;
 				RenderTexture.active = null;
 				DestroyImmediate(rt);
+				GetComponent<DepthOfField34>().enabled = true;
+				obj_iconFrame.SetActive(true);
 			}
 			
 			yield return null;

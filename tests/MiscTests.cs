@@ -116,8 +116,8 @@ public class MiscTests : TestBase
 		AssertPng(Path.Combine(dir, "Assets", "0_captredImages", "capture_Kor_misc_sandbox.png"), 1280, 720);
 		AssertPng(Path.Combine(dir, "SavedScreen.png"), 512, 512);
 		Assert.Equal(512, Get<Renderer>("IconCamera/capturedTex").material.mainTexture.width);
-		Assert.False(Go("IconCamera/iconFrame").activeSelf);
-		Assert.False(Get<DepthOfField34>("IconCamera").enabled);
+		Assert.True(Go("IconCamera/iconFrame").activeSelf);   // the next capture's first pass has the framed view again
+		Assert.True(Get<DepthOfField34>("IconCamera").enabled);
 		Directory.Delete(dir, true);
 	}
 
