@@ -71,7 +71,7 @@ public class JWaterObject : MonoBehaviour {
 	
 	void OnTriggerExit( Collider col ){
 		
-		if ( jWater ){												//Release water block object
+		if ( jWater && col.gameObject.layer == 4 ){						//Release water block object
 			jWater = null;
 			rigidbody.useGravity = true;
 			rigidbody.drag       = 0;

@@ -27,7 +27,8 @@ public class UserInfoManager : MonoBehaviour {
             if (Cynotia.User.ins.s.userIconUrl != null && Cynotia.User.ins.s.userIconUrl != string.Empty) {
                 WWW www = new WWW(Cynotia.User.ins.s.userIconUrl);
                 yield return www;
-                tex_userIcon.mainTexture = www.texture;
+                if (string.IsNullOrEmpty(www.error))
+                    tex_userIcon.mainTexture = www.texture;
             }
 		}
 
