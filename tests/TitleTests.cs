@@ -109,6 +109,10 @@ public class TitleTests : TestBase
 		Assert.Equal(24, mask.depth);
 		Run("click popup_option/btn_close");
 		Assert.False(mask.gameObject.activeSelf);
+
+		Time.timeScale = 0;   // a popup shown while the game is paused still slides all the way in
+		Run("wait 0.6", "click btn_option", "wait 0.6");
+		Assert.Equal(0f, Host.Find("popup_option").transform.localPosition.y, 1);
 	}
 
 	// ---- rules the jobs rest on ----
@@ -172,6 +176,8 @@ public class TitleTests : TestBase
 			Assert.Equal(kept, JSceneManager.instance.isBannerClicked);
 			Run("pause on");
 			Assert.Equal(kept, PhotonNetwork.connected);
+			Run("pause off", "pause on");   // back in the app, then leaving it without a touch
+			Assert.False(PhotonNetwork.connected);
 		}
 	}
 
@@ -236,6 +242,17 @@ public class TitleTests : TestBase
 		Run("wait 0.6");
 		Assert.Null(Host.Find("popup_list(Clone)"));
 		Assert.False(Host.Find("panel_mask").activeSelf);
+
+		// A row made through the picture overload has no action: its click only closes the list.
+		JPopup.instance.ShowPopupList("Pilots", new string[0], new object[0][], new Action<object[]>[0]);
+		var list = Get<JUiPopupList>("popup_list(Clone)");
+		var row = UnityEngine.Object.Instantiate(list.p_listItem).GetComponent<JUiPopupListItem>();
+		row.transform.parent = list.transform.FindChild("Scroll View");
+		row.Init(list, "Ace", null);
+		UICamera.Click(row.btn_select);
+		Run("wait 0.6");
+		Assert.Empty(PlayerLoop.Errors);
+		Assert.Null(Host.Find("popup_list(Clone)"));
 	}
 
 	[Fact]
