@@ -127,6 +127,14 @@ public class MultiTests : TestBase
 		Run("wait 3.5");
 		Assert.DoesNotContain(PoolManager.ins.GetComponentsInChildren<Bullet>(), b => b.gameObject.activeSelf);
 
+		var ace = PhotonNetwork.AddRemotePlayer("Ace");
+		int gone = Rival(ace, "blue").GetComponent<PhotonView>().viewID;
+		PhotonNetwork.RemoveRemotePlayer(ace);   // its ship leaves before the rival's guided shot at it arrives
+		Run("wait 0.1");
+		PhotonNetwork.ReceiveRpc(rival, view, "Rpc_fireGuidedShot", "missileLauncher", ship.transform.position, Quaternion.identity, gone);
+		Assert.Contains(PoolManager.ins.GetComponentsInChildren<JMissile>(), m => m.gameObject.activeSelf && !m.target);
+		Assert.Contains("missile_fire", ship.GetComponentInChildren<MissileLauncher>().audio.played);
+
 		PhotonNetwork.ReceiveRpc(rival, view, "Rpc_applyDmg", me, 30f, Vector3.forward);
 		var hp = ship.GetComponent<J.Destroyable>();
 		Assert.Equal((0f, 40f), (hp.shieldHp, hp.hp));

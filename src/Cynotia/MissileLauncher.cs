@@ -107,6 +107,9 @@ namespace Cynotia
 						if(detectedObj) {
 							obj.GetComponent<JMissile>().Init(pView, pow, detectedObj.GetComponentInChildren<J.Detectable>().indicatorTargetRoot);	
 						}	
+						else {
+							obj.GetComponent<JMissile>().Init(pView, pow, null);
+						}
 					}
 					shotCount--;
 					leftMissiles--;
@@ -133,7 +136,7 @@ namespace Cynotia
 	
 			while(true) {
 				int leftMissiles = maxCountPerOneShot_missile;
-				Quaternion initLocalRot = Quaternion.AngleAxis(60, Vector3.right);
+				Quaternion initLocalRot = Quaternion.AngleAxis(spreadAngle, Vector3.right);
 				
 				for(int i = 0; i < missilePerOneEnemy; i++) {
 					if(detector.detectedObjs.Count > 0) {
@@ -155,12 +158,13 @@ namespace Cynotia
 		}
 		
 		/// <summary>
-		/// Runs on every client. The target is resolved from its view id.
+		/// Runs on every client. The target is resolved from its view id; a target gone by then
+		/// leaves the missile flying straight.
 		/// </summary>
 		public override void OnRpc_fireGuidedShot(Vector3 spawnPos, Quaternion spawnRot, int targetViewId) {
 			GameObject obj = PoolManager.ins.GetObjectFromPool(p_missile, spawnPos, spawnRot);
 			PhotonView target = PhotonView.Find(targetViewId);
-			obj.GetComponent<JMissile>().Init(pView, pow, target.GetComponentInChildren<J.Detectable>().indicatorTargetRoot);
+			obj.GetComponent<JMissile>().Init(pView, pow, target ? target.GetComponentInChildren<J.Detectable>().indicatorTargetRoot : null);
 			
 			audio.Play();
 		}
