@@ -42,7 +42,7 @@ public class FightTests : TestBase
 		Run("wait 4", "axis Mouse X 0.1", "wait 0.9", "axis Mouse X 0", "wait 8", "click btn_fire", "wait 0.5");   // turned away to the right
 		var ship = At("player").transform;
 		Assert.InRange(ship.eulerAngles.y, 45, 90);
-		Assert.All(Pooled("bullet_vulcan"), b => Assert.True(Vector3.Angle(ship.forward, b.position - ship.position) < 3));   // they go where it faces
+		Assert.All(Pooled("bullet_vulcan"), b => Assert.True(Vector3.Angle(ship.forward, b.position - ship.position) < 3));   // they go where it faces (the fire point's rest turn undoes the gun model's)
 		Assert.Equal(10.5f, Get<J.Destroyable>("turret").hp, 3);
 	}
 

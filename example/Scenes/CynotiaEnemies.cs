@@ -120,8 +120,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>Ship prefab parts for a fight (called by Ship): hull sounds and explosion, shield glow, the attack detector (ship.detector)
-	/// and the marking detector on the radar, vulcan bullets, a missile launcher (auto fire; the selected weapon of the second ship,
-	/// the vulcan is the first's). Returns the launcher for the ship's equips.</summary>
+	/// and the marking detector on the radar, vulcan bullets (from a fire point turned against the gun model's turn), a missile launcher
+	/// (auto fire; the selected weapon of the second ship, the vulcan is the first's). Returns the launcher for the ship's equips.</summary>
 	static Cynotia.MissileLauncher FightParts(Cynotia.SpaceShip ship, Cynotia.Vulcan vulcan, bool missilesSelected)
 	{
 		var go = ship.gameObject;
@@ -137,6 +137,8 @@ public static partial class Scenes
 		vulcan.shotsPerRound = 10; vulcan.delayBetweenRound = 0.5f;
 		vulcan.p_bulletValcan = Shot("bullet_vulcan", 0);
 		vulcan.root_fire = Go("root_fire", vulcan.transform).transform;
+		vulcan.transform.localRotation = Quaternion.Euler(-90, 0, 0);        // the gun model keeps its z-up import turn,
+		vulcan.root_fire.localRotation = Quaternion.Euler(90, 0, 0);         // its muzzle turns back to the ship's forward
 
 		var ml = Add<Cynotia.MissileLauncher>("missileLauncher", go.transform, m =>
 		{

@@ -26,7 +26,7 @@ namespace Cynotia
 		Quaternion initLocalRot;
 		
 		void Start() {
-			initLocalRot = transform.localRotation;	
+			initLocalRot = root_fire.localRotation;	
 		}
 		
 		public override void Init (Equipment.S s)
