@@ -9,12 +9,16 @@ public class JSpaceshipAi : MonoBehaviour {
 	// Use this for initialization
 	private IEnumerator Start () {
 		while (true) {
+            // Each mode starts once and runs until the target is set or cleared; stopping only the
+            // other mode keeps this loop alive to switch again.
             if (target) {
-                StopAllCoroutines();
+                StopCoroutine("IEnum_patrol");
                 StartCoroutine("IEnum_fight");
+                while (target) yield return new WaitForFixedUpdate();
             } else {
-                StopAllCoroutines();
+                StopCoroutine("IEnum_fight");
                 StartCoroutine("IEnum_patrol");
+                while (!target) yield return new WaitForFixedUpdate();
             }
             yield return new WaitForFixedUpdate();
         }
@@ -64,11 +68,11 @@ public class JSpaceshipAi : MonoBehaviour {
     }
 
     private IEnumerator IEnum_fight () {
-        while (true) {
+        while (target) {
             // through shortcut
             float t = 0f;
             Vector3 targetLocalPos = transform.InverseTransformPoint(target.position);
-            while (targetLocalPos.z > 15f) {
+            while (target && targetLocalPos.z > 15f) {
                 angularDamp = Mathf.Lerp(angularDamp, 2f, Time.fixedDeltaTime * 3f);
                 targetLocalPos = transform.InverseTransformPoint(target.position);
                 rigidbody.MoveRotation(Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(target.position - transform.position), Time.fixedDeltaTime * angularDamp));
@@ -84,7 +88,7 @@ public class JSpaceshipAi : MonoBehaviour {
                     break;
                 }
 
-                if (targetLocalPos.z < -500f) {
+                if (!target || targetLocalPos.z < -500f) {
                     break;
                 }
 
@@ -103,7 +107,7 @@ public class JSpaceshipAi : MonoBehaviour {
                 if (t > 10) {
                     break;
                 }
-                if (Vector3.Angle(transform.forward, target.position - transform.position) < 3f) {
+                if (!target || Vector3.Angle(transform.forward, target.position - transform.position) < 3f) {
                     break;
                 }
 

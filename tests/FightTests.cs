@@ -182,6 +182,17 @@ public class FightTests : TestBase
 		Assert.InRange(Get<Rigidbody>("raider").velocity.magnitude, 80, 110);
 		Assert.NotEqual(legs, At("eightLegs").transform.position);
 		Assert.NotEqual(0f, core.localEulerAngles.y);
+
+		var ai = Get<JSpaceshipAi>("raider");
+		float ToPlayer() => Vector3.Angle(ai.transform.forward, player.position - ai.transform.position);
+		Run("wait 12");
+		Assert.True(ToPlayer() > 120, ToPlayer() + " degrees");   // past the near waypoint, off to the far one
+		ai.target = player;
+		Run("wait 6");
+		Assert.True(ToPlayer() < 15, ToPlayer() + " degrees");    // turned back to fight the player
+		ai.target = null;
+		Run("wait 3");
+		Assert.True(ToPlayer() > 120, ToPlayer() + " degrees");   // back on its patrol
 	}
 
 	[Fact]
