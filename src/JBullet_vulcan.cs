@@ -3,6 +3,8 @@ using System.Collections;
 
 public class JBullet_vulcan : MonoBehaviour {
 	void Start () {
+		// OnEnable already started a run when the bullet was first created; this one replaces it.
+		StopCoroutine("IEnum_update");
 		StartCoroutine("IEnum_update");
 	}
 	

@@ -91,12 +91,13 @@ public class JMissile : MonoBehaviour {
 		newPos = transform.position;
 		
 		float t = 0f;
+		followDampLerped = 0f;
 		
 		while (true) {
 			t += Time.fixedDeltaTime;
 			
-			// Turn rate eases toward followDamp, starting from whatever value is still stored, so
-			// homing builds up gradually.
+			// Turn rate eases toward followDamp, starting from 0 each flight, so homing builds up
+			// gradually.
 			followDampLerped = Mathf.Lerp(followDampLerped, followDamp, Time.fixedDeltaTime*0.6f);
 			
 			// Homing starts after guideStartDelay. Before 3 s it always turns toward the target.
@@ -143,7 +144,7 @@ public class JMissile : MonoBehaviour {
 			}
 			
 			// The next ray starts from the position drawn this step.
-			oldPos = transform.position;
+			oldPos = newPos;
 			transform.position = newPos; 
 			
 			

@@ -90,7 +90,7 @@ public class Engine : Equipment {
 			SetJet(r.jet_flt, input.x *  0.05f + input.y * -0.05f + brakeAmount);
 			SetJet(r.jet_frb, input.x * -0.05f + input.y *  0.05f + brakeAmount);
 			SetJet(r.jet_frt, input.x * -0.05f + input.y * -0.05f + brakeAmount);
-			SetJet(r.jet_blb, input.x *  0.5f  + input.y *  0.05f);
+			SetJet(r.jet_blb, input.x *  0.05f + input.y *  0.05f);
 			SetJet(r.jet_brb, input.x * -0.05f + input.y *  0.05f);
 			SetJet(r.jet_blt, input.x *  0.05f + input.y * -0.05f);
 			SetJet(r.jet_brt, input.x * -0.05f + input.y * -0.05f);
@@ -112,7 +112,7 @@ public class Engine : Equipment {
 			SetJet(r.jet_flt, input.x *  0.05f + input.y * -0.05f + brakeAmount);
 			SetJet(r.jet_frb, input.x * -0.05f + input.y *  0.05f + brakeAmount);
 			SetJet(r.jet_frt, input.x * -0.05f + input.y * -0.05f + brakeAmount);
-			SetJet(r.jet_blb, input.x *  0.5f  + input.y *  0.05f);
+			SetJet(r.jet_blb, input.x *  0.05f + input.y *  0.05f);
 			SetJet(r.jet_brb, input.x * -0.05f + input.y *  0.05f);
 			SetJet(r.jet_blt, input.x *  0.05f + input.y * -0.05f);
 			SetJet(r.jet_brt, input.x * -0.05f + input.y * -0.05f);
