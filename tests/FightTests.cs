@@ -42,7 +42,7 @@ public class FightTests : TestBase
 		Run("wait 4", "axis Mouse X 0.1", "wait 0.9", "axis Mouse X 0", "wait 8", "click btn_fire", "wait 0.5");   // turned away to the right
 		var ship = At("player").transform;
 		Assert.InRange(ship.eulerAngles.y, 45, 90);
-		Assert.All(Pooled("bullet_vulcan"), b => Assert.True(Vector3.Angle(ship.forward, b.position - ship.position) < 3));   // they go where it faces
+		Assert.All(Pooled("bullet_vulcan"), b => Assert.True(Vector3.Angle(ship.forward, b.position - ship.position) < 3));   // they go where it faces (the fire point's rest turn undoes the gun model's)
 		Assert.Equal(10.5f, Get<J.Destroyable>("turret").hp, 3);
 	}
 
@@ -185,6 +185,17 @@ public class FightTests : TestBase
 		Assert.InRange(Get<Rigidbody>("raider").velocity.magnitude, 80, 110);
 		Assert.NotEqual(legs, At("eightLegs").transform.position);
 		Assert.NotEqual(0f, core.localEulerAngles.y);
+
+		var ai = Get<JSpaceshipAi>("raider");
+		float ToPlayer() => Vector3.Angle(ai.transform.forward, player.position - ai.transform.position);
+		Run("wait 12");
+		Assert.True(ToPlayer() > 120, ToPlayer() + " degrees");   // past the near waypoint, off to the far one
+		ai.target = player;
+		Run("wait 6");
+		Assert.True(ToPlayer() < 15, ToPlayer() + " degrees");    // turned back to fight the player
+		ai.target = null;
+		Run("wait 3");
+		Assert.True(ToPlayer() > 120, ToPlayer() + " degrees");   // back on its patrol
 	}
 
 	[Fact]
