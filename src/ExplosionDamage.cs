@@ -13,8 +13,8 @@ public class ExplosionDamage : MonoBehaviour {
         Collider[] cols = Physics.OverlapSphere(myPos, explosionRadius, layerMask);
         for(int i = 0; i < cols.Length; i++)
         {
-            // A character with several colliders in range is hit once per collider.
-            if(cols[i].GetComponentInParent<JCharacterHealth>())
+            // A character with several colliders in range is hit once, at the first of them found.
+            if(cols[i].GetComponentInParent<JCharacterHealth>() && Array.FindIndex(cols, c => c.GetComponentInParent<JCharacterHealth>() == cols[i].GetComponentInParent<JCharacterHealth>()) == i)
             {
                 GameObject root = cols[i].GetComponentInParent<JCharacterHealth>().gameObject;
                 // Only players on opposite layers (10 and 11, or the team layers 8 and 9) are hurt,

@@ -172,6 +172,7 @@ public class DeathMatchTests : TestBase
 		var mate = Other("red", 4);
 		Run("wait 5", "click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 3");
 		Assert.InRange(far.hp, 0, 99);
+		Assert.Single(far.audio.played, c => c.StartsWith("hit_"));   // one hit for the whole body, not one a body part in reach
 		Assert.Equal(100, mate.hp);
 		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown
 		for (int i = 0; i < 2; i++) Run("click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 1");
