@@ -74,7 +74,7 @@ public class JAi : MonoBehaviour
                     while (t>0)
                     {
                         t -= Time.fixedDeltaTime;
-                        MoveTo(target.position, 0);
+                        MoveTo(target ? target.position : targetPos, 0);
                         yield return new WaitForFixedUpdate();
                     }
                     weaponManager.weapon.MeleeAttack(false);
@@ -82,7 +82,7 @@ public class JAi : MonoBehaviour
                     while(t>0)
                     {
                         t -= Time.fixedDeltaTime;
-                        MoveTo(target.position, 0);
+                        MoveTo(target ? target.position : targetPos, 0);
                         yield return new WaitForFixedUpdate();
                     }
                 }

@@ -279,6 +279,12 @@ public class DeathMatchTests : TestBase
 		Assert.Equal(me.transform, ai.target);
 		Assert.InRange(Vector3.Distance(ai.transform.position, me.transform.position), 1, 2.5f);
 		Assert.Contains("attack_voice", ai.audio.played);                      // the knife swing (its clip's event)
+		me.transform.position = ai.transform.position - ai.transform.forward * 20;   // I get away while it strikes
+		Run("wait 1");
+		var at = ai.transform.position;
+		Run("wait 5");
+		Assert.Null(ai.target);
+		Assert.True(Vector3.Distance(at, ai.transform.position) > 1);          // it wanders again
 	}
 
 	[Fact]
