@@ -232,7 +232,7 @@ public class JCharacterMovement : MonoBehaviour
     public void Prone()
     {
         col.height = 0.5f;
-        col.center = new Vector3(0f, 0.5f, 0f);
+        col.center = new Vector3(0f, 0.25f, 0f);
     }
 
     public void Crouch()

@@ -209,6 +209,9 @@ public class DeathMatchTests : TestBase
 		Assert.InRange(health.stamina, 50, 70);
 		var heights = new[] { 1, 2, 3 }.Select(_ => { Run("click btn_crouchBg"); return body.height; });
 		Assert.Equal(new[] { 1.2f, 0.5f, 1.8f }, heights.ToArray());
+		Run("click btn_crouchBg", "click btn_crouchBg", "wait 1");
+		Assert.Equal(0, me.position.y, 1);                           // prone, the capsule's bottom stays at the feet
+		Run("click btn_crouchBg");
 		Run("wait 1", "press btn_jump", "release btn_jump", "wait 0.3");
 		Assert.True(me.position.y > 0.5f);
 		Run("wait 2");
