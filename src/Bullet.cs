@@ -37,10 +37,10 @@ public class Bullet : MonoBehaviour {
 
 	public void Init(PhotonView pViewShooter, float power)
 	{
-		if(pViewShooter)
-		{
-			this.pViewShooter = pViewShooter;
-		}
+		// A shot without a shooter keeps neither the shooter nor the target layers of a pooled
+		// copy's last use.
+		this.pViewShooter = pViewShooter;
+		layerMask = initLayerMask;
 		this.power = power;
 
 		additionalSpeed = 0;
@@ -67,6 +67,7 @@ public class Bullet : MonoBehaviour {
 	public void Init(PhotonView pViewShooter, float power, float additionalSpeed)
 	{
 		this.pViewShooter = pViewShooter;
+		layerMask = initLayerMask;
 		this.power = power;
 		this.additionalSpeed = additionalSpeed;
 
