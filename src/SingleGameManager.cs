@@ -21,9 +21,11 @@ public class SingleGameManager : MonoBehaviour
         // Two frames pass first, so the Start methods of scene objects have already run.
         yield return null;yield return null;
 
-        // An item stays enabled only if some allowed entry's type equals its index.
+        // An item stays enabled only if some allowed entry's type equals its index; a kind the
+        // player has no item of is left empty.
         for (int i = 0; i < TpsUser.ins.equipedItems.Count; i++)
         {
+            if (TpsUser.ins.equipedItems[i] == null) continue;
             if (allowedItems.Exists(x => { return (int)x.type == i; }))
             {
                 TpsUser.ins.equipedItems[i].isDisabled = false;

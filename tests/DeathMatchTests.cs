@@ -318,5 +318,12 @@ public class DeathMatchTests : TestBase
 		Assert.Equal("7 / 17", Text("lb_ammo"));                    // 24 to start, one magazine in the gun
 		Run("click slot_Grenade", "wait 1");
 		Assert.Equal("2", Text("lb_ammo"));
+
+		PlayerPrefsX.SetStringArray("invenItems_names", new[] { "Fist", "Desert Eagle" });   // a player with no item of the other kinds
+		PlayerPrefsX.SetBoolArray("invenItems_isEquiped", new[] { true, true });
+		PlayerPrefsX.SetIntArray("invenItems_quantity", new[] { 1, 1 });
+		Load("dust_single");
+		Run("wait 1");
+		Assert.Equal(new[] { "slot_Pistol" }, Host.Find("root_slots").transform.Cast<Transform>().Select(t => t.name));
 	}
 }
