@@ -172,6 +172,7 @@ public class DeathMatchTests : TestBase
 		var mate = Other("red", 4);
 		Run("wait 5", "click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 3");
 		Assert.InRange(far.hp, 0, 99);
+		Assert.Single(far.audio.played, c => c.StartsWith("hit_"));   // one hit for the whole body, not one a body part in reach
 		Assert.Equal(100, mate.hp);
 		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown
 		for (int i = 0; i < 2; i++) Run("click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 1");
@@ -208,6 +209,9 @@ public class DeathMatchTests : TestBase
 		Assert.InRange(health.stamina, 50, 70);
 		var heights = new[] { 1, 2, 3 }.Select(_ => { Run("click btn_crouchBg"); return body.height; });
 		Assert.Equal(new[] { 1.2f, 0.5f, 1.8f }, heights.ToArray());
+		Run("click btn_crouchBg", "click btn_crouchBg", "wait 1");
+		Assert.Equal(0, me.position.y, 1);                           // prone, the capsule's bottom stays at the feet
+		Run("click btn_crouchBg");
 		Run("wait 1", "press btn_jump", "release btn_jump", "wait 0.3");
 		Assert.True(me.position.y > 0.5f);
 		Run("wait 2");
@@ -278,6 +282,12 @@ public class DeathMatchTests : TestBase
 		Assert.Equal(me.transform, ai.target);
 		Assert.InRange(Vector3.Distance(ai.transform.position, me.transform.position), 1, 2.5f);
 		Assert.Contains("attack_voice", ai.audio.played);                      // the knife swing (its clip's event)
+		me.transform.position = ai.transform.position - ai.transform.forward * 20;   // I get away while it strikes
+		Run("wait 1");
+		var at = ai.transform.position;
+		Run("wait 5");
+		Assert.Null(ai.target);
+		Assert.True(Vector3.Distance(at, ai.transform.position) > 1);          // it wanders again
 	}
 
 	[Fact]
@@ -308,5 +318,12 @@ public class DeathMatchTests : TestBase
 		Assert.Equal("7 / 17", Text("lb_ammo"));                    // 24 to start, one magazine in the gun
 		Run("click slot_Grenade", "wait 1");
 		Assert.Equal("2", Text("lb_ammo"));
+
+		PlayerPrefsX.SetStringArray("invenItems_names", new[] { "Fist", "Desert Eagle" });   // a player with no item of the other kinds
+		PlayerPrefsX.SetBoolArray("invenItems_isEquiped", new[] { true, true });
+		PlayerPrefsX.SetIntArray("invenItems_quantity", new[] { 1, 1 });
+		Load("dust_single");
+		Run("wait 1");
+		Assert.Equal(new[] { "slot_Pistol" }, Host.Find("root_slots").transform.Cast<Transform>().Select(t => t.name));
 	}
 }
