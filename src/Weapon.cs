@@ -80,10 +80,10 @@ public class Weapon : MonoBehaviour
                 power = invenItem.itemInfo.power;
                 attackInterval = invenItem.itemInfo.fireRate;
                 magazineSize = invenItem.itemInfo.magazine;
-                bulletsInMagazine = magazineSize;
+                bulletsInMagazine = Mathf.Min(magazineSize, invenItem.bulletQuantity);
 
-                // The magazine starts full, and its rounds come out of the reserve. A 30-round
-                // magazine with 90 in reserve leaves 60.
+                // The magazine starts full as far as the reserve allows, and its rounds come out of
+                // the reserve. A 30-round magazine with 90 in reserve leaves 60; with 12 it holds 12.
                 invenItem.bulletQuantity -= bulletsInMagazine;
             }
         }

@@ -306,6 +306,8 @@ public class DeathMatchTests : TestBase
 		Assert.True(TpsUser.ins.equipedItems[(int)ItemInfo.Type.Rifle].isDisabled);
 		Run("click slot_Pistol", "wait 1");
 		Assert.Equal("7 / 17", Text("lb_ammo"));                    // 24 to start, one magazine in the gun
+		for (int i = 0; i < 3; i++) Run("click slot_Knife", "wait 1", "click slot_Pistol", "wait 1");
+		Assert.Equal("3 / 0", Text("lb_ammo"));                     // each draw loads from the reserve, the last only the 3 left
 		Run("click slot_Grenade", "wait 1");
 		Assert.Equal("2", Text("lb_ammo"));
 	}
