@@ -113,8 +113,10 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 	{
 		ItemSelector.onItemSelected -= OnItemSelected;
 		
-		// Resets the shared selection to the stage default, so the next spawn and other clients
-		// start from that category.
+		// The local character resets the shared selection to the stage default, so the next spawn
+		// and other clients start from that category. Another player's copy leaves it alone.
+		if(!character.isLocal)
+			return;
 		int category = (int)TpsUser.ins.stage.firstSelectedItemType;
 		TpsUser.ins.currentEquipIndex = category;
 		PhotonPlayer player = PhotonNetwork.player;

@@ -125,6 +125,9 @@ public class DeathMatchTests : TestBase
 		Assert.Contains("Head Shot!", string.Join("\n", Host.Show()));
 		Run("click btn_rivalLeaves");
 		Assert.False(enemy);
+		Assert.Equal((int)ItemInfo.Type.Rifle, (int)PhotonNetwork.player.customProperties["selectedItemCategory"]);   // its copy gone, my rifle still held
+		Run("click slot_Fist", "wait 1");
+		Assert.Equal("Fist", Text("lb_weaponName"));
 	}
 
 	[Fact]
