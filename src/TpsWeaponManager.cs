@@ -135,8 +135,8 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 		if(index == (int)ItemInfo.Type.Grenade && TpsUser.ins.equipedItems[index].bulletQuantity <= 0)
 			return;
 		// Leaving a held grenade puts it away first: Rpc_changeGrenadeToOther goes back to the last
-		// weapon on all clients, then selects the new slot.
-		if(weapon && weapon.type == (int)ItemInfo.Type.Grenade)
+		// weapon on all clients, then selects the new slot. The grenade slot again keeps it.
+		if(weapon && weapon.type == (int)ItemInfo.Type.Grenade && index != (int)ItemInfo.Type.Grenade)
 		{
 			photonView.RPC("Rpc_changeGrenadeToOther", PhotonTargets.All, index);
 			return;
@@ -261,9 +261,11 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 		{
 			anim.CrossFade("Idle_rifle", 0.2f, 1);
 		}
-		// Waits for the 0.2 s blend to finish before the new selection runs.
+		// Waits for the 0.2 s blend to finish before the new selection runs, on the owner's client
+		// only: it reads this user's items, and the other clients get the owner's Rpc_weaponChange.
 		yield return new WaitForSeconds(0.2f);
-		OnItemSelected(otherItemCateogory);
+		if(character.isLocal)
+			OnItemSelected(otherItemCateogory);
 	}
 
 	//selected item

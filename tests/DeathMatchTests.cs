@@ -102,6 +102,14 @@ public class DeathMatchTests : TestBase
 		PhotonNetwork.ReceiveRpc(other.photonView.owner, other.photonView, "Rpc_reload");
 		Assert.Equal(new[] { "rifle_ak47_shot", "rifle_ak47_reload" }, copy.audio.played.ToArray());
 		Assert.Equal(100, Me().GetComponent<JCharacterHealth>().hp);
+		// A hurt player puts its grenade away for its medkit: its own client heals it, not this player's medkits.
+		var hurt = Other("blue", 8, hp: 50);
+		Run("wait 0.5");
+		PhotonNetwork.ReceiveRpc(hurt.photonView.owner, hurt.photonView, "Rpc_weaponChange", "grenade_frag");
+		Run("wait 1");
+		PhotonNetwork.ReceiveRpc(hurt.photonView.owner, hurt.photonView, "Rpc_changeGrenadeToOther", (int)ItemInfo.Type.Etc);
+		Run("wait 0.5");
+		Assert.Equal((3, 50f), (TpsUser.ins.equipedItems[(int)ItemInfo.Type.Etc].bulletQuantity, hurt.hp));
 	}
 
 	[Fact]
@@ -177,6 +185,8 @@ public class DeathMatchTests : TestBase
 		Assert.InRange(far.hp, 0, 99);
 		Assert.Equal(100, mate.hp);
 		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown
+		Run("click slot_Grenade", "wait 1", "click slot_Grenade", "wait 1");
+		Assert.Equal("Frag Grenade", Text("lb_weaponName"));          // a second tap keeps it in hand
 		for (int i = 0; i < 2; i++) Run("click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 1");
 		Run("click slot_Grenade", "wait 1");
 		Assert.Equal((0, "Combat Knife"), (TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity, Text("lb_weaponName")));   // none left, none taken
