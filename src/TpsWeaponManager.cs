@@ -130,7 +130,6 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 		// Reads the slot before any null test, so an empty slot here throws rather than returning.
 		if(TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
 			return;
-		StopCoroutine("IEnum_afterOnWeaponEquiped");
 		// With no grenade left, none is taken.
 		if(index == (int)ItemInfo.Type.Grenade && TpsUser.ins.equipedItems[index].bulletQuantity <= 0)
 			return;
@@ -272,6 +271,8 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 	public void SelectItem(string weaponPrefabName)
 	{
 		isWeaponChanging = true;
+		// The last equip's timer would clear the flag in the middle of this switch.
+		StopCoroutine("IEnum_afterOnWeaponEquiped");
 		audio.PlayOneShot(audio_weaponChange, 1.5f);
 		if(joystic)
 		{

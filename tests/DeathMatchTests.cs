@@ -136,6 +136,8 @@ public class DeathMatchTests : TestBase
 		Assert.Equal((int)ItemInfo.Type.Rifle, (int)PhotonNetwork.player.customProperties["selectedItemCategory"]);   // its copy gone, my rifle still held
 		Run("click slot_Fist", "wait 1");
 		Assert.Equal("Fist", Text("lb_weaponName"));
+		Run("click slot_Rifle", "wait 0.5", "click slot_Rifle", "wait 2", "press btn_fire", "release btn_fire", "wait 0.5");
+		Assert.Equal("29 / 90", Text("lb_ammo"));                    // a second tap on the slot drawn leaves it aiming and firing
 	}
 
 	[Fact]
