@@ -127,8 +127,8 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 	{
 		
 		print("OnItemSelected - " + index);
-		// Reads the slot before any null test, so an empty slot here throws rather than returning.
-		if(TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
+		// An empty, disabled or unequipped slot is ignored.
+		if(TpsUser.ins.equipedItems[index] == null || TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
 			return;
 		// With no grenade left, none is taken.
 		if(index == (int)ItemInfo.Type.Grenade && TpsUser.ins.equipedItems[index].bulletQuantity <= 0)
