@@ -238,12 +238,14 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 	}
 	/// <summary>
 	/// Drops the current weapon and falls back to lastWeapon with a 0.2 s crossfade before retrying
-	/// the selection; lastWeapon must still exist.
+	/// the selection; with no lastWeapon (a copy made while its owner held the grenade) the dropped
+	/// one stays the weapon until the selection replaces it.
 	/// </summary>
 	IEnumerator IEnum_changeGrenadeToOther(int otherItemCateogory)
 	{
 		Destroy(weapon.gameObject);
-		weapon = lastWeapon.GetComponent<Weapon>();
+		if(lastWeapon)
+			weapon = lastWeapon.GetComponent<Weapon>();
 		if(weapon.type == (int)ItemInfo.Type.Fist)
 		{
 			anim.CrossFade("Idle_melee", 0.2f, 1);

@@ -155,8 +155,9 @@ public class Weapon : MonoBehaviour
 
         GetComponent<Grenade>().Init(weaponManager.gameObject, power);
 
-        // After the throw, every client switches back to lastWeapon.
-        weaponManager.weapon = weaponManager.lastWeapon.GetComponent<Weapon>();
+        // After the throw, every client switches back to lastWeapon, where there is one (a copy made
+        // while its owner held the grenade has none).
+        if (weaponManager.lastWeapon) weaponManager.weapon = weaponManager.lastWeapon.GetComponent<Weapon>();
         anim.SetInteger("WeaponType", weaponManager.weapon.type);
 
         // Inventory counts and UI change only on the owner's side.

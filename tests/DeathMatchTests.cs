@@ -110,6 +110,18 @@ public class DeathMatchTests : TestBase
 		PhotonNetwork.ReceiveRpc(hurt.photonView.owner, hurt.photonView, "Rpc_changeGrenadeToOther", (int)ItemInfo.Type.Etc);
 		Run("wait 0.5");
 		Assert.Equal((3, 50f), (TpsUser.ins.equipedItems[(int)ItemInfo.Type.Etc].bulletQuantity, hurt.hp));
+		// Players holding a grenade when their copies are made: one puts it away, the other throws it.
+		var away = Other("blue", 8, item: ItemInfo.Type.Grenade).photonView;
+		var thrower = Other("blue", 6, item: ItemInfo.Type.Grenade).GetComponent<TpsWeaponManager>();
+		Run("wait 0.5");
+		int errors = PlayerLoop.Errors.Count;
+		var grenade = thrower.weapon;
+		PhotonNetwork.ReceiveRpc(away.owner, away, "Rpc_changeGrenadeToOther", (int)ItemInfo.Type.Rifle);
+		PhotonNetwork.ReceiveRpc(thrower.photonView.owner, thrower.photonView, "Rpc_throwGrenade", grenade.transform.position, grenade.transform.rotation, Vector3.forward);
+		Run("wait 0.2");
+		PhotonNetwork.ReceiveRpc(away.owner, away, "Rpc_weaponChange", "rifle_ak47");
+		Run("wait 0.5");
+		Assert.Equal((errors, 13, "rifle_ak47(Clone)"), (PlayerLoop.Errors.Count, grenade.gameObject.layer, away.GetComponent<TpsWeaponManager>().weapon.name));
 	}
 
 	[Fact]
