@@ -160,11 +160,14 @@ public class Weapon : MonoBehaviour
         if (weaponManager.lastWeapon) weaponManager.weapon = weaponManager.lastWeapon.GetComponent<Weapon>();
         anim.SetInteger("WeaponType", weaponManager.weapon.type);
 
-        // Inventory counts and UI change only on the owner's side.
+        // Inventory counts and UI change only on the owner's side, and it tells the room the weapon
+        // it holds again, as a selection does.
         if (!PhotonNetwork.connected || pview.isMine)
         {
             TpsUser.ins.equipedItems[type].bulletQuantity--;
             TpsUser.ins.currentEquipIndex = weaponManager.weapon.type;
+            if (PhotonNetwork.connected)
+                PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "selectedItemCategory", weaponManager.weapon.type } });
             itemSelector.selectedIndex = weaponManager.weapon.type;
             weaponManager.ChangeUI(weaponManager.weapon.type);
         }

@@ -199,6 +199,7 @@ public class DeathMatchTests : TestBase
 		Assert.InRange(far.hp, 0, 99);
 		Assert.Equal(100, mate.hp);
 		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown
+		Assert.Equal((int)ItemInfo.Type.Knife, (int)PhotonNetwork.player.customProperties["selectedItemCategory"]);   // the knife in hand again
 		Run("click slot_Grenade", "wait 1", "click slot_Grenade", "wait 1");
 		Assert.Equal("Frag Grenade", Text("lb_weaponName"));          // a second tap keeps it in hand
 		for (int i = 0; i < 2; i++) Run("click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 1");
