@@ -113,8 +113,10 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 	{
 		ItemSelector.onItemSelected -= OnItemSelected;
 		
-		// Resets the shared selection to the stage default, so the next spawn and other clients
-		// start from that category.
+		// The local character resets the shared selection to the stage default, so the next spawn
+		// and other clients start from that category. Another player's copy leaves it alone.
+		if(!character.isLocal)
+			return;
 		int category = (int)TpsUser.ins.stage.firstSelectedItemType;
 		TpsUser.ins.currentEquipIndex = category;
 		PhotonPlayer player = PhotonNetwork.player;
@@ -125,16 +127,15 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 	{
 		
 		print("OnItemSelected - " + index);
-		// Reads the slot before any null test, so an empty slot here throws rather than returning.
-		if(TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
+		// An empty, disabled or unequipped slot is ignored.
+		if(TpsUser.ins.equipedItems[index] == null || TpsUser.ins.equipedItems[index].isDisabled || !TpsUser.ins.equipedItems[index].isEquiped)
 			return;
-		StopCoroutine("IEnum_afterOnWeaponEquiped");
 		// With no grenade left, none is taken.
 		if(index == (int)ItemInfo.Type.Grenade && TpsUser.ins.equipedItems[index].bulletQuantity <= 0)
 			return;
 		// Leaving a held grenade puts it away first: Rpc_changeGrenadeToOther goes back to the last
-		// weapon on all clients, then selects the new slot.
-		if(weapon && weapon.type == (int)ItemInfo.Type.Grenade)
+		// weapon on all clients, then selects the new slot. The grenade slot again keeps it.
+		if(weapon && weapon.type == (int)ItemInfo.Type.Grenade && index != (int)ItemInfo.Type.Grenade)
 		{
 			photonView.RPC("Rpc_changeGrenadeToOther", PhotonTargets.All, index);
 			return;
@@ -237,12 +238,14 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 	}
 	/// <summary>
 	/// Drops the current weapon and falls back to lastWeapon with a 0.2 s crossfade before retrying
-	/// the selection; lastWeapon must still exist.
+	/// the selection; with no lastWeapon (a copy made while its owner held the grenade) the dropped
+	/// one stays the weapon until the selection replaces it.
 	/// </summary>
 	IEnumerator IEnum_changeGrenadeToOther(int otherItemCateogory)
 	{
 		Destroy(weapon.gameObject);
-		weapon = lastWeapon.GetComponent<Weapon>();
+		if(lastWeapon)
+			weapon = lastWeapon.GetComponent<Weapon>();
 		if(weapon.type == (int)ItemInfo.Type.Fist)
 		{
 			anim.CrossFade("Idle_melee", 0.2f, 1);
@@ -259,15 +262,19 @@ public class TpsWeaponManager : Photon.MonoBehaviour
 		{
 			anim.CrossFade("Idle_rifle", 0.2f, 1);
 		}
-		// Waits for the 0.2 s blend to finish before the new selection runs.
+		// Waits for the 0.2 s blend to finish before the new selection runs, on the owner's client
+		// only: it reads this user's items, and the other clients get the owner's Rpc_weaponChange.
 		yield return new WaitForSeconds(0.2f);
-		OnItemSelected(otherItemCateogory);
+		if(character.isLocal)
+			OnItemSelected(otherItemCateogory);
 	}
 
 	//selected item
 	public void SelectItem(string weaponPrefabName)
 	{
 		isWeaponChanging = true;
+		// The last equip's timer would clear the flag in the middle of this switch.
+		StopCoroutine("IEnum_afterOnWeaponEquiped");
 		audio.PlayOneShot(audio_weaponChange, 1.5f);
 		if(joystic)
 		{

@@ -80,10 +80,10 @@ public class Weapon : MonoBehaviour
                 power = invenItem.itemInfo.power;
                 attackInterval = invenItem.itemInfo.fireRate;
                 magazineSize = invenItem.itemInfo.magazine;
-                bulletsInMagazine = magazineSize;
+                bulletsInMagazine = Mathf.Min(magazineSize, invenItem.bulletQuantity);
 
-                // The magazine starts full, and its rounds come out of the reserve. A 30-round
-                // magazine with 90 in reserve leaves 60.
+                // The magazine starts full as far as the reserve allows, and its rounds come out of
+                // the reserve. A 30-round magazine with 90 in reserve leaves 60; with 12 it holds 12.
                 invenItem.bulletQuantity -= bulletsInMagazine;
             }
         }
@@ -155,15 +155,19 @@ public class Weapon : MonoBehaviour
 
         GetComponent<Grenade>().Init(weaponManager.gameObject, power);
 
-        // After the throw, every client switches back to lastWeapon.
-        weaponManager.weapon = weaponManager.lastWeapon.GetComponent<Weapon>();
+        // After the throw, every client switches back to lastWeapon, where there is one (a copy made
+        // while its owner held the grenade has none).
+        if (weaponManager.lastWeapon) weaponManager.weapon = weaponManager.lastWeapon.GetComponent<Weapon>();
         anim.SetInteger("WeaponType", weaponManager.weapon.type);
 
-        // Inventory counts and UI change only on the owner's side.
+        // Inventory counts and UI change only on the owner's side, and it tells the room the weapon
+        // it holds again, as a selection does.
         if (!PhotonNetwork.connected || pview.isMine)
         {
             TpsUser.ins.equipedItems[type].bulletQuantity--;
             TpsUser.ins.currentEquipIndex = weaponManager.weapon.type;
+            if (PhotonNetwork.connected)
+                PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "selectedItemCategory", weaponManager.weapon.type } });
             itemSelector.selectedIndex = weaponManager.weapon.type;
             weaponManager.ChangeUI(weaponManager.weapon.type);
         }

@@ -102,6 +102,26 @@ public class DeathMatchTests : TestBase
 		PhotonNetwork.ReceiveRpc(other.photonView.owner, other.photonView, "Rpc_reload");
 		Assert.Equal(new[] { "rifle_ak47_shot", "rifle_ak47_reload" }, copy.audio.played.ToArray());
 		Assert.Equal(100, Me().GetComponent<JCharacterHealth>().hp);
+		// A hurt player puts its grenade away for its medkit: its own client heals it, not this player's medkits.
+		var hurt = Other("blue", 8, hp: 50);
+		Run("wait 0.5");
+		PhotonNetwork.ReceiveRpc(hurt.photonView.owner, hurt.photonView, "Rpc_weaponChange", "grenade_frag");
+		Run("wait 1");
+		PhotonNetwork.ReceiveRpc(hurt.photonView.owner, hurt.photonView, "Rpc_changeGrenadeToOther", (int)ItemInfo.Type.Etc);
+		Run("wait 0.5");
+		Assert.Equal((3, 50f), (TpsUser.ins.equipedItems[(int)ItemInfo.Type.Etc].bulletQuantity, hurt.hp));
+		// Players holding a grenade when their copies are made: one puts it away, the other throws it.
+		var away = Other("blue", 8, item: ItemInfo.Type.Grenade).photonView;
+		var thrower = Other("blue", 6, item: ItemInfo.Type.Grenade).GetComponent<TpsWeaponManager>();
+		Run("wait 0.5");
+		int errors = PlayerLoop.Errors.Count;
+		var grenade = thrower.weapon;
+		PhotonNetwork.ReceiveRpc(away.owner, away, "Rpc_changeGrenadeToOther", (int)ItemInfo.Type.Rifle);
+		PhotonNetwork.ReceiveRpc(thrower.photonView.owner, thrower.photonView, "Rpc_throwGrenade", grenade.transform.position, grenade.transform.rotation, Vector3.forward);
+		Run("wait 0.2");
+		PhotonNetwork.ReceiveRpc(away.owner, away, "Rpc_weaponChange", "rifle_ak47");
+		Run("wait 0.5");
+		Assert.Equal((errors, 13, "rifle_ak47(Clone)"), (PlayerLoop.Errors.Count, grenade.gameObject.layer, away.GetComponent<TpsWeaponManager>().weapon.name));
 	}
 
 	[Fact]
@@ -125,6 +145,11 @@ public class DeathMatchTests : TestBase
 		Assert.Contains("Head Shot!", string.Join("\n", Host.Show()));
 		Run("click btn_rivalLeaves");
 		Assert.False(enemy);
+		Assert.Equal((int)ItemInfo.Type.Rifle, (int)PhotonNetwork.player.customProperties["selectedItemCategory"]);   // its copy gone, my rifle still held
+		Run("click slot_Fist", "wait 1");
+		Assert.Equal("Fist", Text("lb_weaponName"));
+		Run("click slot_Rifle", "wait 0.5", "click slot_Rifle", "wait 2", "press btn_fire", "release btn_fire", "wait 0.5");
+		Assert.Equal("29 / 90", Text("lb_ammo"));                    // a second tap on the slot drawn leaves it aiming and firing
 	}
 
 	[Fact]
@@ -175,6 +200,9 @@ public class DeathMatchTests : TestBase
 		Assert.Single(far.audio.played, c => c.StartsWith("hit_"));   // one hit for the whole body, not one a body part in reach
 		Assert.Equal(100, mate.hp);
 		Assert.Equal(2, TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity);   // three, one thrown
+		Assert.Equal((int)ItemInfo.Type.Knife, (int)PhotonNetwork.player.customProperties["selectedItemCategory"]);   // the knife in hand again
+		Run("click slot_Grenade", "wait 1", "click slot_Grenade", "wait 1");
+		Assert.Equal("Frag Grenade", Text("lb_weaponName"));          // a second tap keeps it in hand
 		for (int i = 0; i < 2; i++) Run("click slot_Grenade", "wait 1", "press btn_fire", "release btn_fire", "wait 1");
 		Run("click slot_Grenade", "wait 1");
 		Assert.Equal((0, "Combat Knife"), (TpsUser.ins.equipedItems[(int)ItemInfo.Type.Grenade].bulletQuantity, Text("lb_weaponName")));   // none left, none taken
@@ -316,6 +344,8 @@ public class DeathMatchTests : TestBase
 		Assert.True(TpsUser.ins.equipedItems[(int)ItemInfo.Type.Rifle].isDisabled);
 		Run("click slot_Pistol", "wait 1");
 		Assert.Equal("7 / 17", Text("lb_ammo"));                    // 24 to start, one magazine in the gun
+		for (int i = 0; i < 3; i++) Run("click slot_Knife", "wait 1", "click slot_Pistol", "wait 1");
+		Assert.Equal("3 / 0", Text("lb_ammo"));                     // each draw loads from the reserve, the last only the 3 left
 		Run("click slot_Grenade", "wait 1");
 		Assert.Equal("2", Text("lb_ammo"));
 
