@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 public class ExplosionDamage : MonoBehaviour {
 
@@ -11,11 +12,13 @@ public class ExplosionDamage : MonoBehaviour {
     {
         Vector3 myPos = transform.position;
         Collider[] cols = Physics.OverlapSphere(myPos, explosionRadius, layerMask);
+        List<JCharacterHealth> hitCharacters = new List<JCharacterHealth>();
         for(int i = 0; i < cols.Length; i++)
         {
             // A character with several colliders in range is hit once, at the first of them found.
-            if(cols[i].GetComponentInParent<JCharacterHealth>() && Array.FindIndex(cols, c => c.GetComponentInParent<JCharacterHealth>() == cols[i].GetComponentInParent<JCharacterHealth>()) == i)
+            if(cols[i].GetComponentInParent<JCharacterHealth>() && !hitCharacters.Contains(cols[i].GetComponentInParent<JCharacterHealth>()))
             {
+                hitCharacters.Add(cols[i].GetComponentInParent<JCharacterHealth>());
                 GameObject root = cols[i].GetComponentInParent<JCharacterHealth>().gameObject;
                 // Only players on opposite layers (10 and 11, or the team layers 8 and 9) are hurt,
                 // so neither the shooter nor teammates take damage.
