@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using static Build;
 
-// The stage's enemies and pickups (issue: weapons, detection, damage, pickups and enemies), and what the ship prefabs fight with.
+// The stage's enemies and pickups, and what the ship prefabs fight with.
 public static partial class Scenes
 {
 	// Enemies are layer 9 ("red"); the player's detector (layer 24) hunts 9, theirs (layer 25) hunt the player's layer 8.

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using static Build;
 
-// The lobby's multiplayer part (issue: multiplayer lobby, rooms and team match).
+// The lobby's multiplayer part.
 public static partial class Scenes
 {
 	/// <summary>Under the UI Root: "MultiLobbyManager" (connects; a multiplay tile calls OnClick_multiplayGameTileStart),
