@@ -16,8 +16,8 @@ public class Unit : BaseBehavior<FullSerializerSerializer>
         // 10 gives hp ×1.45 and pow ×1.9.
         if (isAi)
         {
-            var hp = GetComponentInChildren<J.Destroyable>();
-            hp.hp*= (1+0.05f*(this.lv-1));
+            var destroyable = GetComponentInChildren<J.Destroyable>();
+            destroyable.hp*= (1+0.05f*(this.lv-1));
             var weapons = GetComponentsInChildren<Cynotia.Weapon>();
             foreach (var weapon in weapons)
             {

@@ -43,10 +43,10 @@ namespace Cynotia
         public override void Load()
         {
             base.Load();
-            string str = FindObjectOfType<App>().projectName + "UserS1";
-            if (PlayerPrefs.HasKey(str))
+            string key = FindObjectOfType<App>().projectName + "UserS1";
+            if (PlayerPrefs.HasKey(key))
             {
-                this.s1 = SerializationHelpers.DeserializeFromContent<S1, FullInspector.FullSerializerSerializer>(PlayerPrefs.GetString(str));
+                this.s1 = SerializationHelpers.DeserializeFromContent<S1, FullInspector.FullSerializerSerializer>(PlayerPrefs.GetString(key));
             }
             else
             {
