@@ -79,9 +79,9 @@ public class ServerManager : BaseBehavior
 			objs [i] [0] = regionCodes [i];
 			// Each action reads the region from its own one-element argument array rather than
 			// from the loop variable.
-			actions [i] = (objs2) => 
+			actions [i] = (args) => 
 			{
-				PhotonNetwork.OverrideBestCloudServer((CloudRegionCode)objs2[0]);
+				PhotonNetwork.OverrideBestCloudServer((CloudRegionCode)args[0]);
 				// The reconnect to the chosen region happens in OnDisconnectedFromPhoton, so the
 				// override must be set before disconnecting.
 				PhotonNetwork.Disconnect();

@@ -64,9 +64,9 @@ namespace Cynotia
             localPlayerInitRot = localPlayer.transform.rotation;
             
             
-            string m1 = "Now connecting to the game room and Loading Ads.\nPlease understand Ads to maintain server and inprove the game.";
-            string m2 = "게임룸에 접속중입니다. 곧 광고가 로딩됩니다. 광고는 서버유지와 게임개선을 위해 필요하니 부디 이해부탁드립니다.";
-            JUi.instance.Show_msg(JLang.Get(m1, m2));
+            string eng = "Now connecting to the game room and Loading Ads.\nPlease understand Ads to maintain server and inprove the game.";
+            string kor = "게임룸에 접속중입니다. 곧 광고가 로딩됩니다. 광고는 서버유지와 게임개선을 위해 필요하니 부디 이해부탁드립니다.";
+            JUi.instance.Show_msg(JLang.Get(eng, kor));
             
             JSceneManager.instance.ShowInterstisialAds();
         }

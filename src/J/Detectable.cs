@@ -282,7 +282,7 @@ namespace J
 
 			WaitForFixedUpdate wait = new WaitForFixedUpdate();
 
-			float floatT = 0;
+			float spinTime = 0;
 
 			// Runs until the detector is destroyed, then hides the marker.
 			while(detector)
@@ -301,7 +301,7 @@ namespace J
 					}
 				}
 			
-				floatT += Time.fixedDeltaTime;
+				spinTime += Time.fixedDeltaTime;
 
 				Vector3 screenPos = Camera.main.WorldToScreenPoint(indicatorTargetRoot.position);
 
@@ -332,13 +332,13 @@ namespace J
 								{
 									// Resets the spin once the marker returns to upright after
 									// detection is lost.
-									floatT = 0;
+									spinTime = 0;
 								}
 
 								if(detector.isForAttack)
 								{
 									// 400 degrees per second spin while the lock builds up.
-									uiTex_indicator.transform.localRotation = Quaternion.Euler(0, 0, floatT * 400);
+									uiTex_indicator.transform.localRotation = Quaternion.Euler(0, 0, spinTime * 400);
 								}
 
 								uiTex_indicator.mainTexture = tex_enemy;
