@@ -78,7 +78,7 @@ namespace Cynotia
 			// This local hides the field of the same name. Missiles split across targets, rounded
 			// up: 12 over 5 targets gives 3 each, so only four targets are served before the 12
 			// cap.
-			int missilePerOneEnemy = Mathf.Min(Mathf.CeilToInt((float)maxCountPerOneShot_missile / (float)lockedOnEnemies), leftMissiles);
+			int missilePerOneEnemy = Mathf.Min(Mathf.CeilToInt((float)maxCountPerOneShot_missile / lockedOnEnemies), leftMissiles);
 			// One target's missiles fan evenly around forward, e.g. 3 are 120 degrees apart, each
 			// tilted spreadAngle off forward.
 			float angleBetweenMissiles = 360f / missilePerOneEnemy;

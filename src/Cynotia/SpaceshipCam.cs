@@ -110,7 +110,7 @@ namespace Cynotia
 				// The ray runs from the ship toward the rig for up to 15 units. On a hit, the
 				// camera eases to one unit in front of the hit point, so geometry does not sit
 				// between camera and ship.
-				if(Physics.Raycast(movement.transform.position, transform.position - movement.transform.position, out hit, 15, (int)layerMask)) {
+				if(Physics.Raycast(movement.transform.position, transform.position - movement.transform.position, out hit, 15, layerMask)) {
 					cam.transform.position = Vector3.Lerp(cam.transform.position, hit.point + cam.transform.forward * 1, Time.fixedDeltaTime * 3);
 				}
 				else {
