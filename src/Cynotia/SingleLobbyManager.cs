@@ -159,7 +159,7 @@ namespace Cynotia {
 				// When AP is at or above max before spending, the regen timer starts 30 seconds
 				// from now, so regeneration counts from the first spend.
 				if(User.ins.s.actionPoint >= User.ins.s.maxActionPoint) {
-					User.ins.s.nextApArchiveTime = J.Methods.now + 30d;
+					User.ins.s.nextApArchiveTime = J.Methods.now + User.apRegenInterval;
 				}
 				User.ins.s.tileNameBelowPlayer = startTile.node.tileCordinate;
 

@@ -33,7 +33,7 @@ namespace J
 		/// <summary>
 		/// One action point comes back per interval (seconds) while below the maximum.
 		/// </summary>
-		const double apRegenInterval = 30;
+		public const double apRegenInterval = 30;
 
 		public virtual void Save()
 		{
