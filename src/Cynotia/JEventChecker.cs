@@ -43,7 +43,5 @@ namespace Cynotia
         {
             destroyable.ApplyDmg(dmgInfo);
         }
-
-        static Dictionary<string, int> lf;
     }
 }
