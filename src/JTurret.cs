@@ -30,8 +30,8 @@ public class JTurret : MonoBehaviour {
 	IEnumerator IEnum_fireNormal() {
 		while(true) {
 			for(int i = 0; i < fireRoots.Length; i++) {
-				GameObject obj = Instantiate(p_shot, fireRoots[i].position, Quaternion.LookRotation(fireRoots[i].forward)) as GameObject;
-				obj.GetComponent<Bullet>().Init(pView, 10);
+				GameObject shot = Instantiate(p_shot, fireRoots[i].position, Quaternion.LookRotation(fireRoots[i].forward)) as GameObject;
+				shot.GetComponent<Bullet>().Init(pView, 10);
 				
 				yield return new WaitForSeconds(0.1f);
 			}
@@ -46,8 +46,8 @@ public class JTurret : MonoBehaviour {
 			// Only fireRoots[0] is used, and it keeps the last angle.
 			for(int i = 0; i < 12; i++) {
 				fireRoots[0].localRotation = Quaternion.Euler(0,0,30 * i) * initLocalRot;
-				GameObject obj = Instantiate(p_shot, fireRoots[0].position, fireRoots[0].rotation) as GameObject;
-				obj.GetComponent<Bullet>().Init(pView, 10);
+				GameObject shot = Instantiate(p_shot, fireRoots[0].position, fireRoots[0].rotation) as GameObject;
+				shot.GetComponent<Bullet>().Init(pView, 10);
 			}
 			yield return new WaitForSeconds(1f);
 		}

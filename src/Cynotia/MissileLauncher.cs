@@ -102,13 +102,13 @@ namespace Cynotia
 						pView.RPC("Rpc_fireGuidedShot", PhotonTargets.All, gameObject.name, fireRoot.position, fireRoot.rotation, detectedObj.pView.viewID);
 					}
 					else {
-						GameObject obj = PoolManager.ins.GetObjectFromPool(p_missile, fireRoot.position, fireRoot.rotation);
+						GameObject missile = PoolManager.ins.GetObjectFromPool(p_missile, fireRoot.position, fireRoot.rotation);
 						
 						if(detectedObj) {
-							obj.GetComponent<JMissile>().Init(pView, pow, detectedObj.GetComponentInChildren<J.Detectable>().indicatorTargetRoot);	
+							missile.GetComponent<JMissile>().Init(pView, pow, detectedObj.GetComponentInChildren<J.Detectable>().indicatorTargetRoot);	
 						}	
 						else {
-							obj.GetComponent<JMissile>().Init(pView, pow, null);
+							missile.GetComponent<JMissile>().Init(pView, pow, null);
 						}
 					}
 					shotCount--;
@@ -141,8 +141,8 @@ namespace Cynotia
 				for(int i = 0; i < missilePerOneEnemy; i++) {
 					if(detector.detectedObjs.Count > 0) {
 						fireRoot.localRotation = Quaternion.Euler(0, 0, angleBetweenMissiles * i) * initLocalRot;
-						GameObject obj = PoolManager.ins.GetObjectFromPool(p_missile, fireRoot.position, fireRoot.rotation);
-						obj.GetComponent<JMissile>().Init(pView, pow, detector.detectedObjs[0].GetComponentInChildren<J.Detectable>().indicatorTargetRoot);	
+						GameObject missile = PoolManager.ins.GetObjectFromPool(p_missile, fireRoot.position, fireRoot.rotation);
+						missile.GetComponent<JMissile>().Init(pView, pow, detector.detectedObjs[0].GetComponentInChildren<J.Detectable>().indicatorTargetRoot);	
 						leftMissiles--;
 						if(leftMissiles <= 0) {
 							break;
@@ -162,9 +162,9 @@ namespace Cynotia
 		/// leaves the missile flying straight.
 		/// </summary>
 		public override void OnRpc_fireGuidedShot(Vector3 spawnPos, Quaternion spawnRot, int targetViewId) {
-			GameObject obj = PoolManager.ins.GetObjectFromPool(p_missile, spawnPos, spawnRot);
+			GameObject missile = PoolManager.ins.GetObjectFromPool(p_missile, spawnPos, spawnRot);
 			PhotonView target = PhotonView.Find(targetViewId);
-			obj.GetComponent<JMissile>().Init(pView, pow, target ? target.GetComponentInChildren<J.Detectable>().indicatorTargetRoot : null);
+			missile.GetComponent<JMissile>().Init(pView, pow, target ? target.GetComponentInChildren<J.Detectable>().indicatorTargetRoot : null);
 			
 			audio.Play();
 		}
