@@ -16,8 +16,8 @@ namespace Cynotia
                 x += lookLerp.x;
                 y -= lookLerp.y;
 
-                float mul = y - J.Methods.RoundToNearestMultiple(y, 360);
-                float fixVal = mul * (0.1f / Mathf.Max(1, speedForward));
+                float pitchOffset = y - J.Methods.RoundToNearestMultiple(y, 360);
+                float fixVal = pitchOffset * (0.1f / Mathf.Max(1, speedForward));
                 if (fixVal >= 0)
                 {
                     fixVal = Mathf.Max(0, fixVal - 3);
