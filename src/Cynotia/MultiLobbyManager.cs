@@ -78,8 +78,7 @@ namespace Cynotia
             
         public void OnClick_multiplayGameTileStart(Stage stage)
         {
-            var origin = PhotonNetwork.GetRoomList();
-            var list = origin.ToList();
+            var list = PhotonNetwork.GetRoomList().ToList();
             // rooms is not used; the popup lists rooms itself.
             var rooms = list.FindAll(x => (string)x.customProperties["sceneName"] == stage.s1.sceneName);
 
