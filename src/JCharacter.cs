@@ -58,7 +58,7 @@ public class JCharacter : Photon.MonoBehaviour
         }
 
         //미션모드가 아닐때
-        if ((int)TpsUser.ins.stage.s1.mode != 0)
+        if (TpsUser.ins.stage.s1.mode != Cynotia.Stage.ObjectiveOfS1.ModeName.Mission)
         {
             //AI제거
             Destroy(GetComponent<CharacterIndicator>());
