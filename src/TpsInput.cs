@@ -169,14 +169,14 @@ public class TpsInput : Photon.MonoBehaviour
 		if (isPressed) {
 			// Types 1, 2, 4 and 5 fire on press without waiting for aim. Other unlisted types fire
 			// only when aim IK weight is above 0.95.
-			if (weaponManager.weapon.type == 0 || weaponManager.weapon.type == 7) {//fist, knife
+			if (weaponManager.weapon.type == (int)ItemInfo.Type.Fist || weaponManager.weapon.type == (int)ItemInfo.Type.Knife) {//fist, knife
 				weaponManager.weapon.MeleeAttack(true);
-			}else if (weaponManager.weapon.type == 3) {//revolver
-			}else if (weaponManager.weapon.type == 1 ||weaponManager.weapon.type == 2||weaponManager.weapon.type == 4||weaponManager.weapon.type == 5) {
+			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Rifle) {//revolver
+			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Pistol ||weaponManager.weapon.type == (int)ItemInfo.Type.MachineGun||weaponManager.weapon.type == (int)ItemInfo.Type.ShotGun||weaponManager.weapon.type == (int)ItemInfo.Type.Launcher) {
 				//여기는 발사만 ikWeight에 상관없이 하는 곳.
 				weaponManager.weapon.RepeatingFire();
 
-			}else if (weaponManager.weapon.type == 6) {//grenade
+			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Grenade) {//grenade
 				weaponManager.weapon.MeleeAttack(true);
 			}else {
 				if (ikControl.aimIk.solver.IKPositionWeight > 0.95f) {
@@ -185,15 +185,15 @@ public class TpsInput : Photon.MonoBehaviour
 			}			
 
 		} else {
-			if (weaponManager.weapon.type == 0) {
+			if (weaponManager.weapon.type == (int)ItemInfo.Type.Fist) {
 				weaponManager.weapon.MeleeAttack(false);
-			}else if (weaponManager.weapon.type == 3 || weaponManager.weapon.type == 5) {
+			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Rifle || weaponManager.weapon.type == (int)ItemInfo.Type.Launcher) {
 				if (ikControl.aimIk.solver.IKPositionWeight > 0.95f) {
 					weaponManager.weapon.SingleFire();
 				}
-			}else if (weaponManager.weapon.type == 6) {//grenade
+			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Grenade) {//grenade
 				weaponManager.weapon.ThrowGrenade();
-			}else if (weaponManager.weapon.type == 7) {
+			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Knife) {
 				weaponManager.weapon.MeleeAttack(false);
 			} else {
 				weaponManager.weapon.Stop_repeatShot();
@@ -213,7 +213,7 @@ public class TpsInput : Photon.MonoBehaviour
 		if (isPressed) {
 			// With a grenade, the sprint button dodges toward the stick direction; angles are
 			// measured from up, positive to the right.
-			if (weaponManager.weapon.type == 6) {
+			if (weaponManager.weapon.type == (int)ItemInfo.Type.Grenade) {
 				if (joystick.isTouchMode) {
 					if (joystick.fingerIdL != -1) {
 						float degree = 0;
@@ -259,7 +259,7 @@ public class TpsInput : Photon.MonoBehaviour
 			}
 			
 		} else {
-			if (weaponManager.weapon.type == 6) {
+			if (weaponManager.weapon.type == (int)ItemInfo.Type.Grenade) {
 				
 			} else {
 				isSprint = false;
@@ -276,7 +276,7 @@ public class TpsInput : Photon.MonoBehaviour
 	void KeyBoardCheck ()
 	{
 		if (Input.GetKeyDown (KeyCode.LeftShift)) {
-			if (weaponManager.weapon.type == 0) {
+			if (weaponManager.weapon.type == (int)ItemInfo.Type.Fist) {
 				isSprint = true;
 			} else {
 				isSprint = true;
@@ -322,7 +322,7 @@ public class TpsInput : Photon.MonoBehaviour
 			weaponManager.weapon.Reload();
 		}
 
-		if (weaponManager.weapon.type == 0) {
+		if (weaponManager.weapon.type == (int)ItemInfo.Type.Fist) {
 			if (isSprint) {
 				// Sprinting unarmed normalizes the stick and scales it to 300, which seems to be
 				// the stick's full range since walking uses the raw value.

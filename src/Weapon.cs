@@ -204,7 +204,7 @@ public class Weapon : MonoBehaviour
     {
         if (isAttackStart)
         {
-            if (type == 0) // unarmed
+            if (type == (int)ItemInfo.Type.Fist) // unarmed
             {
                 if (movement.onGround)
                 {
@@ -238,7 +238,7 @@ public class Weapon : MonoBehaviour
             if (anim.IsInTransition(0)) yield return null;
             else break;
         }
-        if (type == 0)
+        if (type == (int)ItemInfo.Type.Fist)
         {
             // Kicks are left to finish; every other unarmed state blends back to strafing.
             if (anim.GetCurrentAnimatorStateInfo(0).IsName("RO_FlashKick")
@@ -291,7 +291,7 @@ public class Weapon : MonoBehaviour
     }
     IEnumerator IEnum_onRpcFire(Vector3 pos, Quaternion rot)
     {
-        if (type == 1) // 권총
+        if (type == (int)ItemInfo.Type.Pistol) // 권총
         {
             Instantiate(p_fireSpark, pos, rot);
             GameObject go = Instantiate(p_bullet, pos, rot) as GameObject;
@@ -309,9 +309,9 @@ public class Weapon : MonoBehaviour
         {
             Instantiate(p_fireSpark, pos, rot);
             GameObject go = Instantiate(p_bullet, pos, rot) as GameObject;
-            if (type == 4)
+            if (type == (int)ItemInfo.Type.ShotGun)
                 go.GetComponent<BulletShotGun>().Init(weaponManager.gameObject, power);
-            else if (type == 5)
+            else if (type == (int)ItemInfo.Type.Launcher)
                 go.GetComponent<BulletGrenadeLauncher>().Init(weaponManager.gameObject, power);
             else
                 go.GetComponent<Bullet>().Init(pview, power);
@@ -351,9 +351,9 @@ public class Weapon : MonoBehaviour
         audio.PlayOneShot(audio_reload);
 
         // Type 0 plays only the sound.
-        if (type == 1)
+        if (type == (int)ItemInfo.Type.Pistol)
             anim.CrossFade("Pistol_Reload_2", 0.1f, 1);
-        else if (type == 2 || type == 3 || type == 4 || type == 5)
+        else if (type == (int)ItemInfo.Type.MachineGun || type == (int)ItemInfo.Type.Rifle || type == (int)ItemInfo.Type.ShotGun || type == (int)ItemInfo.Type.Launcher)
             anim.CrossFade("Rifle_Reload_2", 0.1f, 1);
     }
     IEnumerator IEnum_oneShot()
