@@ -115,9 +115,9 @@ public class JCharacterMovement : MonoBehaviour
     }
 
     // 전투모드중이 아닐 때의 움직임
-    public void UpdateState_noEquip(Vector3 aaa, Vector3 input, Vector3 camForward)
+    public void UpdateState_noEquip(Vector3 moveInput, Vector3 input, Vector3 camForward)
     {
-        moveInput = aaa;
+        this.moveInput = moveInput;
 
         if(input.sqrMagnitude > 0f) // 입력이 있을 때만 캐릭터를 회전한다.
         {

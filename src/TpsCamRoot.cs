@@ -77,10 +77,10 @@ public class TpsCamRoot : MonoBehaviour
 			// grows.
 			if (Physics.Raycast(ray, out hit, 2, layerMask_forCam)) {
 				finalDist = Vector3.Distance(ray.origin, hit.point) * 0.9f;
-				Vector3 smoothingPos = ray.origin + ray.direction  * finalDist;
-				Vector3 posWithoutSmoothing111 = smoothPosition + (rotation * (offset - Vector3.forward * 1.8f));
+				Vector3 pulledInPos = ray.origin + ray.direction  * finalDist;
+				Vector3 smoothedPos = smoothPosition + (rotation * (offset - Vector3.forward * 1.8f));
 				float alpha = curve.Evaluate(Vector3.Distance(ray.origin, hit.point) * 0.5f);
-				transform.position = Vector3.Lerp(smoothingPos, posWithoutSmoothing111, alpha);
+				transform.position = Vector3.Lerp(pulledInPos, smoothedPos, alpha);
 			}else{
 				transform.position = smoothPosition + (rotation * (offset - Vector3.forward * 1.8f));
 			}

@@ -336,9 +336,9 @@ public class TpsInput : Photon.MonoBehaviour
 
 			// Camera forward flattened onto the ground, so pitch does not change walking speed.
 			Vector3 fwd = Vector3.Scale (tpsCamRoot.transform.forward, new Vector3 (1, 0, 1)).normalized;
-			Vector3 temp = (v) * fwd + h * tpsCamRoot.transform.right;
+			Vector3 moveDir = (v) * fwd + h * tpsCamRoot.transform.right;
 
-			controller.UpdateState_noEquip (temp, moveInput, tpsCamRoot.transform.forward);
+			controller.UpdateState_noEquip (moveDir, moveInput, tpsCamRoot.transform.forward);
 		} else {
 			if (isSprint) {
 				h = 0;
