@@ -207,11 +207,11 @@ public class TpsAniControl : MonoBehaviour
     /// Weights ease toward the targets at different rates (layer 3, aim 10, CCD 5 per second), so a
     /// switch blends over several frames.
     /// </summary>
-    void SetWeights(float aniLayer1, float aim, float fbb, float aimRatio)
+    void SetWeights(float aniLayer1, float aim, float ccd, float aimRatio)
     {
         animator.SetLayerWeight(1, Mathf.Lerp(animator.GetLayerWeight(1), aniLayer1, Time.deltaTime * 3f));
         aimIk.solver.IKPositionWeight = Mathf.Lerp(aimIk.solver.IKPositionWeight, aim, Time.deltaTime * 10f);
-        ccdIk.solver.IKPositionWeight = Mathf.Lerp(ccdIk.solver.IKPositionWeight, fbb, Time.deltaTime * 5f);
+        ccdIk.solver.IKPositionWeight = Mathf.Lerp(ccdIk.solver.IKPositionWeight, ccd, Time.deltaTime * 5f);
         
 
         // Lowering aimRatio settles in about 0.05 s and raising it in about 0.4 s, so aim drops

@@ -229,8 +229,8 @@ public class TpsUser : MonoBehaviour
 	{
 		// Refreshes each entry's ItemInfo first, because the category lookup below reads
 		// itemInfo.category.
-		foreach(var itemInfo in itemsInInven)
-			itemInfo.itemInfo = allItems.Find(x => x.itemName == itemInfo.itemName);
+		foreach(var item in itemsInInven)
+			item.itemInfo = allItems.Find(x => x.itemName == item.itemName);
 		
 		int count = itemsInInven.Count;
 		print(count.ToString());
