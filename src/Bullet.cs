@@ -120,11 +120,11 @@ public class Bullet : MonoBehaviour {
 			{
 				if(hit.transform.CompareTag("Water"))
 				{
-					GameObject go = PoolManager.ins.GetObjectFromPool(p_waterSplash, hit.point, Quaternion.Euler(-90, 0, 0));
+					PoolManager.ins.GetObjectFromPool(p_waterSplash, hit.point, Quaternion.Euler(-90, 0, 0));
 				}
 				else
 				{
-					GameObject go = PoolManager.ins.GetObjectFromPool(p_spark, hit.point, Quaternion.LookRotation(hit.normal));						
+					PoolManager.ins.GetObjectFromPool(p_spark, hit.point, Quaternion.LookRotation(hit.normal));						
 				}
 
 				if(pViewShooter != null)

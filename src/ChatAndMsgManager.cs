@@ -99,8 +99,7 @@ public class ChatAndMsgManager : Photon.MonoBehaviour
 
 	private string ColorToHex(Color32 color)
 	{
-		string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-		return hex;
+		return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
 	}
 
 	private Color HexToColor(string hex)
