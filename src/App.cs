@@ -93,7 +93,7 @@ public class App : BaseBehavior<FullSerializerSerializer>{
 			default : locale = Locale.Eng; break;
 			}
 		}
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		
 	}
 	

@@ -11,7 +11,7 @@ public class JUiRootAutoResolutionFit : MonoBehaviour
         GetComponent<UIRoot>().enabled = false;
 
         float targetScreenRatio = targetResolution.x / targetResolution.y;
-        float _currentScreenRatio = (float) Screen.width / (float) Screen.height;
+        float _currentScreenRatio = (float) Screen.width / Screen.height;
 
         if (hasScrollView)
         {
