@@ -131,16 +131,16 @@ public class jiggleBone : MonoBehaviour
 	/// </summary>
 	public static Matrix4x4 LookAtFromX ( Vector3 eye, Vector3 target, Vector3 up ) {
 		
-		Vector3 vector = eye - target;
-		vector.Normalize();
+		Vector3 xAxis = eye - target;
+		xAxis.Normalize();
 		
-		Vector3 vector2 = Vector3.Cross( up, vector );
-		Vector3 vector3 = Vector3.Cross( vector2, vector );
+		Vector3 zAxis = Vector3.Cross( up, xAxis );
+		Vector3 yAxis = Vector3.Cross( zAxis, xAxis );
 		
 		Matrix4x4 lookAt = new Matrix4x4();
-		lookAt.SetColumn( 0, new Vector4( vector.x, vector.y, vector.z, 0 ) );
-		lookAt.SetColumn( 1, new Vector4( vector3.x, vector3.y, vector3.z, 0 ) );
-		lookAt.SetColumn( 2, new Vector4( vector2.x, vector2.y, vector2.z, 0 ) );
+		lookAt.SetColumn( 0, new Vector4( xAxis.x, xAxis.y, xAxis.z, 0 ) );
+		lookAt.SetColumn( 1, new Vector4( yAxis.x, yAxis.y, yAxis.z, 0 ) );
+		lookAt.SetColumn( 2, new Vector4( zAxis.x, zAxis.y, zAxis.z, 0 ) );
 		lookAt.SetColumn( 3, new Vector4( eye.x, eye.y, eye.z, 1 ) );
 		
 		return lookAt.inverse;
