@@ -39,13 +39,13 @@ public class BackGroundManager : BaseBehavior<FullSerializerSerializer> {
 			// active already has its name. Needs an object named "2_bg".
 			if(GameObject.Find(go.name) == null){
 				
-				GameObject obj = Instantiate(go) as GameObject;
+				GameObject ins_bgObj = Instantiate(go) as GameObject;
 				
 				// Clones keep the prefab's name so the name match above finds them next time.
-				obj.name = go.name;
-				obj.transform.parent = GameObject.Find("2_bg").transform;
+				ins_bgObj.name = go.name;
+				ins_bgObj.transform.parent = GameObject.Find("2_bg").transform;
 				
-				ins_bgObjs.Add(obj);
+				ins_bgObjs.Add(ins_bgObj);
 				
 			}
 		}

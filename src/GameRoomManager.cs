@@ -16,13 +16,13 @@ public class GameRoomManager : Photon.MonoBehaviour {
 	
 	void Start () {
 		for(int i=0;i<roomCategories.Count;i++){
-			GameObject obj = Instantiate(p_listItemRoomCategory) as GameObject;
-			obj.transform.parent = root_listItemRoomCategory;
-			obj.transform.localScale = Vector3.one;
+			GameObject ins_listItem = Instantiate(p_listItemRoomCategory) as GameObject;
+			ins_listItem.transform.parent = root_listItemRoomCategory;
+			ins_listItem.transform.localScale = Vector3.one;
 			// Rows stack downward 110 units apart: row 0 at y=0, row 2 at y=-220.
-			obj.transform.localPosition = new Vector3(0,-110*i,0);
-			obj.GetComponent<ListItemRoomCategory>().Init(roomCategories[i]);
-			ins_listItemRoomCategories.Add(obj);
+			ins_listItem.transform.localPosition = new Vector3(0,-110*i,0);
+			ins_listItem.GetComponent<ListItemRoomCategory>().Init(roomCategories[i]);
+			ins_listItemRoomCategories.Add(ins_listItem);
 		}
 		root_listItemRoomCategory.GetComponent<UIScrollView>().ResetPosition();
 		

@@ -47,12 +47,12 @@ public class PopupRoomList : BaseBehavior {
 				// Rows sit 110 units apart from y=170: index 0 at 170, index 2 at -50.
 				liItemExist.transform.localPosition = new Vector3(0,170-110*i,0);
 			}else{
-				PopupRoomListItem obj = Instantiate(p_listItem) as PopupRoomListItem;
-				obj.transform.parent = transform.FindChild("Scroll View");
-				obj.transform.localScale = Vector3.one;
-				obj.transform.localPosition = new Vector3(0,170-110*i,0);
-				obj.Init(rooms[i]);
-				ins_lis.Add(obj);
+				PopupRoomListItem ins_li = Instantiate(p_listItem) as PopupRoomListItem;
+				ins_li.transform.parent = transform.FindChild("Scroll View");
+				ins_li.transform.localScale = Vector3.one;
+				ins_li.transform.localPosition = new Vector3(0,170-110*i,0);
+				ins_li.Init(rooms[i]);
+				ins_lis.Add(ins_li);
 			}
 		}
 		scrollView.UpdateScrollbars();
