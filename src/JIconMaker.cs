@@ -53,8 +53,7 @@ public class JIconMaker : MonoBehaviour {
 				tex.Apply();
 
 				
-				byte[] _bytes = tex.EncodeToPNG();
-				System.IO.File.WriteAllBytes(Application.dataPath + "/../SavedScreen.png", _bytes);
+				System.IO.File.WriteAllBytes(Application.dataPath + "/../SavedScreen.png", tex.EncodeToPNG());
 
 				camera.targetTexture = null;
 				RenderTexture.active = null;
