@@ -52,8 +52,8 @@ public class TpsCam : Photon.MonoBehaviour
 			weapon = weaponManager.weapon;
 			return;
 		}
-		// Above 0.9 on the zoom bar the camera goes to the weapon-sight view, except for weapon
-		// types 5 and 6, which stay over the shoulder at any zoom.
+		// Above 0.9 on the zoom bar the camera goes to the weapon-sight view, except for launchers
+		// and grenades, which stay over the shoulder at any zoom.
 		if (joystic.scrollBar_zoom.value > 0.9f && weapon.type != (int)ItemInfo.Type.Launcher && weapon.type != (int)ItemInfo.Type.Grenade) {
 			// In sight view the aim point is fixed 10 units ahead of the camera root rather than
 			// raycast.

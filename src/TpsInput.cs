@@ -167,11 +167,11 @@ public class TpsInput : Photon.MonoBehaviour
 		
 
 		if (isPressed) {
-			// Types 1, 2, 4 and 5 fire on press without waiting for aim. Other unlisted types fire
-			// only when aim IK weight is above 0.95.
+			// Pistols, machine guns, shotguns and launchers fire on press without waiting for aim. Other
+			// unlisted types fire only when aim IK weight is above 0.95.
 			if (weaponManager.weapon.type == (int)ItemInfo.Type.Fist || weaponManager.weapon.type == (int)ItemInfo.Type.Knife) {//fist, knife
 				weaponManager.weapon.MeleeAttack(true);
-			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Rifle) {//revolver
+			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Rifle) {
 			}else if (weaponManager.weapon.type == (int)ItemInfo.Type.Pistol ||weaponManager.weapon.type == (int)ItemInfo.Type.MachineGun||weaponManager.weapon.type == (int)ItemInfo.Type.ShotGun||weaponManager.weapon.type == (int)ItemInfo.Type.Launcher) {
 				//여기는 발사만 ikWeight에 상관없이 하는 곳.
 				weaponManager.weapon.RepeatingFire();

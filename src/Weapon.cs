@@ -350,7 +350,7 @@ public class Weapon : MonoBehaviour
 
         audio.PlayOneShot(audio_reload);
 
-        // Type 0 plays only the sound.
+        // A fist plays only the sound.
         if (type == (int)ItemInfo.Type.Pistol)
             anim.CrossFade("Pistol_Reload_2", 0.1f, 1);
         else if (type == (int)ItemInfo.Type.MachineGun || type == (int)ItemInfo.Type.Rifle || type == (int)ItemInfo.Type.ShotGun || type == (int)ItemInfo.Type.Launcher)
