@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The space-ship title (issue 8): start-up and scene changes, sign-in and profile, options, store link, messages and popups.</summary>
+/// <summary>The space-ship title: start-up and scene changes, sign-in and profile, options, store link, messages and popups.</summary>
 public class TitleTests : TestBase
 {
 	static AudioSource Music => App.ins.GetComponent<AudioSource>();
